@@ -1,0 +1,12 @@
+/*
+ * The check always passes, so the first event for this type completes it.
+ */
+using UnityEngine;
+
+public class ApartmentsEmpty : QuestCondition
+{
+	public bool CheckCondition()
+	{
+		return true;
+	}
+}

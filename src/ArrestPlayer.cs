@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ArrestPlayer : QuestAction
+{
+	public override void Run ()
+	{
+		BehaviourSingleton<Police>.instance.StartArrestPlayer(null, false);
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class BasementLock : QuestAction
+{
+	public override void Run ()
+	{
+		RTSCameraController.instance.BasementLock();
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+
+public class ChaptersSettingsScript : MonoBehaviour
+{
+    public ChaptersSettings m_Settings;
+
+    public void OnEnable()
+    {
+        ServicesController.Initialize();
+    }
+}

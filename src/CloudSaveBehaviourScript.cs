@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class CloudSaveBehaviourScript : MonoBehaviour
+{
+	void Start()
+	{
+		gameObject.AddComponent<CloudSaveBehaviourScriptAndroid>();
+	}
+}

@@ -1,0 +1,6 @@
+using FullInspector;
+using UnityEngine;
+public class GameData : ScriptableObject
+{
+
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GameOverWindow : MonoBehaviour
+{
+    public Text m_Text;
+
+    public void Show(string text)
+    {
+        BehaviourSingleton<TimeManager>.instance.Pause(true);
+        gameObject.SetActive(true);
+        m_Text.text = text;
+    }
+
+    void Start()
+    {
+    }
+
+    public void OnExit()
+    {
+    }
+    
+    public void OnRestart()
+    {
+    }
+}

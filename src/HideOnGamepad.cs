@@ -1,0 +1,11 @@
+using UnityEngine;
+using XInputDotNetPure;
+using InControl;
+
+public class HideOnGamepad : InputTypeObject
+{
+	protected override void UpdateVisibility()
+	{
+        gameObject.SetActive(InputService.inputType == InputService.InputTypes.Default);
+	}
+}

@@ -1,0 +1,20 @@
+using System;
+using UnityEngine;
+
+public class InventoryItemSpyDevice : InventoryItemBase
+{
+    public enum DeviceType
+    {
+        Tap,
+        Camera
+    }
+
+    public DeviceType Type;
+    public int Level;
+
+    public override InventoryItemBase Clone()
+    {
+        var product = this.Clone<InventoryItemSpyDevice>();
+        return product;
+    }
+}

@@ -1,0 +1,7 @@
+using FullSerializer;
+using UnityEngine;
+
+public class InventoryItemsList : BalanceObject
+{
+    public InventoryItem[] Items = new InventoryItem[0];
+}

@@ -1,0 +1,33 @@
+using System.Linq;
+using UnityEngine;
+
+public class MoveinNpc : QuestAction
+{
+	public NPCData Candidate;
+	public NPCData OwnerU;
+	public ApartmentSettings ApartmentU;
+	public bool Force;
+
+	public override void Run()
+	{
+		Apartment owned = null;
+		Npc[] npcs = Npc.GetAllNpcs();
+		if(OwnerU != null)
+		{
+			owned = npcs.FirstOrDefault(n => n.Data.Equals(OwnerU)).apartment;
+		} else if(ApartmentU != null)
+		{
+			owned = Apartment.GetAllApartments().FirstOrDefault(a => a.m_Settings.Equals(ApartmentU));
+		}
+		Npc candidate = npcs.FirstOrDefault(n => n.Data.Equals(Candidate));
+		if(Force)
+		{
+			candidate.ForceRent(owned);
+		}
+		else 
+		{
+			owned.Rent(candidate);
+		}
+	}
+
+}

@@ -1,0 +1,5 @@
+public class NPCActionModifier
+{
+    public NPCType.NPCTypes Id;
+    public NPCStats Stats;
+}

@@ -1,0 +1,6 @@
+public class NPCStats
+{
+    public float Mood;
+    public float Patriotism;
+    public float Loyalty;
+}

@@ -1,0 +1,4 @@
+public class NPCTypesSettings : BalanceObject
+{
+    public NPCType[] Types;
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Stores;
+
+public class PurchaseInfoGetter : MonoBehaviour 
+{
+    public PurchaseSettings.Packs m_PurchasePack;
+    public Text m_PriceText;
+
+	void Start () 
+    {
+        var data = ServicesController.GetPurchaseData(m_PurchasePack);
+        if (m_PriceText)
+        {
+            m_PriceText.text = data != null ? data.LocalizedPriceString : string.Empty;
+        }
+	}
+}

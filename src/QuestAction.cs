@@ -1,0 +1,4 @@
+public abstract class QuestAction
+{
+	public abstract void Run ();
+}

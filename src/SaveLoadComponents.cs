@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+[RequireComponent(typeof(SaveLoadHandler))]
+public class SaveLoadComponents : MonoBehaviour
+{
+    public string[] ComponentsNames;
+
+    public void OnSave(Queue<object> data)
+    {
+        Dictionary<string, bool> dict = GetComponents<Component>()
+                                        .Where((c) => c.GetType().GetProperty("enabled") != null && ComponentsNames.Contains(c.GetType().Name))
+                                        .ToDictionary((c) => c.GetType().Name, (c) => (bool)c.GetType().GetProperty("enabled").GetValue(c, null));
+        data.Enqueue(dict);
+    }
+    public void OnLoad(Queue<object> data)
+    {
+        Dictionary<string, bool> dict = (Dictionary<string, bool>)data.Dequeue();
+        IEnumerable<Component> query = GetComponents<Component>().Where((c) => c.GetType().GetProperty("enabled") != null);
+
+        IEnumerable<Component> query1 = dict.Keys.Join<string, Component, string, Component>(query, (c) => c, (c) => c.GetType().Name, (key, inner) => inner);
+        query1.Modify((c) => c.GetType().GetProperty("enabled").SetValue(c, dict[c.GetType().Name], null));
+    }
+}

@@ -1,0 +1,7 @@
+public class SelectableGuide : GamepadGuide
+{
+    protected override bool IsSelectable()
+    {
+        return true;
+    }
+}

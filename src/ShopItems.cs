@@ -1,0 +1,6 @@
+using UnityEngine;
+
+	public class ShopItems : BalanceObject
+	{
+		public readonly InventoryItemBase[] Items;
+	}

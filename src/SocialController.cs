@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SocialController : MonoBehaviour {
+    // Use this for initialization
+    private void Start() {
+    }
+
+    // Update is called once per frame
+    private void Update() {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class UniqueIdentifierAttribute : PropertyAttribute
+{
+    public UniqueIdentifierAttribute()
+    {
+    }
+}
