@@ -194,7 +194,7 @@ public class Apartment: MonoBehaviour, IPointerClickHandler, IPointerDownHandler
         UpdateState();
     }
 
-    public void Rent(Npc[] npcs)
+    public void Rent(params Npc[] npcs)
     {
         foreach (Door door in Doors)
             door.FullPermission = false;

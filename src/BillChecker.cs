@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ModestTree;
 
 public class BillChecker : BehaviourSingleton<BillChecker>, SaveLoadHandler {
 

@@ -25,6 +25,9 @@ public sealed class Book : BehaviourSingleton<Book> {
     public TabPage m_BillsPage;
     public Animator m_BillsButtonAnimator;
 
+    [Header("Economics")] public TabPage m_EconomicsPage;
+    public DayStatisticsView m_DayStatistics;
+
     [Header("Other")] public Animator m_Animator;
     public Toggle m_Toggle;
     public AudioSource m_BookAudio;
@@ -203,6 +206,15 @@ public sealed class Book : BehaviourSingleton<Book> {
     public void OpenReportResultsPage() {
         Show(true);
         m_ReportResultsPage.SetSelected();
+    }
+
+    public void OpenEconomicsPage() {
+        Show(true);
+        if (!m_EconimicsInitialized) {
+            m_EconimicsInitialized = true;
+            m_DayStatistics.Init(null, BehaviourSingleton<Funds>.instance);
+        }
+        m_EconomicsPage.SetSelected();
     }
 
     public void OpenBillsPage() {

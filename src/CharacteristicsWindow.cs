@@ -124,7 +124,7 @@ public class CharacteristicsWindow : DropHandler<DossierInterest>
 
     public void Send()
     {
-        Characteristic characteristic = new Characteristic(this.m_Npc, this.m_Department.text, this.m_ApartmentList.value, this.m_Male.isOn ? NPCData.NPCGender.Male : NPCData.NPCGender.Female, this.m_Npcs[this.m_FamilyList.value - 1], m_JobsData[this.m_JobsList.value - 1], this.m_Interests.ToArray());
+        Characteristic characteristic = new Characteristic(this.m_Npc, this.m_Department.text, this.m_ApartmentList.value, this.m_Male.isOn ? NPCData.NPCGender.Man : NPCData.NPCGender.Woman, this.m_Npcs[this.m_FamilyList.value - 1], m_JobsData[this.m_JobsList.value - 1], this.m_Interests.ToArray());
         BehaviourSingleton<ReportChecker>.instance.AddCharacteristics(characteristic);
         this.Close();
         BehaviourSingleton<Book>.instance.OpenReportResultsPage();

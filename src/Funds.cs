@@ -5,9 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 
-using DG.Tweening;
-using CodeStage;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 
 public class Funds : BehaviourSingleton<Funds>, SaveLoadHandler

@@ -31,7 +31,7 @@ public class GamepadGuide : MonoBehaviour
 
     private Action<InputDevice> deviceCallback;
 
-    private Action<PlayerAction> actionCallback;
+    private Action<InControl.PlayerAction> actionCallback;
 
     private Action updateScheme;
     private Action hideAndUpdateScheme;

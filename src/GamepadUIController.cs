@@ -5,7 +5,7 @@ using InControl;
 
 public class GamepadUIController : BehaviourSingleton<GamepadUIController>
 {
-    public event Action<PlayerAction> OnButtonPressed = (action => { });
+    public event Action<InControl.PlayerAction> OnButtonPressed = (action => { });
 
     private static void ActivateRSGuide()
     {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using XInputDotNetPure;
 using InControl;
 
 public class HideOnGamepad : InputTypeObject

@@ -1,4 +1,3 @@
-using XInputDotNetPure;
 using InControl;
 using UnityEngine;
 

@@ -7,7 +7,6 @@
 using System;
 using System.Collections.Generic;
 
-using DG.Tweening;
 
 using UnityEngine;
 
@@ -15,7 +14,6 @@ using UnityEngine.EventSystems;
 
 using UnityEngine.UI;
 
-using Core;
 
 public class InventoryItemView : MonoBehaviour, IGamepadSelectable, IPulseImage
 {

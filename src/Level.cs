@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Store.Map;
 
 public class Level : BehaviourSingleton<Level>
 {

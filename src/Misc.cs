@@ -216,7 +216,7 @@ public static class Misc
     }
 
     #region date 
-    public static string ToString(this DateTime _this, bool withTime)
+    public static string ToString(this DateTime _this, bool withTime = false)
     {
         var format = withTime ? "G" : "d";
         var cultureInfo = new CultureInfo(BehaviourSingleton<Localization>.instance.currentLanguage.ToCultureName());

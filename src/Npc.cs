@@ -823,7 +823,7 @@ public class Npc : BaseBehavior, IPointerDownHandler, IPointerUpHandler, IPointe
 
 							if (Callbacks != null)
 							{
-								Callbacks.Where((c) => c.Action == CurrentAction).Modify(c => c.Callback());
+								Callbacks.Where((c) => c.Action == CurrentAction).Modify(c => c.Callback.Invoke());
 							}
 
 							if (CurrentAction.NextAction)
@@ -1588,7 +1588,7 @@ public class Npc : BaseBehavior, IPointerDownHandler, IPointerUpHandler, IPointe
 
             m_Bubble.SetFlag(BubbleController.BubbleActions.Thoughts, m_InSpyCamera || ForceBubbles ? 1 : 0);
             m_Bubble.SetFlag(BubbleController.BubbleActions.Action, m_InSpyCamera || ForceBubbles ? 1 : 0);
-            m_Bubble.SetFlag(BubbleController.BubbleActions.Speak, m_InSpyCamera || ForceBubbles ? 1 : 0);
+            m_Bubble.SetFlag(BubbleController.BubbleActions.Conversation, m_InSpyCamera || ForceBubbles ? 1 : 0);
             m_Bubble.SetInteractive(m_InSpyCameraRecord);
 
             m_InSpyCamera = false;

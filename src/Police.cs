@@ -282,7 +282,7 @@ public class Police : BehaviourSingleton<Police>, SaveLoadHandler
             if(npc) {
                 if(remove_items.Count > 0) {
                     PoliceCall arrest_call;
-                    if(npc.Data.NpcKind == NPCData.Kind.Drugdealer) {
+                    if(npc.GetComponent<Dealer>()) {
                         arrest_call = new PoliceArrest(npc);
                     } else {
                         arrest_call = new PoliceArrestOnly(npc);

@@ -3,7 +3,6 @@
  */
 using UnityEngine;
 using FullInspector;
-using BalanceValues;
 using System.Xml.Serialization;
 
 public class PurchaseSettingsScript : MonoBehaviour

@@ -83,7 +83,7 @@ public class QuestCompletion
             {
                 if (condition.Callback != null)
                 {
-                    condition.Callback();
+                    condition.Callback.Invoke();
                 }
             }
             else

@@ -98,12 +98,12 @@ public class QuestManager : BehaviourSingleton<QuestManager>, SaveLoadHandler
         Debug.Log("Game has " + m_Quests.Length + " quests!");
     }
 
-    public IObservableCollection activeQuests
+    public IObservableCollection<Quest> activeQuests
     {
         get { return m_ActiveQuests; }
     }
 
-    public IObservableCollection inactiveQuests
+    public IObservableCollection<Quest> inactiveQuests
     {
         get { return m_InactiveQuests; }
     }

@@ -138,7 +138,7 @@ public sealed class ReportChecker : BehaviourSingleton<ReportChecker>, SaveLoadH
 				if (r.Success) {
 					if (r.HasActions) {
 						BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(r.npc, r.evidences, SendReportCondition.ReportState.Send);
-						PoliceCall callRef = r.npc.Data.NpcKind == Npc.DataType.NpcKind.Kriminal ?
+						PoliceCall callRef = r.npc.GetComponent<Dealer>() ?
 							BehaviourSingleton<Police>.instance.StartArrest(r.npc)
 							: BehaviourSingleton<Police>.instance.StartArrestOnly(r.npc);
 						callRef.CompleteCallback += (PoliceCall c) => {

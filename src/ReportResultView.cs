@@ -48,7 +48,7 @@ public class ReportResultView : MonoBehaviour
         }
         else
         {
-            if(m_Result.Type == ReportResult.RaportType.Simple)
+            if(m_Result.Type == ReportResult.RaportType.Raport)
             {
                 EnableText(false);
                 m_Title.text = string.Format(LC.T(MyTexts.Key.report_result_index), m_Result.Number);

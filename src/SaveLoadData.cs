@@ -93,7 +93,7 @@ public class SaveLoadData
             else
                 this.date = _default_date;
 
-            this.chapter = Array.IndexOf(VALID_VERSIONS, version) < Array.IndexOf(VALID_VERSIONS, VERSION_CHAPTERS) ? ChaptersSettings.Chapters.chapter1 : (ChaptersSettings.Chapters)Convert.ToInt32(values[6]);
+            this.chapter = Array.IndexOf(VALID_VERSIONS, version) < Array.IndexOf(VALID_VERSIONS, VERSION_CHAPTERS) ? ChaptersSettings.Chapters.Main : (ChaptersSettings.Chapters)Convert.ToInt32(values[6]);
             this.Valid = VALID_VERSIONS.Contains(version);
 
             file = Path.Combine(_default_directory, Path.GetFileName(file));

@@ -1,5 +1,4 @@
 using System.Linq;
-using Store;
 using UnityEngine;
 
 [RequireComponent(typeof(Npc))]

@@ -1,5 +1,4 @@
 using System;
-using StatMachine;
 using UnityEngine;
 using UnityEngine.UI;
 

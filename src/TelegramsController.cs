@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using StatMachine;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using StatMachine;
 using Button = UnityEngine.UI.Button;
 
 public class ValuesList : MonoBehaviour {

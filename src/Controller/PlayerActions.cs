@@ -1,7 +1,7 @@
-using InControl;
-
 namespace Controller
 {
+    using InControl;
+
     public class PlayerActions : PlayerActionSet
     {
         public PlayerAction LeftStickUp;

@@ -9,6 +9,7 @@
 using UnityEngine;
 using Ionic.Zlib;
 using System.IO;
+using System;
 
 namespace Helpers
 {

@@ -1,0 +1,12 @@
+/*
+ * Named strings of the directive view. Each key's value is its string id in the strings files;
+ * the ids were not recoverable and use the reserved block 990101+.
+ */
+public static class MyStrings
+{
+    public enum Keys
+    {
+        QUEST_DIRECTIVE_HEADER_TOP = 990101,
+        QUEST_DIRECTIVE_HEADER_DATE = 990102
+    }
+}
