@@ -32,7 +32,7 @@ public class SaveThread
 
     public SaveThread()
     {
-        m_Thread = new Thread(ThreadBody);
+        m_Thread = new Thread(ThreadBody) { IsBackground = true };
         m_Thread.Start();
     }
 

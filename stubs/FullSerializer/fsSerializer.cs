@@ -335,7 +335,7 @@ namespace FullSerializer
                         attributes = p;
                         visible = p.GetMethod != null && p.GetMethod.IsPublic;
                     }
-                    if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                     if (attributes.IsDefined(typeof(fsIgnoreAttribute), true) || HasAttributeNamed(attributes, "NotSerializedAttribute")) continue;
                     if (!visible && !f.IsDefined(typeof(UnityEngine.SerializeField), true)) continue;
                     if (ByName.ContainsKey(name)) continue;

@@ -12,5 +12,11 @@ namespace UnityEngine
         public static CursorLockMode lockState { get; set; }
 
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
+
+        internal static void Reset()
+        {
+            visible = true;
+            lockState = CursorLockMode.None;
+        }
     }
 }

@@ -19,13 +19,9 @@ namespace UnityEngine
 
         public static void Log(object message) { Write(LogType.Log, message); }
 
-        public static void Log(object message, Object context) { Write(LogType.Log, message); }
-
         public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
 
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
-
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
 
         public static void LogError(object message) { Write(LogType.Error, message); }
 
@@ -35,7 +31,7 @@ namespace UnityEngine
 
         public static void LogException(Exception exception) { LogException(exception, null); }
 
-        public static void LogException(Exception exception, Object context)
+        internal static void LogException(Exception exception, Object context)
         {
             string text = exception.GetType().FullName + ": " + exception.Message;
             Emit(LogType.Exception, text, exception.StackTrace ?? "", exception.ToString());

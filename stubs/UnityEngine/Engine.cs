@@ -115,6 +115,7 @@ namespace UnityEngine
             Input.Reset();
             Random.Reset();
             Screen.Reset();
+            Cursor.Reset();
             Resources.Reset();
             BuiltinSystems.Reset();
             SceneManager.Reset();

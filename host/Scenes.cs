@@ -1,0 +1,288 @@
+// The scenes, built by code: for each scene the objects that the game's scripts look up there, with the fields the
+// scene would have set; and what the scenes' animations would emit (the animation events the scripts wait for).
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Scenes
+{
+    public const string Boot = "boot";
+
+    // The loading screen's hint texts (string ids of the strings files).
+    static readonly int[] s_Hints = { 990401, 990402, 990403 };
+
+    // An animation of a scene: once `playing` has held for `seconds` (scaled time), `fire` runs; again after a restart.
+    sealed class Clip
+    {
+        public UnityEngine.Object owner;
+        public Func<bool> playing;
+        public float seconds, time;
+        public bool fired;
+        public Action fire;
+    }
+
+    static readonly List<Clip> s_Clips = new List<Clip>();
+
+    // Registers the boot scene and, for each chapter, a builder for each scene name ChaptersSettings gives.
+    public static void Register()
+    {
+        s_Clips.Clear();
+        SceneManager.RegisterBuilder(Boot, BuildBoot);
+        SceneManager.RegisterBuilder("empty_scene", () => { });
+        SceneManager.RegisterBuilder("credits", BuildCredits);
+        var chapters = Resources.Load<ChaptersSettings>("ChaptersSettings");
+        foreach (ChaptersSettings.Chapters chapter in Enum.GetValues(typeof(ChaptersSettings.Chapters)))
+        {
+            Dictionary<ChapterSettings.SceneTypes, string> names = Settings(chapters, chapter).ScenesNames;
+            bool main = chapter == ChaptersSettings.Chapters.Main;
+            SceneManager.RegisterBuilder(names[ChapterSettings.SceneTypes.MainMenu], () => BuildMainMenu(main));
+            SceneManager.RegisterBuilder(names[ChapterSettings.SceneTypes.Cutscene], () => BuildCutscene(main));
+            SceneManager.RegisterBuilder(names[ChapterSettings.SceneTypes.Game], BuildGame);
+        }
+    }
+
+    static ChapterSettings Settings(ChaptersSettings chapters, ChaptersSettings.Chapters chapter)
+    {
+        ChaptersSettings.Chapters current = chapters.CurrentChapter;
+        chapters.CurrentChapter = chapter;
+        ChapterSettings settings = chapters.CurrentSettings;
+        chapters.CurrentChapter = current;
+        return settings;
+    }
+
+    // Loads the boot scene; it runs at the next frame.
+    public static void Start()
+    {
+        SceneManager.LoadScene(Boot);
+    }
+
+    // Runs frames of dt seconds for the given time, and the scenes' animations, until Application.Quit.
+    public static void Run(float seconds, float dt = 1f / 30f)
+    {
+        for (float t = 0f; t < seconds && !Engine.QuitRequested; t += dt)
+        {
+            Engine.Step(dt);
+            Animate();
+        }
+    }
+
+    static void Animate()
+    {
+        s_Clips.RemoveAll(c => c.owner == null);
+        foreach (Clip c in s_Clips.ToArray())
+        {
+            if (!c.playing())
+            {
+                c.time = 0f;
+                c.fired = false;
+                continue;
+            }
+            c.time += Time.deltaTime;
+            if (!c.fired && c.time >= c.seconds)
+            {
+                c.fired = true;
+                c.fire();
+            }
+        }
+    }
+
+    static void OnClip(UnityEngine.Object owner, Func<bool> playing, float seconds, Action fire)
+    {
+        s_Clips.Add(new Clip { owner = owner, playing = playing, seconds = seconds, fire = fire });
+    }
+
+    // ---------------- the scenes ----------------
+
+    static void BuildBoot()
+    {
+        GameObject settings = Obj("Settings");
+        settings.AddComponent<ChaptersSettingsScript>().m_Settings = Resources.Load<ChaptersSettings>("ChaptersSettings");
+        settings.AddComponent<GameSettingsScript>().GameSettings = Resources.Load<GameSettings>("GameSettings");
+        settings.AddComponent<PurchaseSettingsScript>().m_PurchaseSettings = Resources.Load<PurchaseSettings>("PurchaseSettings");
+
+        GameObject saveLoad = Obj("SaveLoadController");
+        var controller = saveLoad.AddComponent<SaveLoadController>();
+        controller.MusicMixer = new UnityEngine.Audio.AudioMixer { name = "Music" };
+        controller.SoundMixer = new UnityEngine.Audio.AudioMixer { name = "Sound" };
+        controller.EnvironmentMixer = new UnityEngine.Audio.AudioMixer { name = "Environment" };
+        controller.AutoSave = Obj("AutoSave", saveLoad.transform);
+        controller.CircleLoad = Obj("CircleLoad", saveLoad.transform, false);
+        GameObject loading = Obj("LoadingScreen", saveLoad.transform, false);
+        var screen = loading.AddComponent<LoadingScreen>();
+        screen.Progress = Obj("Progress", loading.transform).AddComponent<Image>();
+        screen.HintText = Obj("Hint", loading.transform).AddComponent<LocalizedText>();
+        screen.HintsStrings = s_Hints;
+        controller.LoadScreen = screen;
+
+        Localization();
+        GameObject gui = Obj("GuiManager");
+        gui.AddComponent<GuiManager>();
+        gui.AddComponent<CloseableWindowsStack>();
+
+        var logos = Obj("Logos").AddComponent<LogoController>();
+        logos.VideoCamera = Obj("VideoCamera", logos.transform, false);
+        logos.VideoCamera.AddComponent<Camera>();
+        GameObject logo = Obj("Logo", logos.transform, false);
+        var animator = logo.AddComponent<Animator>();
+        animator.enabled = false;
+        logos.AnimatedLogos = new[] { logo };
+        logos.VideoLogoPaths = new string[0];
+        OnClip(logo, () => logo.activeInHierarchy && animator.enabled, 2f, () => logos.OnLogoAnimationFinished("logo_finish"));
+    }
+
+    static void BuildMainMenu(bool mainChapter)
+    {
+        Localization();
+        var events = EventSystem();
+        events.enabled = false;
+
+        GameObject menu = Obj("MainMenu");
+        menu.AddComponent<WindowOutline>();
+        var window = menu.AddComponent<MainMenuWindow>();
+        window.events = events;
+        window.ContinuePlayButton = Button("Continue", menu);
+        window.NewGameButton = Button("NewGame", menu);
+        window.LoadGameButton = Button("Load", menu);
+        window.ExitButton = Button("Exit", menu);
+        window.BuyButton = Button("Buy", menu);
+        window.BuyDlcButton = Button("BuyDlc", menu);
+        window.StartDlcButton = Button("StartDlc", menu);
+        if (!mainChapter) window.BackToMainPartButton = Button("BackToMainPart", menu);
+        window.ConfirmationWindow = ExitConfirmation(menu.transform, false);
+    }
+
+    static void BuildCutscene(bool mainChapter)
+    {
+        Localization();
+        GameObject cutscene = Obj("Cutscene");
+        if (!mainChapter)
+        {
+            var dlc = cutscene.AddComponent<CutsceneDLCStart>();
+            dlc.Skip = Obj("Skip", cutscene.transform).AddComponent<Text>();
+            dlc.SkipTimer = Obj("SkipTimer", cutscene.transform).AddComponent<Text>();
+            OnClip(cutscene, () => cutscene.activeInHierarchy, 6f, dlc.OnAnimationFinish);
+            return;
+        }
+        var animator = cutscene.AddComponent<Animator>();
+        var start = cutscene.AddComponent<CutsceneStart>();
+        start.AnyKeyText = Obj("AnyKey", cutscene.transform);
+        GameObject letter = Obj("Letter", cutscene.transform);
+        start.LetterText = letter.AddComponent<TextMesh>();
+        letter.AddComponent<WrappedTextMesh>();
+        start.Skip = Obj("Skip", cutscene.transform).AddComponent<Text>();
+        start.SkipTimer = Obj("SkipTimer", cutscene.transform).AddComponent<Text>();
+        // After the key press ("change"), the letter is shown, then the animation ends.
+        OnClip(cutscene, () => animator.GetBool("change"), 2f, start.UpdateLetterText);
+        OnClip(cutscene, () => animator.GetBool("change"), 6f, start.OnAnimationFinish);
+    }
+
+    static void BuildCredits()
+    {
+        Localization();
+        GameObject credits = Obj("Credits");
+        var animator = credits.AddComponent<Animator>();
+        var back = ScriptableObject.CreateInstance<AnimatorSceneLoader>();
+        back.SceneType = ChapterSettings.SceneTypes.MainMenu;
+        animator.AddBehaviour("end", back);
+        // The credits roll, then their last state loads the main menu.
+        OnClip(credits, () => credits.activeInHierarchy, 20f, () => animator.Play("end"));
+    }
+
+    static void BuildGame()
+    {
+        Localization();
+        EventSystem();
+        Saving("TimeManager").AddComponent<TimeManager>();
+        Saving("Funds").AddComponent<Funds>();
+        Saving("QuestManager").AddComponent<QuestManager>().Version = SaveLoadData.LAST_VERSION;
+        Saving("EndGameController").AddComponent<EndGameController>();
+        Obj("Level").AddComponent<Level>();
+        Obj("ExtendedInput").AddComponent<ExtendedInput>();
+
+        GameObject windows = Obj("OverlappingWindows");
+        GameObject menu = Obj("InGameMenu", windows.transform, false);
+        menu.AddComponent<WindowOutline>();
+        var ingame = menu.AddComponent<InGameMenuWindow>();
+        ingame.m_ContinueButton = Button("Continue", menu);
+        ingame.m_NewGameButton = Button("NewGame", menu);
+        ingame.m_CloudSaveButton = Obj("CloudSave", menu.transform);
+        ingame.m_CheatButton = Obj("Cheats", menu.transform, false);
+        Escape(menu, ingame.OnCloseButtonPressed);
+        ExitConfirmation(windows.transform, true);
+
+        GameObject hud = Obj("SceneGui");
+        var gui = hud.AddComponent<SceneGui>();
+        gui.m_Cheats = Obj("Cheats", hud.transform);
+        gui.m_Debug = Obj("Debug", hud.transform);
+        gui.m_MoneyText = Obj("Money", hud.transform).AddComponent<Text>();
+        gui.m_MoneyAddText = Obj("MoneyAdd", hud.transform).AddComponent<Text>();
+        gui.m_MoneyRemoveText = Obj("MoneyRemove", hud.transform).AddComponent<Text>();
+        gui.m_MoneyAnimator = gui.m_MoneyText.gameObject.AddComponent<Animator>();
+        gui.m_StatePointsText = Obj("StatePoints", hud.transform).AddComponent<Text>();
+        gui.m_StatePointsAddText = Obj("StatePointsAdd", hud.transform).AddComponent<Text>();
+        gui.m_StatePointsRemoveText = Obj("StatePointsRemove", hud.transform).AddComponent<Text>();
+        gui.m_StatePointsAnimator = gui.m_StatePointsText.gameObject.AddComponent<Animator>();
+        gui.m_DateText = Obj("Date", hud.transform).AddComponent<Text>();
+        GameObject clock = Obj("Clock", hud.transform);
+        gui.m_ClockAnimator = clock.AddComponent<Animator>();
+        gui.m_ClockAudio = clock.AddComponent<AudioSource>();
+        gui.m_ClockArrow = Obj("Arrow", clock.transform).transform;
+        gui.m_MoneyAudio = gui.m_MoneyText.gameObject.AddComponent<AudioSource>();
+        gui.m_AccelerationButton = Obj("Acceleration", hud.transform).AddComponent<Toggle>();
+        gui.m_PauseButton = Button("Pause", hud);
+        gui.m_FakeToggle = Obj("FakeToggle", hud.transform).AddComponent<Toggle>();
+        gui.m_CloudSaveWindow = Obj("CloudSaveWindow", hud.transform, false).AddComponent<CloudSaveWindow>();
+    }
+
+    // ---------------- parts ----------------
+
+    static GameObject Obj(string name, Transform parent = null, bool active = true)
+    {
+        var go = new GameObject(name);
+        if (parent != null) go.transform.SetParent(parent, false);
+        if (!active) go.SetActive(false);
+        return go;
+    }
+
+    static GameObject Saving(string name)
+    {
+        GameObject go = Obj(name);
+        go.AddComponent<UniqueId>().UID = name;
+        return go;
+    }
+
+    static void Localization()
+    {
+        Obj("Localization").AddComponent<Localization>().m_Settings = Resources.Load<LanguageSettings>("LanguageSettings");
+    }
+
+    static EventSystem EventSystem()
+    {
+        return Obj("EventSystem").AddComponent<EventSystem>();
+    }
+
+    static Button Button(string name, GameObject parent)
+    {
+        return Obj(name, parent.transform).AddComponent<Button>();
+    }
+
+    static void Escape(GameObject window, UnityEngine.Events.UnityAction close)
+    {
+        var closeable = window.AddComponent<CloseableWindow>();
+        closeable.OnEscape = new UnityEngine.Events.UnityEvent();
+        closeable.OnEscape.AddPersistentListener(close);
+    }
+
+    static ExitConfirmationWindow ExitConfirmation(Transform parent, bool pause)
+    {
+        GameObject go = Obj("ExitConfirmation", parent, false);
+        go.AddComponent<WindowOutline>();
+        var window = go.AddComponent<ExitConfirmationWindow>();
+        window.m_IsPause = pause;
+        Escape(go, window.Close);
+        return window;
+    }
+}
