@@ -235,6 +235,34 @@ public static class Scenes
         gui.m_PauseButton = Button("Pause", hud);
         gui.m_FakeToggle = Obj("FakeToggle", hud.transform).AddComponent<Toggle>();
         gui.m_CloudSaveWindow = Obj("CloudSaveWindow", hud.transform, false).AddComponent<CloudSaveWindow>();
+
+        GameObject cameraRig = Saving("Camera");
+        cameraRig.AddComponent<BoxCollider2D>().size = new Vector2(40f, 30f);
+        cameraRig.AddComponent<BoxCollider2D>().size = new Vector2(40f, 30f);
+        cameraRig.AddComponent<RTSCameraController>();
+        GameObject mainCamera = Obj("MainCamera", cameraRig.transform);
+        mainCamera.tag = "MainCamera";
+        mainCamera.AddComponent<Camera>();
+
+        GameObject player = Saving("Player");
+        player.AddComponent<NavMeshAgent>();
+        var you = player.AddComponent<Player>();
+        you.Anchor = player.transform;
+        GameObject body = Obj("Body", player.transform);
+        body.AddComponent<Animator>();
+        body.AddComponent<SkeletonAnimation>();
+        body.AddComponent<AnimationProxy>();
+
+        GameObject icons = Obj("IconsLayer");
+        icons.AddComponent<Canvas>();
+        icons.AddComponent<CanvasScaler>();
+        icons.AddComponent<IconsLayer>();
+        GameObject actions = Obj("PlayerActionsUI");
+        actions.AddComponent<Image>();
+        actions.AddComponent<CanvasScaler>();
+        actions.AddComponent<PlayerActionsUI>().MissingItemBubble = Obj("MissingItem", actions.transform, false);
+        Obj("FloorSelector").AddComponent<FloorSelector>();
+        Obj("InteractionArea").AddComponent<InteractionArea>();
     }
 
     // ---------------- parts ----------------
