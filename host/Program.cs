@@ -1,6 +1,6 @@
 // The start: does what the Unity host does for this game. It builds the boot scene, runs frames until the main menu
 // is up, then plays what the player does, given as arguments or standard-input lines, and ends by itself:
-//   newgame N | continue | credits | key K | escape | run S | exit-to-menu | quit
+//   newgame N | credits | key K | escape | run S | exit-to-menu | quit
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -8,7 +8,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public static class Program
+static class Program
 {
     const float BootLimit = 30f;
 
@@ -29,7 +29,14 @@ public static class Program
             while (words.Count > 0 && !Engine.QuitRequested)
             {
                 string command = words.Dequeue();
-                if (!Do(command, words)) Console.WriteLine("[host] unknown command: " + command);
+                try
+                {
+                    if (!Do(command, words)) Console.WriteLine("[host] unknown command: " + command);
+                }
+                catch (Exception e) when (e is ArgumentException || e is FormatException || e is InvalidOperationException)
+                {
+                    Console.WriteLine("[host] " + command + ": missing or bad argument");
+                }
                 Status(command);
             }
             if (Engine.QuitRequested) break;
@@ -63,10 +70,6 @@ public static class Program
                 Find<MainMenuWindow>()?.NewGame(int.Parse(words.Dequeue(), CultureInfo.InvariantCulture));
                 Scenes.Run(1f);
                 return true;
-            case "continue":
-                Find<MainMenuWindow>()?.ContinueGame();
-                Scenes.Run(1f);
-                return true;
             case "credits":
                 Find<MainMenuWindow>()?.Credits();
                 Scenes.Run(1f);
@@ -74,8 +77,12 @@ public static class Program
             case "exit-to-menu":
                 // The pause menu's exit button opens the confirmation; its "main menu" answer.
                 ExitConfirmationWindow exit = Find<ExitConfirmationWindow>();
-                exit?.Show();
-                exit?.ExitToMainMenu();
+                if (exit == null || UnityEngine.Object.FindObjectOfType<Level>() == null) Console.WriteLine("[host] not in the game");
+                else
+                {
+                    exit.Show();
+                    exit.ExitToMainMenu();
+                }
                 Scenes.Run(1f);
                 return true;
             case "quit":
@@ -96,11 +103,13 @@ public static class Program
 
     static void Status(string command)
     {
-        string state = "[host] " + command + ": scene " + SceneManager.GetActiveScene().name + ", time " + Time.time.ToString("0.0", CultureInfo.InvariantCulture) + " s";
+        string state = "[host] " + command + ": scene " + SceneManager.GetActiveScene().name + ", time " + Time.unscaledTime.ToString("0.0", CultureInfo.InvariantCulture) + " s";
         Funds funds = UnityEngine.Object.FindObjectOfType<Funds>();
         TimeManager clock = UnityEngine.Object.FindObjectOfType<TimeManager>();
         if (funds != null && clock != null)
-            state += ", money " + funds.Money + ", state points " + funds.StatePoints + ", " + clock.DateTime.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
+            state += ", money " + funds.Money + ", state points " + funds.StatePoints + ", " + clock.DateTime.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture) + (clock.paused ? ", paused" : "");
+        CloseableWindowsStack windows = UnityEngine.Object.FindObjectOfType<CloseableWindowsStack>();
+        if (windows != null && windows.GetTopWindow() != null) state += ", window " + windows.GetTopWindow().name;
         Console.WriteLine(state);
     }
 }

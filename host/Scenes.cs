@@ -120,7 +120,6 @@ public static class Scenes
         Localization();
         GameObject gui = Obj("GuiManager");
         gui.AddComponent<GuiManager>();
-        gui.AddComponent<CloseableWindowsStack>();
 
         var logos = Obj("Logos").AddComponent<LogoController>();
         logos.VideoCamera = Obj("VideoCamera", logos.transform, false);
@@ -136,6 +135,7 @@ public static class Scenes
     static void BuildMainMenu(bool mainChapter)
     {
         Localization();
+        Obj("CloseableWindowsStack").AddComponent<CloseableWindowsStack>();
         var events = EventSystem();
         events.enabled = false;
 
@@ -194,6 +194,7 @@ public static class Scenes
     static void BuildGame()
     {
         Localization();
+        Obj("CloseableWindowsStack").AddComponent<CloseableWindowsStack>();
         EventSystem();
         Saving("TimeManager").AddComponent<TimeManager>();
         Saving("Funds").AddComponent<Funds>();
@@ -239,7 +240,11 @@ public static class Scenes
         GameObject cameraRig = Saving("Camera");
         cameraRig.AddComponent<BoxCollider2D>().size = new Vector2(40f, 30f);
         cameraRig.AddComponent<BoxCollider2D>().size = new Vector2(40f, 30f);
-        cameraRig.AddComponent<RTSCameraController>();
+        var rts = cameraRig.AddComponent<RTSCameraController>();
+        rts.Curve = new AnimationCurve();
+        rts.CurveH = new AnimationCurve();
+        rts.LightZoneFocus = Obj("LightZoneFocus", cameraRig.transform);
+        rts.LockAnchor = Obj("LockAnchor", cameraRig.transform).transform;
         GameObject mainCamera = Obj("MainCamera", cameraRig.transform);
         mainCamera.tag = "MainCamera";
         mainCamera.AddComponent<Camera>();
@@ -261,6 +266,11 @@ public static class Scenes
         actions.AddComponent<Image>();
         actions.AddComponent<CanvasScaler>();
         actions.AddComponent<PlayerActionsUI>().MissingItemBubble = Obj("MissingItem", actions.transform, false);
+        Saving("Police").AddComponent<Police>().Cops = new Npc[0];
+        GameObject flat = Saving("Apartment1");
+        var apartment = flat.AddComponent<Apartment>();
+        apartment.m_Settings = Resources.Load<ApartmentSettings>("Apartments/Apartment1");
+        apartment.m_Props = Obj("Props", flat.transform);
         Obj("FloorSelector").AddComponent<FloorSelector>();
         Obj("InteractionArea").AddComponent<InteractionArea>();
     }

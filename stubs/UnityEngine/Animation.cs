@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         public string name { get; set; }
         public AnimatorControllerParameterType type { get; set; }
-        public int nameHash => Animator.StringToHash(name);
     }
 
     public class AnimationClip : Object

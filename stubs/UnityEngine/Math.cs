@@ -268,10 +268,12 @@ namespace UnityEngine
             return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z;
         }
 
-        // Distance along the ray to its first point inside the box, or -1.
+        // Distance along the ray to where it enters the box, or -1 (also when the ray starts inside: as in Unity, a
+        // ray does not hit a collider it starts in).
         internal float IntersectRayDistance(Ray ray)
         {
             Vector3 lo = min, hi = max, o = ray.origin, dir = ray.direction;
+            if (Contains(o)) return -1f;
             float tmin = 0f, tmax = float.PositiveInfinity;
             for (int i = 0; i < 3; i++)
             {

@@ -87,7 +87,7 @@ namespace UnityEngine
         }
 
         public GUIStyleState normal { get; } = new GUIStyleState();
-        public int fontSize { get; set; } = 12;
+        internal int fontSize { get; set; } = 12;
 
         // A plain estimate from the font size (no font is loaded): single line, half an em per character.
         public Vector2 CalcSize(GUIContent content)

@@ -10,13 +10,10 @@ namespace UnityEngine
     public struct NavMeshHit
     {
         public Vector3 position { get; set; }
-        public float distance { get; set; }
-        public bool hit { get; set; }
     }
 
     public struct OffMeshLinkData
     {
-        public Vector3 startPos { get; set; }
         public Vector3 endPos { get; set; }
     }
 
@@ -33,7 +30,7 @@ namespace UnityEngine
         // Every point lies on the navigation surface.
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, distance = 0f, hit = true };
+            hit = new NavMeshHit { position = sourcePosition };
             return true;
         }
 
@@ -59,7 +56,7 @@ namespace UnityEngine
         public float speed { get; set; } = 3.5f;
         public float stoppingDistance { get; set; }
         public int areaMask { get; set; } = NavMesh.AllAreas;
-        public bool isStopped { get; set; }
+        bool isStopped { get; set; }
         public bool pathPending => false;
         public bool isOnOffMeshLink => false;
         public OffMeshLinkData currentOffMeshLinkData => new OffMeshLinkData();

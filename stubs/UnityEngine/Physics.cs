@@ -53,7 +53,6 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
         public Transform transform => collider != null ? collider.transform : null;
     }
 
@@ -83,7 +82,6 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
 
         public virtual Bounds bounds => new Bounds((Vector3)transform.position + (Vector3)offset, Vector3.zero);
@@ -135,7 +133,7 @@ namespace UnityEngine
                 float d = c.bounds.IntersectRayDistance(ray);
                 if (d < 0f || d > maxDistance || d >= best) continue;
                 best = d;
-                hit = new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) };
+                hit = new RaycastHit { collider = c, point = ray.GetPoint(d) };
             }
             return hit.collider != null;
         }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine, UnityEngine.Rendering): renderers, meshes, materials, shaders, textures,
-// sprites, cameras (plain projection math, nothing is drawn) and command buffers (recorded, never executed).
+// sprites, cameras (plain projection math, nothing is drawn) and command buffers (accepted, never executed).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Rendering;
@@ -93,7 +93,6 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         public Mesh sharedMesh { get; set; }
-        public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
     }
 
     public sealed class Mesh : Object
@@ -103,8 +102,8 @@ namespace UnityEngine
 
         public Vector3[] vertices { get => (Vector3[])m_Vertices.Clone(); set => m_Vertices = value == null ? new Vector3[0] : (Vector3[])value.Clone(); }
         public int[] triangles { get => (int[])m_Triangles.Clone(); set => m_Triangles = value == null ? new int[0] : (int[])value.Clone(); }
-        public Vector3[] normals { get; private set; } = new Vector3[0];
-        public Bounds bounds { get; set; }
+        internal Vector3[] normals { get; private set; } = new Vector3[0];
+        public Bounds bounds { get; private set; }
 
         public void RecalculateBounds()
         {
@@ -148,10 +147,10 @@ namespace UnityEngine
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 
         public void SetColor(string name, Color value) => m_Properties[name] = value;
-        public Color GetColor(string name) => m_Properties.TryGetValue(name, out object v) && v is Color c ? c : new Color(0f, 0f, 0f, 0f);
+        internal Color GetColor(string name) => m_Properties.TryGetValue(name, out object v) && v is Color c ? c : new Color(0f, 0f, 0f, 0f);
         public void SetVector(string name, Vector4 value) => m_Properties[name] = value;
-        public void SetTexture(string name, Texture value) => m_Properties[name] = value;
-        public Texture GetTexture(string name) => m_Properties.TryGetValue(name, out object v) ? v as Texture : null;
+        internal void SetTexture(string name, Texture value) => m_Properties[name] = value;
+        internal Texture GetTexture(string name) => m_Properties.TryGetValue(name, out object v) ? v as Texture : null;
     }
 
     public sealed class Shader : Object
@@ -197,7 +196,7 @@ namespace UnityEngine
 
         public TextureFormat format { get; }
 
-        public Color GetPixel(int x, int y)
+        Color GetPixel(int x, int y)
         {
             if (m_Pixels.Length == 0) return new Color(0f, 0f, 0f, 0f);
             x = Mathf.Clamp(x, 0, width - 1);
@@ -274,15 +273,12 @@ namespace UnityEngine
         }
 
         public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
+        internal float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
         public DepthTextureMode depthTextureMode { get; set; }
-        public RenderTexture targetTexture { get; set; }
 
-        public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
-        public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
+        int pixelWidth => Screen.width;
+        int pixelHeight => Screen.height;
         public float aspect
         {
             get => m_Aspect > 0f ? m_Aspect : pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f;
@@ -291,14 +287,14 @@ namespace UnityEngine
 
         public void AddCommandBuffer(CameraEvent evt, CommandBuffer buffer) => m_CommandBuffers.Add(new KeyValuePair<CameraEvent, CommandBuffer>(evt, buffer));
 
-        // Half extents of the view at distance 1 (perspective) or of the whole view (orthographic).
-        float HalfHeight => orthographic ? orthographicSize : (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+        // Half height of the view at distance 1.
+        float HalfHeight => (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
             float hh = HalfHeight, hw = hh * aspect;
-            float d = orthographic ? 1f : local.z;
+            float d = local.z;
             if (Math.Abs(d) < 1e-12f) d = 1e-12f;
             float vx = 0.5f + local.x / (d * hw) * 0.5f, vy = 0.5f + local.y / (d * hh) * 0.5f;
             return new Vector3(vx * pixelWidth, vy * pixelHeight, local.z);
@@ -314,8 +310,6 @@ namespace UnityEngine
             float hh = HalfHeight, hw = hh * aspect;
             float sx = (v.x * 2f - 1f) * hw, sy = (v.y * 2f - 1f) * hh;
             Quaternion r = transform.rotation;
-            if (orthographic)
-                return new Ray(transform.position + r * new Vector3(sx, sy, nearClipPlane), r * Vector3.forward);
             var dir = new Vector3(sx, sy, 1f);
             return new Ray(transform.position + r * (dir * nearClipPlane), r * dir);
         }
