@@ -1,6 +1,6 @@
 // The start: does what the Unity host does for this game. It builds the boot scene, runs frames until the main menu
 // is up, then plays what the player does, given as arguments or standard-input lines, and ends by itself:
-//   newgame N | credits | key K | escape | run S | exit-to-menu | quit
+//   newgame N | continue | load N | save | credits | key K | escape | run S | exit-to-menu | quit
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -82,6 +82,31 @@ static class Program
                 {
                     exit.Show();
                     exit.ExitToMainMenu();
+                }
+                Scenes.Run(1f);
+                return true;
+            case "save":
+                // The game's own save (as a quest start makes it); the save thread writes it, the host waits for it.
+                if (UnityEngine.Object.FindObjectOfType<Level>() == null) Console.WriteLine("[host] not in the game");
+                else SaveLoadController.instance.Save();
+                for (int i = 0; i < 500 && SaveLoadManager.IsSaveInProgress(); i++) System.Threading.Thread.Sleep(10);
+                Scenes.Run(0.1f);
+                return true;
+            case "continue":
+                Find<MainMenuWindow>()?.ContinueGame();
+                Scenes.Run(1f);
+                return true;
+            case "load":
+                // The Load button opens the saves window; the N-th save listed (from 0) is selected, then OK.
+                int n = int.Parse(words.Dequeue(), CultureInfo.InvariantCulture);
+                MainMenuWindow main = Find<MainMenuWindow>();
+                main?.LoadGameButton.onClick.Invoke();
+                LoadButton save = main?.GetComponentsInChildren<LoadButton>().ElementAtOrDefault(n);
+                if (save == null) Console.WriteLine("[host] no save " + n);
+                else
+                {
+                    save.m_ToggleButton.isOn = true;
+                    save.m_SavesWindow.m_OkButton.onClick.Invoke();
                 }
                 Scenes.Run(1f);
                 return true;

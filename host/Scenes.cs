@@ -152,6 +152,8 @@ public static class Scenes
         window.StartDlcButton = Button("StartDlc", menu);
         if (!mainChapter) window.BackToMainPartButton = Button("BackToMainPart", menu);
         window.ConfirmationWindow = ExitConfirmation(menu.transform, false);
+        SavesWindow(window);
+        Nagscreens(menu.transform);
     }
 
     static void BuildCutscene(bool mainChapter)
@@ -198,7 +200,10 @@ public static class Scenes
         EventSystem();
         Saving("TimeManager").AddComponent<TimeManager>();
         Saving("Funds").AddComponent<Funds>();
-        Saving("QuestManager").AddComponent<QuestManager>().Version = SaveLoadData.LAST_VERSION;
+        var quests = Saving("QuestManager").AddComponent<QuestManager>();
+        quests.Version = SaveLoadData.LAST_VERSION;
+        // The first quest (a demo quest): it activates at the start and saves the game under its header.
+        Obj("FirstQuest", quests.transform).AddComponent<Quest>().Header = "$990501";
         Saving("EndGameController").AddComponent<EndGameController>();
         Obj("Level").AddComponent<Level>();
         Obj("ExtendedInput").AddComponent<ExtendedInput>();
@@ -312,6 +317,50 @@ public static class Scenes
         var closeable = window.AddComponent<CloseableWindow>();
         closeable.OnEscape = new UnityEngine.Events.UnityEvent();
         closeable.OnEscape.AddPersistentListener(close);
+    }
+
+    // The saves window, opened by the menu's Load button: per difficulty mode a tab and a list of LoadButtons; OK loads.
+    static void SavesWindow(MainMenuWindow menu)
+    {
+        GameObject go = Obj("SavesWindow", menu.transform, false);
+        go.AddComponent<WindowOutline>();
+        var saves = go.AddComponent<SavesWindow>();
+        Escape(go, saves.Close);
+        menu.LoadGameButton.onClick.AddPersistentListener(saves.Show);
+        saves.m_OkButton = Button("OK", go);
+        saves.m_OkButton.onClick.AddPersistentListener(saves.Load);
+        string[] modes = { "Normal", "Easy", "Hard" };
+        saves.List = new ListView[modes.Length];
+        saves.Buttons = new Button[modes.Length];
+        for (int i = 0; i < modes.Length; i++)
+        {
+            saves.Buttons[i] = Button(modes[i], go);
+            saves.Buttons[i].gameObject.AddComponent<Image>();
+            Obj("Text", saves.Buttons[i].transform).AddComponent<Text>().text = modes[i];
+            saves.List[i] = Obj("List" + i, go.transform).AddComponent<ListView>();
+            GameObject item = Obj("LoadButton", saves.List[i].transform, false);
+            var load = item.AddComponent<LoadButton>();
+            load.Date = Obj("Date", item.transform).AddComponent<Text>();
+            load.Name = Obj("Name", item.transform).AddComponent<Text>();
+            load.ModeText = Obj("Mode", item.transform).AddComponent<Text>();
+            load.ModeNames = modes;
+            load.ModeColors = new[] { Color.white, Color.green, Color.red };
+            load.m_ToggleButton = item.AddComponent<Toggle>();
+            load.m_ToggleButton.onValueChanged.AddPersistentListener(load.OnToggleValueChanged);
+            saves.List[i].m_ItemTemplate = item;
+        }
+    }
+
+    // The nag screen (the demo check shows it for a quest outside the demo); buying is answered by the store.
+    static void Nagscreens(Transform parent)
+    {
+        GameObject go = Obj("Nagscreens", parent, false);
+        var nag = go.AddComponent<NagscreensControler>();
+        Escape(go, nag.Close);
+        nag.m_ChildNagscreens = new NagscreensControler.NagscreenObject[0];
+        nag.m_HdResolutionObject = Obj("HdResolution", go.transform);
+        nag.m_AnotherResolutionsObject = Obj("OtherResolutions", go.transform);
+        nag.m_AlertDlcWithoutMain = Obj("AlertDlcWithoutMain", go.transform, false);
     }
 
     static ExitConfirmationWindow ExitConfirmation(Transform parent, bool pause)

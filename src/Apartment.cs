@@ -389,7 +389,7 @@ public class Apartment: MonoBehaviour, IPointerClickHandler, IPointerDownHandler
                 UpdateState();
             }
         }
-        else if (m_RentStripe && m_RepairStripe.fillAmount != 1)
+        else if (m_RepairStripe && m_RepairStripe.fillAmount != 1)
             m_RepairStripe.fillAmount = 1;
 
         CheckDoors();

@@ -14,6 +14,11 @@ public class Dealer : MonoBehaviour
         m_Npc = GetComponent<Npc>();
     }
 
+    private void OnDestroy()
+    {
+        ExampleDialogueUI.CommandEvent -= OnMessageEventHandler;
+    }
+
     private void OnMessageEventHandler(string command, string[] args)
     {
         if (command == "show_dealer_inventory")

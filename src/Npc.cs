@@ -261,7 +261,7 @@ public class Npc : BaseBehavior, IPointerDownHandler, IPointerUpHandler, IPointe
 		}
 		else
 		{
-			Apartment a = Apartment.GetAllApartments().FirstOrDefault(t => t.name == apartment_name);
+			Apartment a = Apartment.GetAllApartments().FirstOrDefault(t => t.m_Settings.name == apartment_name);
 			this.apartment = a;
 			if (a != null)
 			{

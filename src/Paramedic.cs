@@ -161,6 +161,10 @@ public class Paramedic : BehaviourSingleton<Paramedic>, SaveLoadHandler {
         ExampleDialogueUI.CommandEvent += OnDialogCommand;
     }
 
+    void OnDestroy() {
+        ExampleDialogueUI.CommandEvent -= OnDialogCommand;
+    }
+
     void Update() {
         foreach (var npc in m_Doctors) {
             var call = m_Calls[npc];

@@ -377,7 +377,7 @@ public class Player : BehaviourSingleton<Player>, SaveLoadHandler
 
                                 search.Repair();
 
-                                IEnumerable<Npc> reactors = _player.m_Apartment.roomers.Where(n => n.CurrentAction == n.apartment);
+                                IEnumerable<Npc> reactors = _player.m_Apartment.roomers.Where(n => n.CurrentApatment == n.apartment);
                                 WayPoint[] points = search.transform.GetComponentsInChildren<WayPoint>();
 
                                 foreach (Npc npc in reactors)
@@ -776,6 +776,7 @@ public class Player : BehaviourSingleton<Player>, SaveLoadHandler
     public void OnDestroy()
     {
         ExtendedInput.OnMouseClick -= MouseClick;
+        Yarn.Unity.Example.ExampleDialogueUI.CommandEvent -= OnDialogCommand;
     }
 
     public Npc Interlocutor {get;private set;}
@@ -1140,7 +1141,7 @@ public class Player : BehaviourSingleton<Player>, SaveLoadHandler
             return true;
         #endregion
 
-        if (actions && BehaviourSingleton<TimeManager>.instance.paused)
+        if (actions && !BehaviourSingleton<TimeManager>.instance.paused)
         {
             List<PlayerAction> available_actions = new List<PlayerAction>();
             foreach (PlayerAction action in actions.Actions)
@@ -1787,7 +1788,7 @@ public class Player : BehaviourSingleton<Player>, SaveLoadHandler
                 var view = InventoryWindow.instance.InventoryItems.FirstOrDefault(it => it.item.name.Equals(item.name));
                 InventoryWindow.instance.GetComponentInChildren<MoveableScrollRect>().CenterOnItem(view);
                 view.PulseImage(() => { view.m_SelectButton.isOn = true; });
-                BehaviourSingleton<QuestManager>.instance.InvokeCondition<TakeObjectCondition>(item);
+                BehaviourSingleton<QuestManager>.instance.InvokeCondition<TakeObjectCondition>(item, -1);
             }
         }
         else if (command.Equals("money") && args.Length >= 1)

@@ -85,6 +85,11 @@ public class Police : BehaviourSingleton<Police>, SaveLoadHandler
         ExampleDialogueUI.CommandEvent += OnDialogCommand;
     }
 
+    void OnDestroy()
+    {
+        ExampleDialogueUI.CommandEvent -= OnDialogCommand;
+    }
+
     #region action_start
 
     public PoliceSearch StartSearch(Apartment apartments, InventoryItemBase[] items)

@@ -25,7 +25,7 @@ public class SaveLoadAnimator : MonoBehaviour, SaveLoadHandler
             {
                 data.Enqueue(animator.GetInteger(parameter.name));
             }
-            else if (parameter.type == AnimatorControllerParameterType.Bool)
+            else
             {
                 data.Enqueue(animator.GetBool(parameter.name));
             }

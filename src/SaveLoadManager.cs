@@ -172,6 +172,16 @@ public static class SaveLoadManager
     public static IEnumerator LoadAsync(SaveLoadData meta, Action callback = null, Action<AsyncOperation> progress_callback = null)
     {
         IsLoadInProgress = true;
+        SaveLoadData.VERSION = meta.version;
+        BalanceSingleton<GameSettings>.instance.CURRENT_MODE = meta.mode;
+        BalanceSingleton<ChaptersSettings>.instance.CurrentChapter = meta.chapter;
+        AsyncOperation operation = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(BalanceSingleton<ChaptersSettings>.instance.CurrentSettings.ScenesNames[ChapterSettings.SceneTypes.Game]);
+        while (!operation.isDone)
+        {
+            if (progress_callback != null)
+                progress_callback(operation);
+            yield return null;
+        }
 
         using (StreamReader r = new StreamReader(meta.file))
         {
@@ -206,11 +216,6 @@ public static class SaveLoadManager
                 catch (Exception e)
                 {
                     Debug.LogWarning("Handler '"+handler+ " can not load: "+e);
-                }
-                if (progress_callback != null)
-                {
-                    progress_callback(null);
-                    yield return null;
                 }
             }
 

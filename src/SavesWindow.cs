@@ -25,7 +25,7 @@ public class LoadButton : MonoBehaviour
 
 		m_Data = data;
 
-		var savesWindow = GetComponentInParent<SavesWindow>();
+		m_SavesWindow = GetComponentInParent<SavesWindow>();
 		if (Screenshot)
 		{
 			Screenshot.gameObject.SetActive(false);

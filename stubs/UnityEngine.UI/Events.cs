@@ -87,10 +87,13 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
         public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
         public void AddPersistentListener(UnityAction<T0> call) { AddPersistentCall(call); }
+        // A scene may also bind a method without the argument.
+        public void AddPersistentListener(UnityAction call) { AddPersistentCall(call); }
 
         public void Invoke(T0 arg0)
         {
-            foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0);
+            foreach (Delegate d in Snapshot())
+                if (d is UnityAction<T0> call) call(arg0); else ((UnityAction)d)();
         }
     }
 }

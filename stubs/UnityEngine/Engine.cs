@@ -78,6 +78,12 @@ namespace UnityEngine
                 ResumeCoroutines(WaitKind.Frame);
                 RunInvokes();
                 CallAll("LateUpdate");
+                foreach (Event e in BuiltinSystems.GuiEvents(Input.PressedThisFrame()))
+                {
+                    Event.current = e;
+                    CallAll("OnGUI");
+                }
+                Event.current = new Event { type = EventType.Layout };
                 s_InEndOfFrame = true;
                 ResumeCoroutines(WaitKind.EndOfFrame);
                 s_InEndOfFrame = false;

@@ -74,6 +74,13 @@ namespace UnityEngine
 
         public static bool anyKey { get { return s_Current.Count > 0; } }
 
+        // The keys and mouse buttons pressed this frame (down now, up the frame before): the GUI events of the frame.
+        internal static IEnumerable<KeyCode> PressedThisFrame()
+        {
+            foreach (KeyCode k in s_Current)
+                if (!s_Previous.Contains(k)) yield return k;
+        }
+
         public static bool anyKeyDown
         {
             get
