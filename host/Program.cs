@@ -93,7 +93,10 @@ static class Program
                 Scenes.Run(0.1f);
                 return true;
             case "continue":
-                Find<MainMenuWindow>()?.ContinueGame();
+                // The Continue button is there only when a save is.
+                MainMenuWindow menu = Find<MainMenuWindow>();
+                if (menu != null && !menu.ContinuePlayButton.gameObject.activeSelf) Console.WriteLine("[host] no save to continue");
+                else menu?.ContinueGame();
                 Scenes.Run(1f);
                 return true;
             case "load":

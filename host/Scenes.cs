@@ -41,6 +41,7 @@ public static class Scenes
             SceneManager.RegisterBuilder(names[ChapterSettings.SceneTypes.MainMenu], () => BuildMainMenu(main));
             SceneManager.RegisterBuilder(names[ChapterSettings.SceneTypes.Cutscene], () => BuildCutscene(main));
             SceneManager.RegisterBuilder(names[ChapterSettings.SceneTypes.Game], BuildGame);
+            SceneManager.RegisterBuilder(names[ChapterSettings.SceneTypes.FinalComics], BuildFinalComics);
         }
     }
 
@@ -204,7 +205,10 @@ public static class Scenes
         quests.Version = SaveLoadData.LAST_VERSION;
         // The first quest (a demo quest): it activates at the start and saves the game under its header.
         Obj("FirstQuest", quests.transform).AddComponent<Quest>().Header = "$990501";
-        Saving("EndGameController").AddComponent<EndGameController>();
+        var endings = Saving("EndGameController").AddComponent<EndGameController>();
+        endings.FadeInAnimator = Obj("FadeIn", endings.transform).AddComponent<Animator>();
+        endings.FadeInAnimator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "FadeIn", length = 1f } } };
+        new FullSerializer.fsSerializer().TryDeserialize(FullSerializer.fsJsonParser.Parse(Resources.Load<TextAsset>("Endings").text), ref endings.Endings);
         Obj("Level").AddComponent<Level>();
         Obj("ExtendedInput").AddComponent<ExtendedInput>();
 
@@ -218,6 +222,11 @@ public static class Scenes
         ingame.m_CheatButton = Obj("Cheats", menu.transform, false);
         Escape(menu, ingame.OnCloseButtonPressed);
         ExitConfirmation(windows.transform, true);
+        GameObject fired = Obj("FiredWindow", windows.transform, false);
+        fired.AddComponent<WindowOutline>();
+        var dismissal = fired.AddComponent<FiredWindow>();
+        dismissal.Message = Obj("Message", fired.transform).AddComponent<Text>();
+        Escape(fired, dismissal.Close);
 
         GameObject hud = Obj("SceneGui");
         var gui = hud.AddComponent<SceneGui>();
@@ -278,6 +287,13 @@ public static class Scenes
         apartment.m_Props = Obj("Props", flat.transform);
         Obj("FloorSelector").AddComponent<FloorSelector>();
         Obj("InteractionArea").AddComponent<InteractionArea>();
+    }
+
+    // The final comics: the ending's animation, whose parameters EndGameController sets once the scene is loaded.
+    static void BuildFinalComics()
+    {
+        Localization();
+        Obj("EndGameSequence").AddComponent<Animator>();
     }
 
     // ---------------- parts ----------------
@@ -357,10 +373,18 @@ public static class Scenes
         GameObject go = Obj("Nagscreens", parent, false);
         var nag = go.AddComponent<NagscreensControler>();
         Escape(go, nag.Close);
-        nag.m_ChildNagscreens = new NagscreensControler.NagscreenObject[0];
+        // One screen per pack beside it (shown also while it is hidden); the DLC pack's needs the main pack first.
+        nag.m_ChildNagscreens = Array.ConvertAll((PurchaseSettings.Packs[])Enum.GetValues(typeof(PurchaseSettings.Packs)), pack =>
+        {
+            GameObject screen = Obj("Nagscreen" + pack, parent, false);
+            Nagscreen child = pack == PurchaseSettings.Packs.BlissfulSleep ? screen.AddComponent<NagscreenDLC>() : screen.AddComponent<Nagscreen>();
+            child.m_PackForUnlock = pack;
+            Escape(screen, child.Close);
+            return new NagscreensControler.NagscreenObject { m_Pack = pack, m_Nagscreen = child };
+        });
         nag.m_HdResolutionObject = Obj("HdResolution", go.transform);
         nag.m_AnotherResolutionsObject = Obj("OtherResolutions", go.transform);
-        nag.m_AlertDlcWithoutMain = Obj("AlertDlcWithoutMain", go.transform, false);
+        nag.m_AlertDlcWithoutMain = Obj("AlertDlcWithoutMain", parent, false);
     }
 
     static ExitConfirmationWindow ExitConfirmation(Transform parent, bool pause)

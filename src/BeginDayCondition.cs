@@ -1,9 +1,9 @@
 /*
- * Derives from Condition directly and completes when the day passed in equals Day.
+ * A quest goal that completes when the day passed in equals Day.
  */
 using UnityEngine;
 
-public class BeginDayCondition : Condition
+public class BeginDayCondition : QuestCondition
 {
 	public readonly int	Day;
 

@@ -29,7 +29,8 @@ public class CloudSavesManager : CloudSave.ICloudSaveCallback
 	
 	private CloudSavesManager()
 	{
-		m_CloudSave = new CloudSaveAndroid(this);
+		if (Social.Active is GooglePlayGames.PlayGamesPlatform)
+			m_CloudSave = new CloudSaveAndroid(this);
 		if (m_CloudSave == null)
 			m_CloudSave = new CloudSaveDummy(this);
 
@@ -55,6 +56,8 @@ public class CloudSavesManager : CloudSave.ICloudSaveCallback
 		if (m_InProgress)
 		{
 			UnityEngine.Debug.Log(logPrefix + "Save not started. Operation already in progress");
+			if (OnCloudSaveSaved != null)
+				OnCloudSaveSaved(false);
 			return;
 		}
 
@@ -198,7 +201,11 @@ public class CloudSavesManager : CloudSave.ICloudSaveCallback
 		if (data != null)
 			m_CloudSave.Save(DataSaveName, data);
 		else
+		{
 			m_InProgress = false;
+			if (OnCloudSaveSaved != null)
+				OnCloudSaveSaved(false);
+		}
 	}
 
 	void SaveMeta()

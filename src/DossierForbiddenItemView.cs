@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -81,6 +82,11 @@ public sealed class DossierForbiddenItemView : MonoBehaviour, IDeselectHandler, 
       {
         m_SelectImage.gameObject.SetActive(true);
       }
+
+      // Nothing drags dossier items: a selected one goes to the open report or blackmail window.
+      var window = BehaviourSingleton<CloseableWindowsStack>.instance.GetAllWindows().Select(w => w.GetComponent<DropHandler<DossierItem>>()).FirstOrDefault(h => h != null);
+      if (window != null && window.Drop(item))
+        GetComponentInParent<DossierView>().RemoveItem(item);
     }
   }
 

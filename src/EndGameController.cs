@@ -435,12 +435,12 @@ public class EndGameController : BaseBehavior, SaveLoadHandler {
 	}
 
 	/// <summary>
-	/// Cycles family_idx from HomeAlone up to id 20 and wraps at both ends. It zeroes every id in
+	/// Cycles family_idx from HomeAlone up to MigrationDaughter and wraps at both ends. It zeroes every id in
 	/// that range, then gives the chosen one a score of 1.
 	/// </summary>
 	public void FamilyState(bool _inc){
 		int min = (int)global::EndGame.EndGameIds.HomeAlone;
-		int max = 20;
+		int max = (int)global::EndGame.EndGameIds.MigrationDaughter;
 		if(_inc){
 			family_idx ++;
 			if(family_idx > max){

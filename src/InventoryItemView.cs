@@ -52,7 +52,7 @@ public class InventoryItemView : MonoBehaviour, IGamepadSelectable, IPulseImage
 		// the inventory and its description hidden.
 		if (item.count > 1)
 		{
-			item.count--;
+			item.RemCount(1);
 		}
 		else
 		{

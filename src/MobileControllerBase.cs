@@ -120,7 +120,7 @@ public abstract class MobileControllerBase : MonoBehaviour, IDlcController, ISer
 
     public void PurchasePack(PurchaseSettings.Packs pack)
     {
-        if (BalanceSingleton<PurchaseSettings>.instance.Settings.ContainsKey(pack))
+        if (m_Purchases.ContainsKey(pack))
         {
             // Sends the pack's store product id from m_Purchases to the subclass's BuyProductID.
             BuyProductID(m_Purchases[pack].Id);

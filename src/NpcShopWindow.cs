@@ -62,9 +62,9 @@ public class NpcShopWindow : MonoBehaviour
             m_NameText.text = string.Empty;
             m_Descr.text = string.Empty;
         }
-        else if (item is InventoryItem)
+        else
         {
-            InventoryItem inv_item = item as InventoryItem;
+            InventoryItemBase inv_item = item;
             m_NameText.text = inv_item.Name;
             m_Descr.text = inv_item.Description;
         }

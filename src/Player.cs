@@ -110,7 +110,7 @@ public class Player : BehaviourSingleton<Player>, SaveLoadHandler
 
     public abstract class PlayerActionCallback
     {
-        private Action<State> _StateCallback;
+        private Action<State> _StateCallback = delegate (State state) { };
         public Action<State> StateCallback
         {
             get

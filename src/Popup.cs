@@ -37,6 +37,7 @@ public class Popup : BehaviourSingleton<Popup>, UnityEngine.EventSystems.IPointe
 	{
 		BehaviourSingleton<Directives>.instance.DirectivePublishedEvent += AddDirective;
 		BehaviourSingleton<MailboxController>.instance.OnNewMail += NewMail;
+		BehaviourSingleton<QuestManager>.instance.QuestUnlockedEvent += m_Quests.Add;
 		m_InitalPos = transform.localPosition;
 
 		foreach (var view in GetComponentsInChildren<PopupView>(true))

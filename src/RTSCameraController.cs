@@ -226,7 +226,7 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 				GameCursors.instance.SetCursor(GameCursors.Types.HandWrapped);
 			}
 
-		} else if(m_StartDrag) {
+		} else if(!m_StartDrag) {
 			float x = 0;
 			float y = 0;
 
@@ -445,7 +445,7 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 		if(IsAutoZoom()) return;
 
 		Vector3 v3 = CameraObj.ScreenToViewportPoint (Input.mousePosition);
-		float temp = ScrollSpeed + Time.deltaTime;
+		float temp = ScrollSpeed * Time.deltaTime;
 		float x = 0f;
 		float y = 0f;
 

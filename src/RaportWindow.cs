@@ -93,7 +93,8 @@ public class RaportWindow : DropHandler<DossierItem>
 
 	public void Close(bool ok)
 	{
-		Misc.Modify(m_Items, it => BehaviourSingleton<Dossier>.instance.GetDossier(it.Npc).Add(it));
+		if (!ok)
+			Misc.Modify(m_Items, it => BehaviourSingleton<Dossier>.instance.GetDossier(it.Npc).Add(it));
 
 		GetComponent<CloseableWindow>().RemoveFromStack();
 		Destroy(gameObject);

@@ -145,7 +145,7 @@ public sealed class ReportChecker : BehaviourSingleton<ReportChecker>, SaveLoadH
 							r.Success = !c.Cancelled;
 							OnCheckComplete(r);
                             BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(r.npc, r.evidences,
-                                r.Success ? SendReportCondition.ReportState.Send : SendReportCondition.ReportState.Fail);
+                                r.Success ? SendReportCondition.ReportState.Success : SendReportCondition.ReportState.Fail);
 						};
 					}
 					else {
@@ -193,7 +193,7 @@ public sealed class ReportChecker : BehaviourSingleton<ReportChecker>, SaveLoadH
 			OnCheckComplete(rr);
 
             BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(rr.npc, rr.evidences,
-                res ? SendReportCondition.ReportState.Send : SendReportCondition.ReportState.Fail);
+                res ? SendReportCondition.ReportState.Success : SendReportCondition.ReportState.Fail);
 		};
 	}
 }

@@ -136,6 +136,8 @@ public class SceneGui : BehaviourSingleton<SceneGui>
 			}
 		};
 		m_IngameMenu = GameObject.Find("OverlappingWindows").GetComponentInChildren<InGameMenuWindow>(true);
+		if( m_Telegram )
+			m_Telegram.Init();
 	}
 
 	public void AccelerationOff()

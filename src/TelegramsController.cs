@@ -29,6 +29,7 @@ public class TelegramsController : MonoBehaviour{
         TimeManager.instance.Pause(false);
 
         if (MoneySample.isOn) {
+            Funds.instance.AddMoney(-m_Money);
             m_Money = 0;
         }
 

@@ -13,8 +13,11 @@ public class StartTests
     static MainMenuWindow Boot()
     {
         Engine.Reset();
-        if (Directory.Exists(s_Data)) Directory.Delete(s_Data, true);
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", s_Data);
+        // A new game saves (its first quest) on the save thread, and the game fixes its data folder at its first use
+        // in the process: wait for the save, then empty the folder the game uses.
+        for (int i = 0; i < 500 && SaveLoadManager.IsSaveInProgress(); i++) System.Threading.Thread.Sleep(10);
+        if (Directory.Exists(SaveLoadManager.GetPersonalPath())) Directory.Delete(SaveLoadManager.GetPersonalPath(), true);
         Scenes.Register();
         Scenes.Start();
         Scenes.Run(5f);
