@@ -33,8 +33,8 @@ public class BillWindow : MonoBehaviour
 		GuiManager.instance.FocusCenter( GetComponent< WindowOutline >(), true, true );
         gameObject.SetActive(true);
         Reason.text = reason;
-        Money.text = money.ToString();
-        m_Money = money;
+        m_Money += money;
+        Money.text = m_Money.ToString();
     }
 
     public void Pay()
@@ -45,6 +45,7 @@ public class BillWindow : MonoBehaviour
         	BehaviourSingleton<TimeManager>.instance.Pause( false );
 		}
         BehaviourSingleton<Funds>.instance.AddMoney( -m_Money );
+        m_Money = 0;
 		GetComponent< CloseableWindow >().RemoveFromStack();
 		GuiManager.instance.CloseMiddle();
         gameObject.SetActive(false);

@@ -81,7 +81,7 @@ public class Paramedic : BehaviourSingleton<Paramedic>, SaveLoadHandler {
     }
 
     public int GetCallsCount<T>() where T : ParamedicCall {
-        return m_CallsQueue.Count(c => c is T);
+        return m_CallsQueue.Concat(m_Calls.Values).Count(c => c is T);
     }
 
     public void EventCompleted(ParamedicCall call) {

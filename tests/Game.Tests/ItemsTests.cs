@@ -201,6 +201,11 @@ public class ItemsTests
         Assert.Equal(2, Views<PropsInventoryItemView>(window).Length);
         Assert.Equal("letter", Views<InventoryItemView>(InventoryWindow.instance).Single().item.name);
         Assert.True(take.complete && get.complete);
+        Views<InventoryItemView>(InventoryWindow.instance).Single().OnClick(true);
+        InventoryWindow.instance.Description.OnTakeClick();
+        Scenes.Run(0.1f);
+        Assert.Null(player.inventory.Find("letter"));
+        Assert.Equal(1, wardrobe.Inventory.Find("letter").count);
 
         Take(window, "watch");
         Assert.Equal("$9141", ((LocalizedText)Box().m_Text).savableText);

@@ -21,6 +21,7 @@ public class MiscTests
     {
         Engine.Reset();
         if (Directory.Exists(s_Data)) Directory.Delete(s_Data, true);
+        Directory.CreateDirectory(s_Data); // as the player keeps it
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", s_Data);
         Scenes.Register();
         if (scene != null) SceneManager.sceneLoaded += (s, m) => { if (s.name == "Game") scene(); };
