@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using BehaviourMachine;
@@ -12,27 +11,10 @@ using Object = UnityEngine.Object;
 // Game clock and HUD, money, endings and the economy page (J14, J15, J32, J38): the host's Game scene after a new game.
 public class EconomyTests
 {
-    static readonly string s_Data = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
     static readonly MethodInfo s_Add = typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes);
 
     static Funds Funds => BehaviourSingleton<Funds>.instance;
     static TimeManager Clock => BehaviourSingleton<TimeManager>.instance;
-
-    // A new game (mode 0) from the host's main menu; `build` adds objects to the Game scene as it loads.
-    static void Game(Action build = null)
-    {
-        Engine.Reset();
-        if (Directory.Exists(s_Data)) Directory.Delete(s_Data, true);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", s_Data);
-        Scenes.Register();
-        SceneManager.sceneLoaded += (scene, mode) => { if (scene.name == "Game") build?.Invoke(); };
-        Scenes.Start();
-        Scenes.Run(5f);
-        Object.FindObjectOfType<MainMenuWindow>().NewGame(0);
-        Scenes.Run(1f);
-        Input.TapKey(KeyCode.Space);
-        Scenes.Run(8f);
-    }
 
     static T Set<T>(T condition, string field, int value)
     {
@@ -113,7 +95,7 @@ public class EconomyTests
     public void J14_TheClockRunsByTimeKoefficientANewDayAdvancesItsQuestAndPauseStopsTime()
     {
         StateBehaviour next = null;
-        Game(() => next = Quest(Set(new BeginDayCondition(), "Day", 2)));
+        TestGame.Game(scene: () => next = Quest(Set(new BeginDayCondition(), "Day", 2)));
         var gui = Object.FindObjectOfType<SceneGui>();
         int started = 0;
         Clock.DayStartedEvent += day => started = day;
@@ -150,7 +132,7 @@ public class EconomyTests
     public void J15_FundsKeepTheDaysMoneyAndStatePointsAndMoneyBelowZeroFiresThePlayer()
     {
         StateBehaviour rich = null;
-        Game(() => rich = Quest(Set(new MoneyCondition(), "Count", 1100)));
+        TestGame.Game(scene: () => rich = Quest(Set(new MoneyCondition(), "Count", 1100)));
         int moneyEvents = 0, pointsEvents = 0;
         Funds.ChangeMoneyEvent += d => moneyEvents += d;
         Funds.ChangeStatePointsEvent += d => pointsEvents += d;
@@ -188,7 +170,7 @@ public class EconomyTests
     [Fact]
     public void J32_ClosingTheFiredWindowEndsInArrestWithTheStorylinesOnTheFinalComics()
     {
-        Game();
+        TestGame.Game();
         EndGameController endings = EndGameController.instance;
         Assert.False(endings.ChangeValue(EndGame.EndGameIds.Peace, 2));
         endings.ChangeValue(EndGame.EndGameIds.HomeWife, 3);
@@ -209,7 +191,7 @@ public class EconomyTests
     public void J38_TheMoneyCounterOpensTheEconomicsPageWithTheDaysIncomeAndCosts()
     {
         Money counter = null;
-        Game(() => counter = Hud());
+        TestGame.Game(scene: () => counter = Hud());
         Funds.AddReportMoney(120);
         Funds.AddCharacteristicMoney(-20);
         Funds.BuyFurniture(100, "lamp");

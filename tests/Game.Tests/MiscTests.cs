@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using Xunit;
@@ -13,26 +12,6 @@ using Xunit;
 // Camera, bus, spy devices, telegrams, music, achievements, cloud save, social and debug tools (J34-J37, J40-J44).
 public class MiscTests
 {
-    static readonly string s_Data = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
-
-    // A fresh engine and data folder, the host booted into a new game; `scene` adds what the Game scene would hold
-    // for the job, before its objects start.
-    static void Game(int mode = 0, Action scene = null)
-    {
-        Engine.Reset();
-        if (Directory.Exists(s_Data)) Directory.Delete(s_Data, true);
-        Directory.CreateDirectory(s_Data); // as the player keeps it
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", s_Data);
-        Scenes.Register();
-        if (scene != null) SceneManager.sceneLoaded += (s, m) => { if (s.name == "Game") scene(); };
-        Scenes.Start();
-        Scenes.Run(5f);
-        UnityEngine.Object.FindObjectOfType<MainMenuWindow>().NewGame(mode);
-        Scenes.Run(1f);
-        Input.TapKey(KeyCode.Space);
-        Scenes.Run(8f);
-    }
-
     static T Child<T>(string name, Component parent, bool active = true) where T : Component
     {
         var go = new GameObject(name);
@@ -67,15 +46,10 @@ public class MiscTests
         Assert.True(done());
     }
 
-    static void ClearEvent(Type type, string name)
-    {
-        type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-    }
-
     [Fact]
     public void J34_TheCameraFollowsATargetWithinItsBoundsAndSavesItsState()
     {
-        Game();
+        TestGame.Game();
         RTSCameraController camera = RTSCameraController.instance;
         Transform view = camera.CameraObj.transform;
         camera.SmoothTime = 0.1f;
@@ -216,7 +190,7 @@ public class MiscTests
     {
         TelegramsController telegrams = null;
         InventoryItem cure = null;
-        Game(0, () =>
+        TestGame.Game(0, () =>
         {
             cure = Asset<InventoryItem>("cure");
             var gui = UnityEngine.Object.FindObjectOfType<SceneGui>();
@@ -321,7 +295,7 @@ public class MiscTests
     public void J41_ACompletedQuestReportsItsAchievementForTheMode()
     {
         StandInSocialPlatform.ReportedProgress.Clear();
-        Game(1, () =>
+        TestGame.Game(1, () =>
         {
             var rich = new MoneyCondition();
             World.Set(rich, "Count", 1500);
@@ -337,7 +311,7 @@ public class MiscTests
     [Fact]
     public void J42_LocalSavesGoUpToTheCloudAndComeBackIntoAnEmptySavesFolder()
     {
-        Game();
+        TestGame.Game();
         Assert.True(SpinWait.SpinUntil(() => !SaveLoadManager.IsSaveInProgress(), 5000));
         int saves = SaveLoadManager.GetAllChaptersSaves().Length;
         Assert.NotEqual(0, saves);
@@ -351,8 +325,8 @@ public class MiscTests
         Social.Active = playGames;
         Assert.False(enabled);
 
-        ClearEvent(typeof(CloudSavesManager), "OnCloudSaveSaved");
-        ClearEvent(typeof(CloudSavesManager), "OnCloudSaveLoaded");
+        TestGame.ClearStatic(typeof(CloudSavesManager), "OnCloudSaveSaved");
+        TestGame.ClearStatic(typeof(CloudSavesManager), "OnCloudSaveLoaded");
         var results = new List<bool>();
         int loaded = 0;
         CloudSavesManager.OnCloudSaveSaved += ok => { lock (results) results.Add(ok); };
@@ -389,8 +363,8 @@ public class MiscTests
         Assert.True(SpinWait.SpinUntil(() => !window.m_IsInProgress, 5000));
         Assert.Equal(new[] { true, true, false }, results);
         Assert.True(window.m_FailWindow.gameObject.activeSelf);
-        ClearEvent(typeof(CloudSavesManager), "OnCloudSaveSaved");
-        ClearEvent(typeof(CloudSavesManager), "OnCloudSaveLoaded");
+        TestGame.ClearStatic(typeof(CloudSavesManager), "OnCloudSaveSaved");
+        TestGame.ClearStatic(typeof(CloudSavesManager), "OnCloudSaveLoaded");
     }
 
     // The manager as a fresh start of the game on a device with its own cloud id would make it.
@@ -403,7 +377,7 @@ public class MiscTests
     [Fact]
     public void J43_SignInIsShownAndTheRateWindowRemembersNever()
     {
-        Game();
+        TestGame.Game();
         var login = new GameObject("SocialLogin");
         login.SetActive(false);
         var social = login.AddComponent<SocialLoginButton>();
@@ -458,7 +432,7 @@ public class MiscTests
             try
             {
                 DebugConsole console = null;
-                Game(0, () =>
+                TestGame.Game(0, () =>
                 {
                     var gui = UnityEngine.Object.FindObjectOfType<SceneGui>();
                     console = gui.m_Debug.AddComponent<DebugConsole>();

@@ -14,7 +14,6 @@ using Xunit;
 // process), so Dispose takes back what a test bought, in memory and in the settings file, and sets the store unpaid.
 public class PurchaseTests : IDisposable
 {
-    static readonly string s_Data = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
     static readonly PurchaseSettings.Packs[] s_Packs = (PurchaseSettings.Packs[])Enum.GetValues(typeof(PurchaseSettings.Packs));
 
     readonly List<ChaptersSettings.Chapters> m_Purchased = new List<ChaptersSettings.Chapters>();
@@ -39,26 +38,15 @@ public class PurchaseTests : IDisposable
         CloseableWindowsStack.DontClose = false;
     }
 
-    // A fresh engine and persistent data folder, with a save of `savedQuest` from an earlier run if given; the boot
-    // scene runs until the main menu is up.
-    static MainMenuWindow Boot(string savedQuest = null)
+    // TestGame's boot, with a save of `savedQuest` from an earlier run if given.
+    static MainMenuWindow Boot(string savedQuest = null) => TestGame.Boot(setup: () =>
     {
-        Engine.Reset();
-        if (Directory.Exists(s_Data)) Directory.Delete(s_Data, true);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", s_Data);
-        if (Directory.Exists(SaveLoadManager.GetSavesPath())) Directory.Delete(SaveLoadManager.GetSavesPath(), true);
-        if (savedQuest != null)
-        {
-            Directory.CreateDirectory(SaveLoadManager.GetSavesPath());
-            var meta = new SaveLoadData(savedQuest, "later.data", new byte[0], 0, DateTime.Now, ChaptersSettings.Chapters.Main).GetMeta();
-            using (FileStream file = File.Create(Path.Combine(SaveLoadManager.GetSavesPath(), "later.bin")))
-                new BinaryFormatter().Serialize(file, meta);
-        }
-        Scenes.Register();
-        Scenes.Start();
-        Scenes.Run(5f);
-        return UnityEngine.Object.FindObjectOfType<MainMenuWindow>();
-    }
+        if (savedQuest == null) return;
+        Directory.CreateDirectory(SaveLoadManager.GetSavesPath());
+        var meta = new SaveLoadData(savedQuest, "later.data", new byte[0], 0, DateTime.Now, ChaptersSettings.Chapters.Main).GetMeta();
+        using (FileStream file = File.Create(Path.Combine(SaveLoadManager.GetSavesPath(), "later.bin")))
+            new BinaryFormatter().Serialize(file, meta);
+    });
 
     static Nagscreen Nag(MainMenuWindow menu, PurchaseSettings.Packs pack)
     {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -13,43 +12,17 @@ public class SaveLoadTests
 {
     const string FirstQuest = "$990501";
 
-    // A fresh engine, and the game's statics as a new process has them; the data folder the game uses (fixed at its
-    // first use in the process) is emptied unless `keepSaves` (a second run of the game). Runs until the main menu.
-    static MainMenuWindow Boot(bool keepSaves = false)
-    {
-        WaitForSave();
-        Engine.Reset();
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId));
-        if (!keepSaves && Directory.Exists(SaveLoadManager.GetPersonalPath())) Directory.Delete(SaveLoadManager.GetPersonalPath(), true);
-        QuestManager.ActiveQuest = null;
-        SaveLoadData.VERSION = SaveLoadData.LAST_VERSION;
-        Scenes.Register();
-        Scenes.Start();
-        Scenes.Run(5f);
-        return UnityEngine.Object.FindObjectOfType<MainMenuWindow>();
-    }
-
-    // New game in `mode`: the cutscene, a key, the game; its first quest activates and saves.
+    // New game in `mode`, and a frame after its first quest's save.
     static void NewGame(MainMenuWindow menu, int mode)
     {
-        menu.NewGame(mode);
-        Scenes.Run(1f);
-        Input.TapKey(KeyCode.Space);
-        Scenes.Run(8f);
-        WaitForSave();
-    }
-
-    // The save thread writes in the background; then a frame lets SaveLoadController raise OnNewSave.
-    static void WaitForSave()
-    {
-        for (int i = 0; i < 500 && SaveLoadManager.IsSaveInProgress(); i++) Thread.Sleep(10);
-        Scenes.Run(0.1f);
+        TestGame.NewGame(menu, mode);
+        TestGame.WaitForSave();
     }
 
     static void Save()
     {
         SaveLoadController.instance.Save();
-        WaitForSave();
+        TestGame.WaitForSave();
     }
 
     static MainMenuWindow ExitToMenu()
@@ -82,7 +55,7 @@ public class SaveLoadTests
     [Fact]
     public void J03_SaveWritesTheBinAndDataPairListedByQuestModeAndChapterAndReplacesTheSameQuestAndMode()
     {
-        NewGame(Boot(), 2);
+        NewGame(TestGame.Boot(), 2);
         SaveLoadData first = Assert.Single(SaveLoadManager.GetSaves());
         Assert.Equal(FirstQuest, first.name);
         Assert.Equal(2, first.mode);
@@ -107,7 +80,7 @@ public class SaveLoadTests
     [Fact]
     public void J04_ContinueLoadsTheSavedGameAndAQuestOutsideTheDemoShowsTheNagScreenInstead()
     {
-        MainMenuWindow menu = Boot();
+        MainMenuWindow menu = TestGame.Boot();
         WithNewTenant();
         NewGame(menu, 1);
         BehaviourSingleton<Funds>.instance.AddQuestMoney(500);
@@ -117,7 +90,7 @@ public class SaveLoadTests
         tenant.GetComponent<NavMeshAgent>().Warp(new Vector3(3f, 0f, 10f));
         Save();
 
-        menu = Boot(keepSaves: true);
+        menu = TestGame.Boot(keepSaves: true);
         WithNewTenant();
         Assert.True(menu.ContinuePlayButton.gameObject.activeSelf);
         menu.ContinueGame();
@@ -150,7 +123,7 @@ public class SaveLoadTests
     [Fact]
     public void J05_TheSavesWindowListsSavesByModeAndLoadsTheSelectedOne()
     {
-        NewGame(Boot(), 0);
+        NewGame(TestGame.Boot(), 0);
         NewGame(ExitToMenu(), 2);
         MainMenuWindow menu = ExitToMenu();
 
@@ -180,11 +153,11 @@ public class SaveLoadTests
     [Fact]
     public void ASaveOfAnOlderVersionLoadsUnderThatVersionSoTheNewerQuestsStayOff()
     {
-        NewGame(Boot(), 0);
+        NewGame(TestGame.Boot(), 0);
         SaveLoadData.VERSION = "2.2";
         Save();
 
-        Boot(keepSaves: true).ContinueGame();
+        TestGame.Boot(keepSaves: true).ContinueGame();
         Scenes.Run(0.1f);
 
         Assert.Equal("2.2", SaveLoadData.VERSION);

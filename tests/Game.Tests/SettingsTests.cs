@@ -10,26 +10,14 @@ using Xunit;
 // the main menu as its scene would hold them; the pause menu is the host's game scene.
 public class SettingsTests : IDisposable
 {
-    static readonly string s_Data = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
-    static string Ini => Path.Combine(s_Data, "GameSettings.ini");
-
-    // A fresh engine, booted until the main menu is up; fresh also empties the persistent data folder.
-    static void Boot(bool fresh = true)
-    {
-        Engine.Reset();
-        if (fresh && Directory.Exists(s_Data)) Directory.Delete(s_Data, true);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", s_Data);
-        Scenes.Register();
-        Scenes.Start();
-        Scenes.Run(5f);
-    }
+    static string Ini => Path.Combine(TestGame.Folder, "GameSettings.ini");
 
     // The process's settings, key binds and quality back to a first start's (they outlive Engine.Reset).
     public void Dispose()
     {
         KB.BindKey(KB.KeyTypes.CameraUp, KeyCode.W);
         KB.BindKey(KB.KeyTypes.CameraDrag, KeyCode.Mouse1);
-        Directory.CreateDirectory(s_Data);
+        Directory.CreateDirectory(TestGame.Folder);
         File.WriteAllText(Ini, "{}");
         SaveLoadManager.UserSettings.Load();
         QualitySettings.SetQualityLevel(3);
@@ -111,7 +99,7 @@ public class SettingsTests : IDisposable
     [Fact]
     public void J06_AppliedSettingsAreWrittenAndComeBackAtTheNextStartWhileCloseRevertsTheRest()
     {
-        Boot();
+        TestGame.Boot();
         SaveLoadController c = SaveLoadController.instance;
         SettingsWindow window = Settings();
         window.Show();
@@ -152,7 +140,7 @@ public class SettingsTests : IDisposable
         KB.BindKey(KB.KeyTypes.CameraUp, KeyCode.W);
         QualitySettings.SetQualityLevel(3);
         QualityManager.EnableVSync(false);
-        Boot(fresh: false);
+        TestGame.Boot(keepSaves: true);
         c = SaveLoadController.instance;
         Assert.Equal(-20f, Volume(c.MusicMixer), 3);
         Assert.Equal(20f, Volume(c.SoundMixer), 3);
@@ -166,7 +154,7 @@ public class SettingsTests : IDisposable
     [Fact]
     public void J07_ChangingTheLanguageReloadsTheStringsAndLocalizedTextFollows()
     {
-        Boot();
+        TestGame.Boot();
         var text = Child(null, "Month").AddComponent<LocalizedText>();
         text.text = "$131";
         Assert.Equal("January", text.text);
@@ -201,7 +189,7 @@ public class SettingsTests : IDisposable
     [Fact]
     public void J08_AClickedBinderTakesTheNextKeyAndAKeyInUseIsRefused()
     {
-        Boot();
+        TestGame.Boot();
         KeyBinder up = Binder(KB.KeyTypes.CameraUp), down = Binder(KB.KeyTypes.CameraDown);
         Engine.Step(0.1f);
         Text upText = up.GetComponentInChildren<Text>();
@@ -223,7 +211,7 @@ public class SettingsTests : IDisposable
     [Fact]
     public void KeyBinderEscapeCancelsAndAMouseBinderTakesAMouseButton()
     {
-        Boot();
+        TestGame.Boot();
         KeyBinder up = Binder(KB.KeyTypes.CameraUp), drag = Binder(KB.KeyTypes.CameraDrag, KB.InputType.Mouse);
         Engine.Step(0.1f);
 
@@ -246,11 +234,7 @@ public class SettingsTests : IDisposable
     [Fact]
     public void J09_EscapeInTheGameClosesTheTopWindowBeforeItOpensThePauseMenu()
     {
-        Boot();
-        UnityEngine.Object.FindObjectOfType<MainMenuWindow>().NewGame(0);
-        Scenes.Run(1f);
-        Input.TapKey(KeyCode.Space);
-        Scenes.Run(8f);
+        TestGame.NewGame(TestGame.Boot(), 0);
         TimeManager clock = BehaviourSingleton<TimeManager>.instance;
         var menu = Resources.FindObjectsOfTypeAll<InGameMenuWindow>()[0];
         var exit = Resources.FindObjectsOfTypeAll<ExitConfirmationWindow>()[0];

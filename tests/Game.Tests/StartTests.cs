@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -7,35 +6,10 @@ using Xunit;
 // The start (J01, J02, J09, J12, J13): the host's scenes, run from the boot scene on the stand-in loop.
 public class StartTests
 {
-    static readonly string s_Data = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
-
-    // A fresh engine and an empty persistent data folder; runs the boot scene until the main menu is up.
-    static MainMenuWindow Boot()
-    {
-        Engine.Reset();
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", s_Data);
-        // A new game saves (its first quest) on the save thread, and the game fixes its data folder at its first use
-        // in the process: wait for the save, then empty the folder the game uses.
-        for (int i = 0; i < 500 && SaveLoadManager.IsSaveInProgress(); i++) System.Threading.Thread.Sleep(10);
-        if (Directory.Exists(SaveLoadManager.GetPersonalPath())) Directory.Delete(SaveLoadManager.GetPersonalPath(), true);
-        Scenes.Register();
-        Scenes.Start();
-        Scenes.Run(5f);
-        return UnityEngine.Object.FindObjectOfType<MainMenuWindow>();
-    }
-
-    static void NewGame(MainMenuWindow menu, int mode)
-    {
-        menu.NewGame(mode);
-        Scenes.Run(1f);
-        Input.TapKey(KeyCode.Space);
-        Scenes.Run(8f);
-    }
-
     [Fact]
     public void J01_BootShowsTheMainMenuWithoutContinueWhenThereIsNoSave()
     {
-        MainMenuWindow menu = Boot();
+        MainMenuWindow menu = TestGame.Boot();
 
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         Assert.False(menu.ContinuePlayButton.gameObject.activeSelf);
@@ -46,7 +20,7 @@ public class StartTests
     [Fact]
     public void J02_NewGameReachesTheGameWithTheChaptersMoneyAndTheClockRunning()
     {
-        NewGame(Boot(), 1);
+        TestGame.NewGame(TestGame.Boot(), 1);
 
         Assert.Equal("Game", SceneManager.GetActiveScene().name);
         Assert.Equal(1, BalanceSingleton<GameSettings>.instance.CURRENT_MODE);
@@ -59,7 +33,7 @@ public class StartTests
     [Fact]
     public void J09_EscapePausesTheGameExitLeadsToTheMainMenuAndQuitEndsIt()
     {
-        NewGame(Boot(), 0);
+        TestGame.NewGame(TestGame.Boot(), 0);
         Input.TapKey(KeyCode.Escape);
         Scenes.Run(0.1f);
         Assert.True(UnityEngine.Object.FindObjectOfType<InGameMenuWindow>() != null);
@@ -82,7 +56,7 @@ public class StartTests
     [Fact]
     public void J12_CreditsLoadTheCreditsScene()
     {
-        Boot().Credits();
+        TestGame.Boot().Credits();
         Scenes.Run(1f);
 
         Assert.Equal("credits", SceneManager.GetActiveScene().name);
@@ -91,7 +65,7 @@ public class StartTests
     [Fact]
     public void J13_TheLoadingScreenShowsProgressAndRotatesHints()
     {
-        Boot().Credits();
+        TestGame.Boot().Credits();
         LoadingScreen screen = SaveLoadController.instance.LoadScreen;
         var hint = (LocalizedText)screen.HintText;
         string first = hint.savableText;

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -14,34 +13,21 @@ using Yarn.Unity.Example;
 // furniture stands at z = 10 before its flat's volume (z 10.6 to 12.4), where tenants and waypoints are (z = 11.5).
 internal static class World
 {
-    static readonly string s_Data = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
-
     // A fresh engine, the host booted into a new game, and the scene parts NPCs, dialogues and player actions use.
     // `quests` may add quest states under the QuestManager before it starts, as the Game scene holds them.
     public static Player Game(Action<Transform> quests = null)
     {
-        Engine.Reset();
         // Static events and caches still holding what Engine.Reset dropped (without OnDestroy).
-        Clear(typeof(ExampleDialogueUI), "CommandEvent");
-        Clear(typeof(ExtendedInput), "OnMouseClick");
+        TestGame.ClearStatic(typeof(ExampleDialogueUI), "CommandEvent");
+        TestGame.ClearStatic(typeof(ExtendedInput), "OnMouseClick");
         NPCData.AllNpcData = null;
         NPCAction.AllNpcActions = null;
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", s_Data);
-        Scenes.Register();
-        SceneManager.sceneLoaded += (scene, mode) =>
+        TestGame.NewGame(TestGame.Boot(setup: () => SceneManager.sceneLoaded += (scene, mode) =>
         {
             var manager = UnityEngine.Object.FindObjectOfType<QuestManager>();
             if (manager != null && quests != null) quests(manager.transform);
             if (manager != null) quests = null;
-        };
-        Scenes.Start();
-        Scenes.Run(5f);
-        UnityEngine.Object.FindObjectOfType<MainMenuWindow>().NewGame(0);
-        Scenes.Run(1f);
-        Input.TapKey(KeyCode.Space);
-        Scenes.Run(8f);
-        // The first quest saved the game: its save thread must be done before any test touches the saves folder.
-        for (int i = 0; i < 500 && SaveLoadManager.IsSaveInProgress(); i++) System.Threading.Thread.Sleep(10);
+        }), 0);
 
         GameSettings settings = GameSettings.instance;
         settings.GeneratedAllItems = Asset<InventoryItemsList>("AllItems");
@@ -292,11 +278,6 @@ internal static class World
     public static void Set(object target, string field, object value)
     {
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-    }
-
-    static void Clear(Type type, string staticEvent)
-    {
-        type.GetField(staticEvent, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
     }
 }
 
