@@ -52,7 +52,7 @@ public static class Actions
 	{
 		Vector3 startPosition = transform.localPosition;
 		Vector3 vel = new Vector3();
-		while(!Misc.Approximately(position, transform.localPosition) && !Misc.Approximately(vel, Vector3.zero))
+		while(!Misc.Approximately(position, transform.localPosition))
 		{
 			transform.localPosition = Vector3.SmoothDamp(transform.localPosition, position, ref vel, time);
 			yield return new YieldInstruction();

@@ -18,9 +18,12 @@ public class GameOverWindow : MonoBehaviour
 
     public void OnExit()
     {
+        BehaviourSingleton<TimeManager>.instance.Pause(false);
+        BehaviourSingleton<Level>.instance.ApplicationQuit();
     }
     
     public void OnRestart()
     {
+        SaveLoadController.instance.LoadSceneAsync(ChapterSettings.SceneTypes.Game, null);
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.SceneManagement): scenes are built by code. The host registers a builder
 // per scene name (SceneManager.RegisterBuilder); loading a scene runs it at the start of the next Engine.Step
-// (an unknown name gives an empty scene). Objects created by a builder get Awake/OnEnable after the builder returns.
+// (an unknown name gives an empty scene); LoadSceneAsync first takes a few frames. Objects created by a builder get
+// Awake/OnEnable after the builder returns.
 using System;
 using System.Collections.Generic;
 
@@ -104,10 +105,15 @@ namespace UnityEngine.SceneManagement
         internal static void ProcessPending()
         {
             if (s_Pending.Count == 0) return;
-            PendingLoad[] batch = s_Pending.ToArray();
-            s_Pending.Clear();
-            foreach (PendingLoad p in batch)
+            foreach (PendingLoad p in s_Pending.ToArray())
             {
+                // An async load reads for a few frames (progress up to 0.9) before its scene is built, as Unity's does.
+                if (p.operation != null && p.operation.progress < 0.9f)
+                {
+                    p.operation.progress = Mathf.Min(0.9f, p.operation.progress + 0.3f);
+                    return;
+                }
+                s_Pending.Remove(p);
                 LoadNow(p.name, p.mode);
                 p.operation?.Complete();
             }

@@ -237,6 +237,14 @@ public class MiscTests
         Assert.Null(Player.instance.inventory.Find("cure"));
         Assert.True(telegrams.GameOver.gameObject.activeSelf);
         Assert.Equal(LC.I("patient_cured"), telegrams.GameOver.m_Text.text);
+
+        // Restart begins the game again with the first telegram; exit leads to the main menu.
+        telegrams.GameOver.OnRestart();
+        Scenes.Run(2f);
+        Assert.Equal("Send money. Thanks.", telegrams.MainText.text);
+        telegrams.GameOver.OnExit();
+        Scenes.Run(2f);
+        Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
     static Telegram Telegram(string text, int money, params InventoryItemBase[] items)

@@ -321,6 +321,8 @@ public class QuestsTests
         directive.enabled = true;
         Scenes.Run(0.1f);
         Assert.True(popup.GetComponentInChildren<DirectivePopup>() != null);
+        Assert.InRange(popup.transform.localPosition.y, home.y - 99f, home.y - 1f);
+        Scenes.Run(1f);
         Assert.Equal(home.y - 100f, popup.transform.localPosition.y);
         Scenes.Run(14.8f);
         Assert.True(popup.GetComponentInChildren<DirectivePopup>() != null);
@@ -329,7 +331,7 @@ public class QuestsTests
 
         // A new quest shows at once, and a click on it opens the Book's quests; new mail cuts it short, then shows.
         QuestManager.instance.InvokeCondition<AnswerPhoneCondition>();
-        Scenes.Run(0.1f);
+        Scenes.Run(1f);
         Assert.Equal("$Quest1", popup.GetComponentInChildren<QuestPopup>().m_QuestText.text);
         popup.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null));
         Assert.True(book.Shown && book.m_QuestsPage.m_Content.activeSelf);
@@ -339,7 +341,7 @@ public class QuestsTests
         Assert.True(MailboxController.instance.NewMailIndicator.activeSelf);
         Scenes.Run(1.1f);
         Assert.Equal("You have new mail.", popup.GetComponentInChildren<CommonPopup>().m_Text.text);
-        Scenes.Run(16.1f);
+        Scenes.Run(17f);
         Assert.Equal(home, popup.transform.localPosition);
     }
 
@@ -489,7 +491,7 @@ public class QuestsTests
         Until(() => doctors[0].CurrentAction != null && doctors[1].CurrentAction == null);
         Assert.StartsWith("BloodTest", doctors[0].CurrentAction.name);
         QuestManager.instance.InvokeCondition<AnswerPhoneCondition>();
-        Scenes.Run(0.1f);
+        Scenes.Run(1f);
         Assert.True(quests[1].active);
         Assert.Equal(3, paramedic.GetCallsCount<ParamedicBloodTest>());
         Until(() => tested.complete, 30f);

@@ -94,8 +94,7 @@ public class SaveLoadTests
         WithNewTenant();
         Assert.True(menu.ContinuePlayButton.gameObject.activeSelf);
         menu.ContinueGame();
-        Engine.Step(0.01f);
-        Engine.Step(0.01f);
+        for (int i = 0; i < 5; i++) Engine.Step(0.01f);
 
         Assert.Equal("Game", SceneManager.GetActiveScene().name);
         Assert.False(SaveLoadManager.IsLoadInProgress);
@@ -158,7 +157,7 @@ public class SaveLoadTests
         Save();
 
         TestGame.Boot(keepSaves: true).ContinueGame();
-        Scenes.Run(0.1f);
+        Scenes.Run(0.2f);
 
         Assert.Equal("2.2", SaveLoadData.VERSION);
         Assert.False(SaveLoadData.CheckSavesVersion(SaveLoadData.LAST_VERSION));

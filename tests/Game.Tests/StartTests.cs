@@ -77,7 +77,13 @@ public class StartTests
 
         Engine.Step(screen.HintTime);
         Assert.NotEqual(first, hint.savableText);
-        Scenes.Run(1f);
+        float widest = 0f;
+        for (int i = 0; i < 50 && screen.gameObject.activeInHierarchy; i++)
+        {
+            widest = Math.Max(widest, screen.Progress.GetComponent<RectTransform>().rect.width);
+            Engine.Step(0.02f);
+        }
+        Assert.True(widest > screen.MinWidth);
         Assert.False(screen.gameObject.activeInHierarchy);
     }
 }
