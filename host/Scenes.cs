@@ -229,6 +229,7 @@ public static class Scenes
         Escape(fired, dismissal.Close);
 
         GameObject hud = Obj("SceneGui");
+        hud.AddComponent<Canvas>();
         var gui = hud.AddComponent<SceneGui>();
         gui.m_Cheats = Obj("Cheats", hud.transform);
         gui.m_Debug = Obj("Debug", hud.transform);

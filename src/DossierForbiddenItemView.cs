@@ -1,32 +1,18 @@
 using System;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-public sealed class DossierForbiddenItemView : MonoBehaviour, IDeselectHandler, IPulseImage
+public sealed class DossierForbiddenItemView : DraggableDossierView<DossierItem>, IDeselectHandler
 {
 
   public ToolTip m_Tooltip;
-  public Image m_Image;
   public Image m_SelectImage;
   public Badge m_Badge;
 
   private BaseRaportView m_Parent;
   private Toggle m_Toggle;
   private float m_Time = 1;
-
-  public DossierItem item { get; private set; }
-
-  MonoBehaviour IPulseImage.GetObject()
-  {
-    return this;
-  }
-
-  Image IPulseImage.GetImage()
-  {
-    return m_Image;
-  }
 
   public void Init(DossierItem item)
   {
@@ -82,11 +68,6 @@ public sealed class DossierForbiddenItemView : MonoBehaviour, IDeselectHandler, 
       {
         m_SelectImage.gameObject.SetActive(true);
       }
-
-      // Nothing drags dossier items: a selected one goes to the open report or blackmail window.
-      var window = BehaviourSingleton<CloseableWindowsStack>.instance.GetAllWindows().Select(w => w.GetComponent<DropHandler<DossierItem>>()).FirstOrDefault(h => h != null);
-      if (window != null && window.Drop(item))
-        GetComponentInParent<DossierView>().RemoveItem(item);
     }
   }
 
@@ -100,4 +81,25 @@ public sealed class DossierForbiddenItemView : MonoBehaviour, IDeselectHandler, 
     }
   }
 
+  protected override void OnBeginDrag(PointerEventData eventData)
+  {
+  }
+
+  protected override void OnDrag(PointerEventData eventData)
+  {
+  }
+
+  // Dropped on a report or blackmail window, the evidence leaves the dossier.
+  protected override void OnEndDrag(PointerEventData eventData)
+  {
+    GameObject target = eventData.pointerCurrentRaycast.gameObject;
+    DropHandler<DossierItem> window = target ? target.GetComponentInParent<DropHandler<DossierItem>>() : null;
+    if (window != null && window.Drop(item))
+      GetComponentInParent<DossierView>().RemoveItem(item);
+  }
+
+  protected override bool CanDrag()
+  {
+    return GetComponentInParent<DossierView>() != null;
+  }
 }

@@ -317,12 +317,16 @@ public class FlatsTests
         Dossier.instance.AddAction(olga, sing);
         int money = Funds.instance.Money;
 
-        // From the worktable: Olga's evidence, dropped from her dossier, reported for the wrong flat.
+        // From the worktable: Olga's evidence, dragged from her dossier onto the report, reported for the wrong flat.
         table.Show(true);
         table.ShowReport();
         RaportWindow window = UnityEngine.Object.FindObjectOfType<RaportWindow>();
         book.OnClickApartmentIndex(olga);
-        book.m_Dossier.m_ForbiddenList.GetComponentInChildren<DossierForbiddenItemView>().OnSelect();
+        var dragged = book.m_Dossier.m_ForbiddenList.GetComponentInChildren<DossierForbiddenItemView>();
+        var drag = new UnityEngine.EventSystems.PointerEventData(null);
+        ((UnityEngine.EventSystems.IBeginDragHandler)dragged).OnBeginDrag(drag);
+        drag.pointerCurrentRaycast = new UnityEngine.EventSystems.RaycastResult { gameObject = window.gameObject };
+        ((UnityEngine.EventSystems.IEndDragHandler)dragged).OnEndDrag(drag);
         Assert.Empty(Dossier.instance.GetDossier(olga).forbiddenItems);
         Choose(window.m_NpcList, olga.GetName());
         Choose(window.m_ApartmentsList, "0");
