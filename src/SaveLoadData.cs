@@ -37,7 +37,7 @@ public class SaveLoadData
         {
             path = _path;
             BinaryFormatter serializer = new BinaryFormatter();
-            FileStream ms = File.Open(_path, FileMode.Open);
+            FileStream ms = File.Open(_path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             object obj = serializer.Deserialize(ms);
             ms.Close();
 

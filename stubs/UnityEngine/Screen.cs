@@ -1,10 +1,15 @@
-// Stand-in for the Unity engine (UnityEngine): Screen (no display: a 1920x1080 screen that keeps what is set).
+// Stand-in for the Unity engine (UnityEngine): Screen (no display: a 1920x1080 screen that keeps what is set). The
+// last SetResolution is kept between runs in the persistent data folder, as the engine keeps it.
+using System.IO;
+
 namespace UnityEngine
 {
     public static class Screen
     {
         static int s_Width, s_Height;
         static bool s_FullScreen;
+
+        static string SavedPath { get { return Path.Combine(Application.persistentDataPath, "screen.txt"); } }
 
         static Screen() { Reset(); }
 
@@ -45,6 +50,7 @@ namespace UnityEngine
             s_Width = width;
             s_Height = height;
             s_FullScreen = fullscreen;
+            File.WriteAllText(SavedPath, width + " " + height + " " + fullscreen);
         }
 
         internal static void Reset()
@@ -52,6 +58,11 @@ namespace UnityEngine
             s_Width = 1920;
             s_Height = 1080;
             s_FullScreen = true;
+            if (File.Exists(SavedPath))
+            {
+                string[] saved = File.ReadAllText(SavedPath).Split(' ');
+                SetResolution(int.Parse(saved[0]), int.Parse(saved[1]), bool.Parse(saved[2]));
+            }
             sleepTimeout = SleepTimeout.SystemSetting;
             orientation = ScreenOrientation.LandscapeLeft;
         }

@@ -147,6 +147,8 @@ public class SettingsTests : IDisposable
         Assert.Equal(1, QualitySettings.GetQualityLevel());
         Assert.Equal(1, QualitySettings.vSyncCount);
         Assert.Equal(KeyCode.I, KB.KC(KB.KeyTypes.CameraUp));
+        Assert.Equal(new[] { 1280, 720 }, new[] { Screen.width, Screen.height });
+        Assert.False(Screen.fullScreen);
         Assert.Equal(SystemLanguage.Russian, Localization.instance.currentLanguage);
         Assert.Equal("Январь", LC.T("$131"));
     }

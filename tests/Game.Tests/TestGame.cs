@@ -24,9 +24,9 @@ internal static class TestGame
     public static MainMenuWindow Boot(bool keepSaves = false, Action setup = null)
     {
         WaitForSaveThread();
-        Engine.Reset();
         if (!keepSaves && Directory.Exists(Folder)) Directory.Delete(Folder, true);
         Directory.CreateDirectory(Folder);
+        Engine.Reset();
         QuestManager.ActiveQuest = null;
         SaveLoadData.VERSION = SaveLoadData.LAST_VERSION;
         Scenes.Register();
