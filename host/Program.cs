@@ -100,9 +100,11 @@ static class Program
                 Scenes.Run(1f);
                 return true;
             case "load":
-                // The Load button opens the saves window; the N-th save listed (from 0) is selected, then OK.
+                // The Load button (there only when a save is) opens the saves window; the N-th save listed (from 0)
+                // is selected, then OK.
                 int n = int.Parse(words.Dequeue(), CultureInfo.InvariantCulture);
                 MainMenuWindow main = Find<MainMenuWindow>();
+                if (main != null && !main.LoadGameButton.gameObject.activeSelf) main = null;
                 main?.LoadGameButton.onClick.Invoke();
                 LoadButton save = main?.GetComponentsInChildren<LoadButton>().ElementAtOrDefault(n);
                 if (save == null) Console.WriteLine("[host] no save " + n);

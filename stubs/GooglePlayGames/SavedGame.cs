@@ -1,5 +1,5 @@
 // Stand-in for Google Play Games saved games (GooglePlayGames.BasicApi.SavedGame): each saved game is a file in a folder under
-// Application.persistentDataPath; answers come at once, on the caller's thread.
+// Application.persistentDataPath; answers come on the game thread at the next frame, as the plugin's do.
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -124,7 +124,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
                 };
             }
             Log("open " + filename + ": " + status);
-            callback(status, game);
+            BuiltinSystems.RunOnGameThread(() => callback(status, game));
         }
 
         public void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback)
@@ -140,7 +140,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
                 data = File.Exists(blobPath) ? File.ReadAllBytes(blobPath) : new byte[0];
             }
             Log("read " + (game != null ? game.Filename : "?") + ": " + status);
-            completedCallback(status, data);
+            BuiltinSystems.RunOnGameThread(() => completedCallback(status, data));
         }
 
         public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData,
@@ -165,7 +165,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
                 committed = new Metadata { Filename = game.Filename, Description = description, Owner = this };
             }
             Log("commit " + (game != null ? game.Filename : "?") + ": " + status);
-            callback(status, committed);
+            BuiltinSystems.RunOnGameThread(() => callback(status, committed));
         }
     }
 }

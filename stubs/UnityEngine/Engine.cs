@@ -54,6 +54,7 @@ namespace UnityEngine
                 Time.BeginFrame(deltaTime);
                 Input.BeginFrame();
                 SceneManager.ProcessPending();
+                BuiltinSystems.FrameStart();
                 RunStarts();
 
                 s_FixedAccumulator += Time.deltaTime;

@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): the per-frame work of the built-in components (navigation, audio
-// play time, trigger contacts) and the GUI events, for the loop to call.
+// play time, trigger contacts), the GUI events and the plugins' answers for the game thread, for the loop to call.
+using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,6 +10,21 @@ namespace UnityEngine
     {
         // After the FixedUpdate messages of each fixed step.
         internal static void FixedStep() => Physics.UpdateTriggers();
+
+        static readonly ConcurrentQueue<Action> s_GameThread = new ConcurrentQueue<Action>();
+
+        // A plugin's answer, from any thread, for the game thread at the start of the next frame.
+        internal static void RunOnGameThread(Action action) => s_GameThread.Enqueue(action);
+
+        // At the start of each frame, before its Start and Update messages.
+        internal static void FrameStart()
+        {
+            for (int n = s_GameThread.Count; n > 0 && s_GameThread.TryDequeue(out Action action); n--)
+            {
+                try { action(); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+        }
 
         // After the Update messages of each frame.
         internal static void FrameStep()
@@ -19,6 +36,7 @@ namespace UnityEngine
         // With the engine's reset (tests).
         internal static void Reset()
         {
+            s_GameThread.Clear();
             NavMeshAgent.ResetAll();
             AudioSource.ResetAll();
             Physics.ResetTriggers();

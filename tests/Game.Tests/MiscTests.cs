@@ -336,8 +336,8 @@ public class MiscTests
         TestGame.ClearStatic(typeof(CloudSavesManager), "OnCloudSaveSaved");
         TestGame.ClearStatic(typeof(CloudSavesManager), "OnCloudSaveLoaded");
         var results = new List<bool>();
-        int loaded = 0;
-        CloudSavesManager.OnCloudSaveSaved += ok => { lock (results) results.Add(ok); };
+        int loaded = 0, gameThread = Environment.CurrentManagedThreadId, savedOn = 0;
+        CloudSavesManager.OnCloudSaveSaved += ok => { lock (results) results.Add(ok); savedOn = Environment.CurrentManagedThreadId; };
         CloudSavesManager.OnCloudSaveLoaded += () => loaded++;
         NewDevice();
 
@@ -348,8 +348,9 @@ public class MiscTests
         window.m_FailWindow.gameObject.AddComponent<CloseableWindow>();
         window.Show();
         window.SaveToCloud();
-        Assert.True(SpinWait.SpinUntil(() => !window.m_IsInProgress, 5000));
+        Assert.True(SpinWait.SpinUntil(() => { Engine.Step(0.01f); return !window.m_IsInProgress; }, 5000));
         Assert.Equal(new[] { true }, results);
+        Assert.Equal(gameThread, savedOn);
         Assert.False(window.gameObject.activeSelf);
         string cloud = Path.Combine(Application.persistentDataPath, GooglePlayGames.BasicApi.SavedGame.SavedGameClient.FolderName);
         Assert.True(File.Exists(Path.Combine(cloud, "DataCloudSave.bin")));
@@ -359,7 +360,7 @@ public class MiscTests
         Assert.Empty(SaveLoadManager.GetAllChaptersSaves());
         NewDevice();
         new GameObject("CloudSave").AddComponent<CloudSaveBehaviourScript>();
-        Scenes.Run(0.2f);
+        Assert.True(SpinWait.SpinUntil(() => { Engine.Step(0.01f); return results.Count == 2; }, 5000));
         Assert.Equal(1, loaded);
         Assert.Equal(new[] { true, true }, results);
         Assert.Equal(saves, SaveLoadManager.GetAllChaptersSaves().Length);
