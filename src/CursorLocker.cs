@@ -1,6 +1,6 @@
 /*
- * Hides and locks the mouse cursor while a gamepad drives the game. CursorDisabled tells the
- * callers that there is no cursor, so a raycast from the mouse position means nothing. The
+ * CursorDisabled tells the callers that a gamepad drives the game and there is no cursor, so a
+ * raycast from the mouse position means nothing. The
  * instance is looked up in the scene, or made when the scene has none, since callers use it
  * without a null check.
  */
@@ -9,8 +9,6 @@ using UnityEngine;
 public class CursorLocker : MonoBehaviour
 {
     private static CursorLocker m_Instance;
-
-    private bool m_Locked;
 
     public static CursorLocker instance
     {
@@ -31,16 +29,5 @@ public class CursorLocker : MonoBehaviour
     public bool CursorDisabled
     {
         get { return InputService.IsGamepad(); }
-    }
-
-    void Update()
-    {
-        bool locked = CursorDisabled;
-        if (locked != m_Locked)
-        {
-            m_Locked = locked;
-            Cursor.visible = !locked;
-            Cursor.lockState = locked ? CursorLockMode.Locked : CursorLockMode.None;
-        }
     }
 }

@@ -1,6 +1,6 @@
 /*
  * Named strings of the directive view. Each key's value is its string id in the strings files;
- * the ids were not recoverable and use the reserved block 990101+.
+ * they are placeholder ids in the reserved block 990101+.
  */
 public static class MyStrings
 {

@@ -1,7 +1,7 @@
 /*
  * Named strings of the report result and quest log views. Each key's value is its string id in
  * the strings files (LC.T(key) = Localization.Get(id)). report_header shares id 589 with the
- * report window title; the other ids were not recoverable and use the reserved block 990001+.
+ * report window title; the others are placeholder ids in the reserved block 990001+.
  */
 public static class MyTexts
 {

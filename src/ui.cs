@@ -1,6 +1,6 @@
 /*
  * Named strings of the apartment window. Each key's value is its string id in the strings files;
- * the ids were not recoverable and use the reserved block 990201+.
+ * they are placeholder ids in the reserved block 990201+.
  */
 public static class ui
 {

@@ -31,8 +31,7 @@ namespace FullInspector
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public sealed class InspectorMarginAttribute : Attribute
     {
-        public int Margin;
-        public InspectorMarginAttribute(int margin) { Margin = margin; }
+        public InspectorMarginAttribute(int margin) { }
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]

@@ -120,23 +120,14 @@ namespace FullSerializer
         public static string CompressedJson(fsData data)
         {
             var sb = new StringBuilder();
-            Write(sb, data, -1);
+            Write(sb, data);
             return sb.ToString();
         }
 
         public static void CompressedJson(fsData data, TextWriter writer) => writer.Write(CompressedJson(data));
 
-        public static string PrettyJson(fsData data)
+        private static void Write(StringBuilder sb, fsData data)
         {
-            var sb = new StringBuilder();
-            Write(sb, data, 0);
-            return sb.ToString();
-        }
-
-        // indent < 0: compressed output.
-        private static void Write(StringBuilder sb, fsData data, int indent)
-        {
-            int inner = indent < 0 ? -1 : indent + 1;
             if (data == null || data.IsNull) sb.Append("null");
             else if (data.IsBool) sb.Append(data.AsBool ? "true" : "false");
             else if (data.IsInt64) sb.Append(data.AsInt64.ToString(CultureInfo.InvariantCulture));
@@ -149,10 +140,8 @@ namespace FullSerializer
                 for (int i = 0; i < list.Count; i++)
                 {
                     if (i > 0) sb.Append(',');
-                    NewLine(sb, inner);
-                    Write(sb, list[i], inner);
+                    Write(sb, list[i]);
                 }
-                if (list.Count > 0) NewLine(sb, indent);
                 sb.Append(']');
             }
             else
@@ -164,20 +153,12 @@ namespace FullSerializer
                 {
                     if (!first) sb.Append(',');
                     first = false;
-                    NewLine(sb, inner);
                     WriteString(sb, kv.Key);
-                    sb.Append(indent < 0 ? ":" : ": ");
-                    Write(sb, kv.Value, inner);
+                    sb.Append(':');
+                    Write(sb, kv.Value);
                 }
-                if (dict.Count > 0) NewLine(sb, indent);
                 sb.Append('}');
             }
-        }
-
-        private static void NewLine(StringBuilder sb, int indent)
-        {
-            if (indent < 0) return;
-            sb.Append('\n').Append(' ', indent * 4);
         }
 
         private static void WriteDouble(StringBuilder sb, double d)

@@ -6,10 +6,11 @@ using System.Globalization;
 
 namespace UnityEngine.Purchasing
 {
-    // Test-only switch: while Paid is false (always, outside tests) no purchase goes through and no product has a receipt.
+    // Test-only switch, visible to the test assembly alone: while Paid is false (always, outside tests) no purchase goes
+    // through and no product has a receipt.
     public static class StandInStore
     {
-        public static bool Paid;
+        internal static bool Paid;
 
         public const decimal Price = 1.99m;
     }

@@ -14,15 +14,13 @@ namespace Spine.Unity
 
 public class SkeletonDataAsset : ScriptableObject
 {
-    public TextAsset skeletonJSON;
     [NonSerialized] Spine.SkeletonData data;
 
-    // Without a JSON export the skeleton has no slots and no animations of its own (animations then play with
-    // Spine.AnimationState.DefaultDuration).
+    // The skeleton has no slots and no animations of its own (animations play with Spine.AnimationState.DefaultDuration).
     public Spine.SkeletonData GetSkeletonData(bool quiet)
     {
         if (data == null)
-            data = skeletonJSON == null ? new Spine.SkeletonData() : Spine.SkeletonData.ReadJson(skeletonJSON.text);
+            data = new Spine.SkeletonData();
         return data;
     }
 }

@@ -1,8 +1,7 @@
-// Stand-in for the Spine runtime (namespace Spine): skeleton data read from a skeleton's JSON export (slots with
-// their setup attachments, animations with their durations and event keys); nothing is posed or drawn.
+// Stand-in for the Spine runtime (namespace Spine): skeleton data (slots with their setup attachments, animations with
+// their durations and event keys); nothing is posed or drawn.
 using System;
 using System.Collections.Generic;
-using System.Text.Json;
 
 namespace Spine
 {
@@ -81,7 +80,6 @@ namespace Spine
     public class SkeletonData
     {
         public ExposedList<Animation> Animations { get; } = new ExposedList<Animation>();
-        internal readonly List<EventData> Events = new List<EventData>();
         internal readonly List<KeyValuePair<string, string>> Slots = new List<KeyValuePair<string, string>>();
 
         public Animation FindAnimation(string animationName)
@@ -90,73 +88,6 @@ namespace Spine
                 if (Animations.Items[i].name == animationName)
                     return Animations.Items[i];
             return null;
-        }
-
-        internal EventData FindOrAddEvent(string eventName)
-        {
-            var data = Events.Find(e => e.Name == eventName);
-            if (data == null)
-                Events.Add(data = new EventData(eventName));
-            return data;
-        }
-
-        // Reads the parts of a Spine JSON export that the game reaches: "slots" (name, setup "attachment"),
-        // "events" and "animations". An animation lasts until its last keyed "time" anywhere inside it;
-        // its "events" keys become the events AnimationState raises.
-        internal static SkeletonData ReadJson(string json)
-        {
-            var data = new SkeletonData();
-            using var document = JsonDocument.Parse(json);
-            var root = document.RootElement;
-            if (root.TryGetProperty("slots", out var slots))
-            {
-                foreach (var slot in slots.EnumerateArray())
-                {
-                    string attachment = slot.TryGetProperty("attachment", out var a) ? a.GetString() : null;
-                    data.Slots.Add(new KeyValuePair<string, string>(slot.GetProperty("name").GetString(), attachment));
-                }
-            }
-            if (root.TryGetProperty("events", out var events))
-                foreach (var e in events.EnumerateObject())
-                    data.FindOrAddEvent(e.Name);
-            if (root.TryGetProperty("animations", out var animations))
-            {
-                foreach (var entry in animations.EnumerateObject())
-                {
-                    var animation = new Animation(entry.Name, LastKeyTime(entry.Value));
-                    if (entry.Value.TryGetProperty("events", out var keys))
-                    {
-                        foreach (var key in keys.EnumerateArray())
-                        {
-                            float time = key.TryGetProperty("time", out var t) ? t.GetSingle() : 0f;
-                            animation.Keys.Add(new Event(data.FindOrAddEvent(key.GetProperty("name").GetString()), time));
-                        }
-                    }
-                    data.Animations.Add(animation);
-                }
-            }
-            return data;
-        }
-
-        static float LastKeyTime(JsonElement element)
-        {
-            float last = 0f;
-            if (element.ValueKind == JsonValueKind.Object)
-            {
-                foreach (var property in element.EnumerateObject())
-                {
-                    if (property.Name == "time" && property.Value.ValueKind == JsonValueKind.Number)
-                        last = Math.Max(last, property.Value.GetSingle());
-                    else
-                        last = Math.Max(last, LastKeyTime(property.Value));
-                }
-            }
-            else if (element.ValueKind == JsonValueKind.Array)
-            {
-                foreach (var item in element.EnumerateArray())
-                    last = Math.Max(last, LastKeyTime(item));
-            }
-            return last;
         }
     }
 

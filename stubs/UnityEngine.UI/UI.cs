@@ -152,28 +152,23 @@ namespace UnityEngine.UI
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
-        [SerializeField] private float m_MinValue;
         [SerializeField] private float m_MaxValue = 1f;
-        [SerializeField] private bool m_WholeNumbers;
         [SerializeField] private float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, false); } }
         public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, false); } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, false); } }
         public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         public virtual float value
         {
-            get { return m_WholeNumbers ? (float)Math.Round(m_Value) : m_Value; }
+            get { return m_Value; }
             set { Set(value, true); }
         }
 
-        // Clamped to the range (rounded for whole numbers); the event fires only on a change.
+        // Clamped to the range from 0; the event fires only on a change.
         private void Set(float input, bool sendCallback)
         {
-            float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            if (m_WholeNumbers) v = (float)Math.Round(v);
+            float v = Mathf.Clamp(input, 0f, m_MaxValue);
             if (m_Value == v) return;
             m_Value = v;
             if (sendCallback) m_OnValueChanged.Invoke(v);

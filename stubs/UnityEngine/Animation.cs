@@ -32,8 +32,6 @@ namespace UnityEngine
         readonly string m_Name;
         internal AnimatorStateInfo(string name, float length) { m_Name = name ?? ""; this.length = length; }
 
-        public int shortNameHash => Animator.StringToHash(m_Name);
-        public int fullPathHash => Animator.StringToHash("Base Layer." + m_Name);
         public float length { get; }
         public float speed => 1f;
         public float speedMultiplier => 1f;

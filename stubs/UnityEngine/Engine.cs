@@ -122,7 +122,6 @@ namespace UnityEngine
             Input.Reset();
             Random.Reset();
             Screen.Reset();
-            Cursor.Reset();
             Resources.Reset();
             BuiltinSystems.Reset();
             SceneManager.Reset();

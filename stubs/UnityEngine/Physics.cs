@@ -77,7 +77,6 @@ namespace UnityEngine
     // Stand-in: marks a moving body; as in Unity, trigger messages need one on either side of a contact.
     public class Rigidbody : Component
     {
-        public bool isKinematic { get; set; }
     }
 
     public class Collider2D : Behaviour

@@ -31,8 +31,6 @@ namespace UnityEngine.SceneManagement
 
         public int rootCount { get { return m_Data == null ? 0 : m_Data.roots.Count; } }
 
-        public GameObject[] GetRootGameObjects() { return m_Data == null ? new GameObject[0] : m_Data.roots.ToArray(); }
-
         public bool IsValid() { return m_Data != null && m_Data.isLoaded; }
 
         public static bool operator ==(Scene a, Scene b) { return ReferenceEquals(a.m_Data, b.m_Data); }

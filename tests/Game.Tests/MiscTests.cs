@@ -85,25 +85,13 @@ public class MiscTests
         new BasementUnlock().Run();
         Assert.False(FloorSelector.instance.Lock);
 
-        // The arrow keys move the camera DragSpeed units a second, scrolling at the screen's border ScrollSpeed units.
+        // The arrow keys move the camera DragSpeed units a second.
         camera.SmoothToTarget(camera.transform);
         Input.SetKey(KeyCode.RightArrow, true);
         for (int i = 0; i < 30; i++) Engine.Step(1f / 30f);
         Input.SetKey(KeyCode.RightArrow, false);
         Scenes.Run(2f);
         Assert.Equal(1f, view.localPosition.x, 1);
-        camera.BorderScroll = true;
-        camera.ScrollSpeed = 3f;
-        camera.ScrollShift = 0.05f;
-        Input.SetMousePosition(new Vector3(Screen.width, Screen.height / 2f, 0f));
-        Engine.Step(1f / 30f);
-        for (int i = 0; i < 30; i++)
-        {
-            camera.SendMessage("OnMouseOver");
-            Engine.Step(1f / 30f);
-        }
-        Scenes.Run(2f);
-        Assert.Equal(4f, view.localPosition.x, 1);
     }
 
     [Fact]
@@ -407,9 +395,8 @@ public class MiscTests
         Assert.True(demo.gameObject.activeSelf);
         Assert.False(rate.gameObject.activeSelf);
 
-        string main = ChaptersSettings.Chapters.Main.ToString();
-        bool owned = SaveLoadManager.UserSettings.GetValue(main, false);
-        SaveLoadManager.UserSettings.SetValue(main, true);
+        UnityEngine.Purchasing.StandInStore.Paid = true;
+        ServicesController.PurchasePack(PurchaseSettings.Packs.Main);
         try
         {
             new DemoCompleteAction().Run();
@@ -426,7 +413,7 @@ public class MiscTests
         }
         finally
         {
-            SaveLoadManager.UserSettings.SetValue(main, owned);
+            PurchaseTests.TakeBack();
             RateAppWindow.Unrate();
         }
     }

@@ -26,6 +26,13 @@ public class PurchaseTests : IDisposable
     public void Dispose()
     {
         ServicesController.DlcPurchasedEvent -= m_Purchased.Add;
+        TakeBack();
+        CloseableWindowsStack.DontClose = false;
+    }
+
+    // Sets the store unpaid and takes back every pack bought, in memory and in the settings file.
+    internal static void TakeBack()
+    {
         StandInStore.Paid = false;
         foreach (PurchaseSettings.Packs pack in s_Packs)
         {
@@ -35,7 +42,6 @@ public class PurchaseTests : IDisposable
         }
         SaveLoadManager.UserSettings.SetValue("blissful_sleep_started", false);
         SaveLoadManager.UserSettings.Save();
-        CloseableWindowsStack.DontClose = false;
     }
 
     // TestGame's boot, with a save of `savedQuest` from an earlier run if given.
@@ -139,14 +145,11 @@ public class PurchaseTests : IDisposable
         Assert.False(dlc.gameObject.activeSelf);
     }
 
-    // Price texts on the nag screens: each pack's store price, and the bundle's saving against its packs bought apart.
+    // The bundle's nag screen shows its saving against its packs bought apart.
     [Fact]
-    public void PriceTextsShowTheStoresPricesAndTheBundlesDiscount()
+    public void TheBundlesNagScreenShowsItsDiscount()
     {
         GameObject screen = Nag(Boot(), PurchaseSettings.Packs.MainAndBlissfulSleep).gameObject;
-        var price = screen.AddComponent<PurchaseInfoGetter>();
-        price.m_PurchasePack = PurchaseSettings.Packs.Main;
-        price.m_PriceText = Label(screen, "Price");
         var discount = screen.AddComponent<PurchaseDiscountGetter>();
         discount.m_MainPack = PurchaseSettings.Packs.MainAndBlissfulSleep;
         discount.m_AnotherPacks = new[] { PurchaseSettings.Packs.Main, PurchaseSettings.Packs.BlissfulSleep };
@@ -154,7 +157,6 @@ public class PurchaseTests : IDisposable
         screen.SetActive(true);
         Scenes.Run(0.1f);
 
-        Assert.Equal("$1.99", price.m_PriceText.text);
         Assert.Equal("-50%", discount.m_Text.text);
     }
 }

@@ -234,7 +234,7 @@ public class SettingsTests : IDisposable
     }
 
     [Fact]
-    public void J09_EscapeInTheGameClosesTheTopWindowBeforeItOpensThePauseMenu()
+    public void J09_EscapeClosesTheTopWindowBeforeItOpensThePauseMenuExitLeadsToTheMainMenuAndQuitEndsIt()
     {
         TestGame.NewGame(TestGame.Boot(), 0);
         TimeManager clock = BehaviourSingleton<TimeManager>.instance;
@@ -256,5 +256,15 @@ public class SettingsTests : IDisposable
 
         Press(KeyCode.Escape);
         Assert.True(menu.gameObject.activeSelf);
+
+        exit.Show();
+        exit.ExitToMainMenu();
+        Scenes.Run(1f);
+        Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Press(KeyCode.Escape);
+        var confirm = UnityEngine.Object.FindObjectOfType<ExitConfirmationWindow>();
+        Assert.True(confirm != null);
+        confirm.ExitFromGame();
+        Assert.True(Engine.QuitRequested);
     }
 }

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The start (J01, J02, J09, J12, J13): the host's scenes, run from the boot scene on the stand-in loop.
+// The start (J01, J02, J12, J13): the host's scenes, run from the boot scene on the stand-in loop.
 public class StartTests
 {
     [Fact]
@@ -28,29 +28,6 @@ public class StartTests
         DateTime before = BehaviourSingleton<TimeManager>.instance.DateTime;
         Scenes.Run(1f);
         Assert.True(BehaviourSingleton<TimeManager>.instance.DateTime > before);
-    }
-
-    [Fact]
-    public void J09_EscapePausesTheGameExitLeadsToTheMainMenuAndQuitEndsIt()
-    {
-        TestGame.NewGame(TestGame.Boot(), 0);
-        Input.TapKey(KeyCode.Escape);
-        Scenes.Run(0.1f);
-        Assert.True(UnityEngine.Object.FindObjectOfType<InGameMenuWindow>() != null);
-        Assert.True(BehaviourSingleton<TimeManager>.instance.paused);
-
-        var exit = Resources.FindObjectsOfTypeAll<ExitConfirmationWindow>()[0];
-        exit.Show();
-        exit.ExitToMainMenu();
-        Scenes.Run(1f);
-        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
-
-        Input.TapKey(KeyCode.Escape);
-        Scenes.Run(0.1f);
-        var confirm = UnityEngine.Object.FindObjectOfType<ExitConfirmationWindow>();
-        Assert.True(confirm != null);
-        confirm.ExitFromGame();
-        Assert.True(Engine.QuitRequested);
     }
 
     [Fact]

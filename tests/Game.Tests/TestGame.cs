@@ -5,6 +5,9 @@ using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
+// The stand-in engine keeps static state: one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 // The start-up all tests of the host's scenes share: a fresh engine, the game's process-wide state as a new process
 // has it, one data folder a test process, the boot scene run until the main menu, and a new game from there.
 internal static class TestGame
