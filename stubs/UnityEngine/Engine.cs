@@ -233,7 +233,7 @@ namespace UnityEngine
             return m == null ? null : InvokeSafe(target, m, null);
         }
 
-        static void Safe(Action a)
+        internal static void Safe(Action a)
         {
             try { a(); }
             catch (Exception e) { Debug.LogException(e); }

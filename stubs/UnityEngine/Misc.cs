@@ -108,11 +108,9 @@ namespace UnityEngine
     {
         public static GUISkin skin { get; set; } = new GUISkin();
 
-        static string s_Focused = "";
-
         public static void Label(Rect position, string text) { }
         public static void Label(Rect position, string text, GUIStyle style) { }
-        public static void FocusControl(string name) => s_Focused = name ?? "";
+        public static void FocusControl(string name) { }
     }
 
     public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8 }

@@ -20,10 +20,7 @@ namespace UnityEngine
         internal static void FrameStart()
         {
             for (int n = s_GameThread.Count; n > 0 && s_GameThread.TryDequeue(out Action action); n--)
-            {
-                try { action(); }
-                catch (Exception e) { Debug.LogException(e); }
-            }
+                Engine.Safe(action);
         }
 
         // After the Update messages of each frame.

@@ -58,10 +58,13 @@ namespace UnityEngine
             s_Width = 1920;
             s_Height = 1080;
             s_FullScreen = true;
-            if (File.Exists(SavedPath))
+            string path = SavedPath;
+            if (File.Exists(path))
             {
-                string[] saved = File.ReadAllText(SavedPath).Split(' ');
-                SetResolution(int.Parse(saved[0]), int.Parse(saved[1]), bool.Parse(saved[2]));
+                string[] saved = File.ReadAllText(path).Split(' ');
+                s_Width = int.Parse(saved[0]);
+                s_Height = int.Parse(saved[1]);
+                s_FullScreen = bool.Parse(saved[2]);
             }
             sleepTimeout = SleepTimeout.SystemSetting;
             orientation = ScreenOrientation.LandscapeLeft;
