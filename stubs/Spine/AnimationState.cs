@@ -1,5 +1,5 @@
 // Stand-in for the Spine runtime (namespace Spine): animation tracks whose time advances with Update; Apply raises
-// the keyed events and a Complete each time a track's animation reaches its end.
+// a Complete each time a track's animation reaches its end (no events are keyed).
 using System.Collections.Generic;
 
 namespace Spine
@@ -31,7 +31,6 @@ namespace Spine
 
         readonly SkeletonData data;
         readonly List<TrackEntry> tracks = new List<TrackEntry>();
-        readonly ExposedList<Event> events = new ExposedList<Event>();
 
         public AnimationState(SkeletonData data) { this.data = data; }
 
@@ -99,13 +98,6 @@ namespace Spine
                     continue;
                 float last = entry.LastTime, time = entry.Time, duration = entry.Animation.Duration;
                 entry.LastTime = time;
-
-                events.Count = 0;
-                entry.Animation.Apply(skeleton, last, time, entry.Loop, events);
-                var raised = new Event[events.Count];
-                System.Array.Copy(events.Items, raised, events.Count);
-                foreach (var e in raised)
-                    Event?.Invoke(this, i, e);
 
                 bool completed = entry.Loop && duration > 0f
                     ? (int)(time / duration) > (int)(System.Math.Max(last, 0f) / duration)

@@ -1,7 +1,6 @@
-// Stand-in for the Spine runtime (namespace Spine): skeleton data (slots with their setup attachments, animations with
-// their durations and event keys); nothing is posed or drawn.
+// Stand-in for the Spine runtime (namespace Spine): skeleton data with no slots and no animations of its own; nothing
+// is posed or drawn.
 using System;
-using System.Collections.Generic;
 
 namespace Spine
 {
@@ -41,7 +40,6 @@ namespace Spine
         // Public field: callers read `animation.name`.
         public string name;
         internal readonly float Duration;
-        internal readonly List<Event> Keys = new List<Event>();
 
         internal Animation(string name, float duration)
         {
@@ -49,38 +47,15 @@ namespace Spine
             Duration = duration;
         }
 
-        // Collects the events keyed in (lastTime, time]; a looping animation wraps both times into one cycle.
-        // Bone and slot timelines are not modelled, so the pose itself is left alone.
+        // No timelines are modelled (bones, slots or event keys), so the pose is left alone and no event is collected.
         public void Apply(Skeleton skeleton, float lastTime, float time, bool loop, ExposedList<Event> events)
         {
-            if (events == null)
-                return;
-            if (loop && Duration > 0f)
-            {
-                time %= Duration;
-                if (lastTime > 0f)
-                    lastTime %= Duration;
-                if (lastTime > time)
-                {
-                    Collect(lastTime, Duration, events);
-                    lastTime = -1f;
-                }
-            }
-            Collect(lastTime, time, events);
-        }
-
-        void Collect(float after, float upTo, ExposedList<Event> events)
-        {
-            foreach (var key in Keys)
-                if (key.Time > after && key.Time <= upTo)
-                    events.Add(key);
         }
     }
 
     public class SkeletonData
     {
         public ExposedList<Animation> Animations { get; } = new ExposedList<Animation>();
-        internal readonly List<KeyValuePair<string, string>> Slots = new List<KeyValuePair<string, string>>();
 
         public Animation FindAnimation(string animationName)
         {
@@ -137,8 +112,6 @@ namespace Spine
         public Skeleton(SkeletonData data)
         {
             Data = data;
-            foreach (var slot in data.Slots)
-                drawOrder.Add(new Slot { attachment = slot.Value == null ? null : new RegionAttachment(slot.Value) });
         }
 
         public SkeletonData Data { get; }
