@@ -124,7 +124,7 @@ public sealed class Directives : BehaviourSingleton<Directives>, SaveLoadHandler
 
 	public bool IsItemForbidden( InventoryItemBase item ) 
 	{
-		return this.activeDirectives().SelectMany( d => d.ForbiddenObjects).Any(  o => o.Object.name.Equals( item.name ) );
+		return this.activeDirectives().Where( d => d.ForbiddenObjects != null ).SelectMany( d => d.ForbiddenObjects).Any(  o => o.Object.name.Equals( item.name ) );
 	}
 
 	public bool IsActionForbidden( NPCAction action )
@@ -134,7 +134,7 @@ public sealed class Directives : BehaviourSingleton<Directives>, SaveLoadHandler
 		for (int i = 0; i < directives.Length; ++i) 
 		{
 			var actions = directives[i].ForbiddenActions;
-			for ( int j = 0; j < actions.Length; ++j)
+			for ( int j = 0; actions != null && j < actions.Length; ++j)
 			{
 				if ( name.Equals( actions[j].Action.name ) ) 
 				{

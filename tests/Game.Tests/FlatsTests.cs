@@ -438,5 +438,11 @@ public class FlatsTests
         Assert.False(decree.gameObject.activeSelf);
         Assert.Equal(8, Directives.instance.GenerateNextNumber());
         Assert.Equal("Directive No. 7", book.m_DirectivesList.GetComponentInChildren<DirectiveView>().m_Header1.text);
+        // A decree that forbids only actions, then only objects.
+        var objects = decree.ForbiddenObjects;
+        decree.ForbiddenObjects = null;
+        Assert.False(Directives.instance.IsItemForbidden(radio));
+        (decree.ForbiddenObjects, decree.ForbiddenActions) = (objects, null);
+        Assert.False(Directives.instance.IsActionForbidden(sing));
     }
 }
