@@ -104,7 +104,7 @@ public abstract class BaseRaportView : MonoBehaviour
 		{
             if (item.Action != null)
             {
-                var action = directive.ForbiddenActions.FirstOrDefault(a => a.Action.Equals(item.Action));
+                var action = directive.ForbiddenActions == null ? null : directive.ForbiddenActions.FirstOrDefault(a => a.Action.Equals(item.Action));
                 if (action != null)
                 {
                     result = directive;
@@ -113,7 +113,7 @@ public abstract class BaseRaportView : MonoBehaviour
             }
             if(item.Item != null)
             {
-                var t = directive.ForbiddenObjects.FirstOrDefault(i => item.Item.name.Equals(i.Object.name));
+                var t = directive.ForbiddenObjects == null ? null : directive.ForbiddenObjects.FirstOrDefault(i => item.Item.name.Equals(i.Object.name));
                 if(t != null)
                 {
                     result = directive;

@@ -70,7 +70,7 @@ public sealed class Directive : fiStateBehaviour
 
 	public bool IsForbidden( InventoryItemBase item ) 
 	{
-		for ( int i = 0; i < ForbiddenObjects.Length; ++i) 
+		for ( int i = 0; ForbiddenObjects != null && i < ForbiddenObjects.Length; ++i) 
 		{
 			if ( ForbiddenObjects[i].Object.Compare( item ) ) 
 			{
@@ -81,7 +81,7 @@ public sealed class Directive : fiStateBehaviour
 	}
 
 	public bool IsForbidden( NPCAction action ) {
-		for ( int i = 0; i < ForbiddenActions.Length; ++i) 
+		for ( int i = 0; ForbiddenActions != null && i < ForbiddenActions.Length; ++i) 
 		{
 			if ( ForbiddenActions[i].Action.Equals( action ) ) 
 			{

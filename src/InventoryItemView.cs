@@ -151,7 +151,7 @@ public class InventoryItemView : MonoBehaviour, IGamepadSelectable, IPulseImage
 		{
 			foreach (var item in _objects)
 			{
-				foreach (var obj in (item as Directive).ForbiddenObjects)
+				foreach (var obj in (item as Directive).ForbiddenObjects ?? new Directive.ForbiddenObject[0])
 				{
 					if (obj.Object.name.Equals(this.item.name))
 					{

@@ -153,7 +153,7 @@ public class Raport
 
                     if (item.Action != null)
                     {
-                        var action = d.ForbiddenActions.FirstOrDefault(a => a.Action.name.Equals(item.Action.name));
+                        var action = d.ForbiddenActions == null ? null : d.ForbiddenActions.FirstOrDefault(a => a.Action.name.Equals(item.Action.name));
                         if (action == null)
                         {
                             checkResult = false;
@@ -163,7 +163,7 @@ public class Raport
 
                     if (item.Item != null)
                     {
-                        var forbiddenObject = d.ForbiddenObjects.FirstOrDefault(i => item.Item.name.Equals(i.Object.name));
+                        var forbiddenObject = d.ForbiddenObjects == null ? null : d.ForbiddenObjects.FirstOrDefault(i => item.Item.name.Equals(i.Object.name));
                         if (forbiddenObject == null)
                         {
                             checkResult = false;
