@@ -1,6 +1,7 @@
 using FullInspector;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -119,7 +120,7 @@ public class SetAnimatorParams : QuestAction
                 else if (p.type == AnimatorControllerParameterType.Int)
                     Animator.SetInteger(p.name, int.Parse(value));
                 else if (p.type == AnimatorControllerParameterType.Float)
-                    Animator.SetFloat(p.name, float.Parse(value));
+                    Animator.SetFloat(p.name, float.Parse(value, CultureInfo.InvariantCulture));
             }
         });
     }

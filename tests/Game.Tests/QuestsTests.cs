@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using BehaviourMachine;
@@ -230,11 +231,15 @@ public class QuestsTests
     public void J27_AQuestActivatesAdvancesPaysAndLeadsToTheNextInTheBookAndTheLog()
     {
         Quest[] quests = null;
+        Animator sign = null;
         var phone = new AnswerPhoneCondition();
         Player player = Game(m =>
         {
             quests = Machine(m, phone, new AnswerPhoneCondition());
             quests[0].ActivateActions = new QuestAction[] { new AddItemToInventory { Item = World.Item<InventoryItem>("key") } };
+            sign = new GameObject("Sign").AddComponent<Animator>();
+            sign.AddParameter("speed", AnimatorControllerParameterType.Float);
+            quests[1].ActivateActions = new QuestAction[] { new SetAnimatorParams { Animator = sign, Params = new Dictionary<string, string> { { "speed", "0.5" } } } };
             quests[0].Completions[0].ChangeMoney = 500;
             quests[0].Completions[0].ChangeStatePoints = 5;
         });
@@ -249,9 +254,14 @@ public class QuestsTests
         Assert.Contains(SaveLoadManager.GetSaves(), save => save.name == "$$Quest0");
         int money = Funds.instance.Money, points = Funds.instance.StatePoints;
 
+        // On a machine whose locale writes a decimal comma.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         QuestManager.instance.InvokeCondition<AnswerPhoneCondition>();
         Scenes.Run(0.2f);
+        CultureInfo.CurrentCulture = culture;
         Assert.True(phone.complete && quests[0].complete);
+        Assert.Equal(0.5f, sign.GetFloat("speed"));
         Assert.Equal(money + 500, Funds.instance.Money);
         Assert.Equal(points + 5, Funds.instance.StatePoints);
         Assert.True(quests[1].enabled && quests[1].active);
