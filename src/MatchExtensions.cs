@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 public static class MatchExtensions
@@ -11,6 +12,6 @@ public static class MatchExtensions
 	public static float GetFloatValue(this Match match, int group, float defaultValue = 0.0f)
 	{
 		float result;
-		return float.TryParse(match.GetStringValue(group), out result) ? result : defaultValue;
+		return float.TryParse(match.GetStringValue(group), NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
 	}
 }
