@@ -72,7 +72,7 @@ public abstract class Condition
                 conditionMethod = conditionType.GetMethod("CheckCondition",types);
             }
             else
-                conditionMethod = conditionType.GetMethod("CheckCondition");
+                conditionMethod = conditionType.GetMethod("CheckCondition", Type.EmptyTypes);
 
             if (conditionMethod == null)
             {

@@ -288,13 +288,14 @@ public class QuestsTests
         var door = new DoorBreakCondition();
         var sell = new SellItemToDealer();
         var later = new AnswerPhoneCondition();
+        var info = new FindInfoCondition();
         Game(m =>
         {
             quests = Machine(m, new AnswerPhoneCondition(), later, new AnswerPhoneCondition());
             World.Set(sell, "Item", World.Item<InventoryItem>("vodka"));
             quests[0].Completions = new[]
             {
-                new QuestCompletion { CompleteConditions = new QuestCondition[] { phone, door }, ChangeMoney = 100 },
+                new QuestCompletion { CompleteConditions = new QuestCondition[] { phone, door, info }, ChangeMoney = 100 },
                 new QuestCompletion { CompleteConditions = new QuestCondition[] { sell }, ChangeMoney = 300 },
             };
             quests[0].OnValidate();
@@ -304,9 +305,10 @@ public class QuestsTests
 
         QuestManager.instance.InvokeCondition<AnswerPhoneCondition>();
         QuestManager.instance.InvokeCondition<SellItemToDealer>(World.Item<InventoryItem>("bread"));
+        QuestManager.instance.InvokeCondition<FindInfoCondition>();
         Scenes.Run(0.1f);
         Assert.True(phone.complete && quests[0].active);
-        Assert.False(later.complete || sell.complete || door.complete);
+        Assert.False(later.complete || sell.complete || door.complete || info.complete);
 
         QuestManager.instance.InvokeCondition<SellItemToDealer>(World.Item<InventoryItem>("vodka"));
         Scenes.Run(0.1f);
