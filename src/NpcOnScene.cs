@@ -1,8 +1,9 @@
 /*
- * Scans the scene on each event and passes when the number of NPC-to-entry matches equals the
- * length of NpcData, so an empty array always passes.
+ * Scans the scene on each event and passes when every entry of NpcData has an NPC on the scene
+ * (two NPCs of one entry count once), so an empty array always passes.
  */
 using System.Collections.Generic;
+using System.Linq;
 //Проверка наличие нужных НПЦ на сцене
 internal class NpcOnScene : QuestCondition
 {
@@ -13,9 +14,8 @@ internal class NpcOnScene : QuestCondition
         int count = 0;
         IEnumerable<Npc> allNpcOnScene = Misc.GetAllObjectsInScene<Npc>();
         for (int i = 0; i < NpcData.Length; i++)
-            foreach (Npc npc in allNpcOnScene)
-                if (npc.Data.Equals(NpcData[i]))
-                    count++;
+            if (allNpcOnScene.Any(npc => npc.Data.Equals(NpcData[i])))
+                count++;
 
         return NpcData.Length == count;
     }
