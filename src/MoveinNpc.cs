@@ -14,12 +14,17 @@ public class MoveinNpc : QuestAction
 		Npc[] npcs = Npc.GetAllNpcs();
 		if(OwnerU != null)
 		{
-			owned = npcs.FirstOrDefault(n => n.Data.Equals(OwnerU)).apartment;
+			owned = npcs.Where(n => n.Data.Equals(OwnerU)).Select(n => n.apartment).FirstOrDefault();
 		} else if(ApartmentU != null)
 		{
 			owned = Apartment.GetAllApartments().FirstOrDefault(a => a.m_Settings.Equals(ApartmentU));
 		}
 		Npc candidate = npcs.FirstOrDefault(n => n.Data.Equals(Candidate));
+		if(owned == null || candidate == null)
+		{
+			Debug.LogError("can't find npc or apartment");
+			return;
+		}
 		if(Force)
 		{
 			candidate.ForceRent(owned);
