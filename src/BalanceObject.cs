@@ -21,7 +21,7 @@ public class BalanceObject : BaseScriptableObject
 
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return name.GetHashCode();
     }
 
     public static bool operator ==(BalanceObject a, BalanceObject b)
