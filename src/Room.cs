@@ -6,7 +6,7 @@ public class Room: MonoBehaviour
 	Apartment m_Apartment;
 
 	bool m_PlayerWithin;
-    bool m_NpcWithin;
+    int m_NpcWithin;
 
     bool m_PlayerSpy;
 
@@ -27,7 +27,7 @@ public class Room: MonoBehaviour
 
     public bool IsNpcWithin()
     {
-        return m_NpcWithin;
+        return m_NpcWithin > 0;
     }
 
 	public bool Contains(Vector3 p)
@@ -49,7 +49,7 @@ public class Room: MonoBehaviour
 	{
         if (other.CompareTag("NPC"))
         {
-            m_NpcWithin = true;
+            m_NpcWithin++;
         }
 
         if (other.CompareTag ("Player") && !m_PlayerSpy && !m_PlayerWithin) 
@@ -63,7 +63,7 @@ public class Room: MonoBehaviour
 	{
         if (other.CompareTag("NPC"))
         {
-            m_NpcWithin = false;
+            m_NpcWithin--;
         }
 
         if (other.CompareTag ("Player") && !m_PlayerSpy && m_PlayerWithin) 
