@@ -441,8 +441,8 @@ public class FlatsTests
         // A decree that forbids only actions, then only objects.
         var objects = decree.ForbiddenObjects;
         decree.ForbiddenObjects = null;
-        Assert.False(Directives.instance.IsItemForbidden(radio));
+        Assert.False(Directives.instance.IsItemForbidden(radio) || decree.IsForbidden(radio));
         (decree.ForbiddenObjects, decree.ForbiddenActions) = (objects, null);
-        Assert.False(Directives.instance.IsActionForbidden(sing));
+        Assert.False(Directives.instance.IsActionForbidden(sing) || decree.IsForbidden(sing));
     }
 }
