@@ -445,7 +445,7 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 		if(IsAutoZoom()) return;
 
 		Vector3 v3 = CameraObj.ScreenToViewportPoint (Input.mousePosition);
-		float temp = ScrollSpeed + Time.deltaTime;
+		float temp = ScrollSpeed * Time.deltaTime;
 		float x = 0f;
 		float y = 0f;
 

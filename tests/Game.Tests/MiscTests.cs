@@ -85,13 +85,25 @@ public class MiscTests
         new BasementUnlock().Run();
         Assert.False(FloorSelector.instance.Lock);
 
-        // The arrow keys move the camera DragSpeed units a second.
+        // The arrow keys move the camera DragSpeed units a second, scrolling at the screen's border ScrollSpeed units.
         camera.SmoothToTarget(camera.transform);
         Input.SetKey(KeyCode.RightArrow, true);
         for (int i = 0; i < 30; i++) Engine.Step(1f / 30f);
         Input.SetKey(KeyCode.RightArrow, false);
         Scenes.Run(2f);
         Assert.Equal(1f, view.localPosition.x, 1);
+        camera.BorderScroll = true;
+        camera.ScrollSpeed = 3f;
+        camera.ScrollShift = 0.05f;
+        Input.SetMousePosition(new Vector3(Screen.width, Screen.height / 2f, 0f));
+        Engine.Step(1f / 30f);
+        for (int i = 0; i < 30; i++)
+        {
+            camera.SendMessage("OnMouseOver");
+            Engine.Step(1f / 30f);
+        }
+        Scenes.Run(2f);
+        Assert.Equal(4f, view.localPosition.x, 1);
     }
 
     [Fact]
