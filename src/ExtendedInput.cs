@@ -130,7 +130,7 @@ public class ExtendedInput : BehaviourSingleton<ExtendedInput>
 
     private bool HasDrag()
     {
-        return Vector3.Distance(m_MouseDownPosition, Input.mousePosition) > EventSystem.current.pixelDragThreshold;
+        return Vector3.Distance(m_MouseDownPosition, Input.mousePosition) > (EventSystem.current ? EventSystem.current.pixelDragThreshold : 0);
     }
 
     private void ProcessMouseUp()

@@ -218,7 +218,7 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 
 		} else if(Input.GetKey(KB.KC(KB.KeyTypes.CameraDrag))) {
 			// check if the current mouse position is way off the initial mouse position
-			if(Vector3.Distance (m_MouseDownPosition, Input.mousePosition) < EventSystem.current.pixelDragThreshold) {
+			if(Vector3.Distance (m_MouseDownPosition, Input.mousePosition) < (EventSystem.current ? EventSystem.current.pixelDragThreshold : 0)) {
 				// Do nothing :O
 			} else if(m_StartDrag) { // If the user was pressed the mouse on top of the object
 				CameraDarg (m_MouseDownPosition - Input.mousePosition);

@@ -104,6 +104,16 @@ public class MiscTests
         }
         Scenes.Run(2f);
         Assert.Equal(4f, view.localPosition.x, 1);
+
+        // With no event system the drag key still drags the camera: a screen's width is half a unit here.
+        UnityEngine.Object.DestroyImmediate(UnityEngine.EventSystems.EventSystem.current.gameObject);
+        Input.SetKey(KB.KC(KB.KeyTypes.CameraDrag), true);
+        Engine.Step(1f / 30f);
+        Input.SetMousePosition(new Vector3(0f, Screen.height / 2f, 0f));
+        Engine.Step(1f / 30f);
+        Input.SetKey(KB.KC(KB.KeyTypes.CameraDrag), false);
+        Scenes.Run(2f);
+        Assert.Equal(4.5f, view.localPosition.x, 1);
     }
 
     [Fact]
