@@ -10,7 +10,7 @@ public class GamepadUIController : BehaviourSingleton<GamepadUIController>
     private static void ActivateRSGuide()
     {
         Func<BubbleController, bool> isInteractable = bubbleController => bubbleController.IsInteractive() && bubbleController.IsClickable();
-        IconsLayer.instance.GetComponentsInChildren<BubbleController>().Modify(b => b.m_GamepadGuide.GetComponentInChildren<GamepadGuide>().Show(isInteractable(b), true, false));
+        IconsLayer.instance.GetComponentsInChildren<BubbleController>().Modify(b => b.m_GamepadGuide.GetComponentInChildren<GamepadGuide>(true).Show(isInteractable(b), true, false));
     }
 
     public bool IsSceneUIBlocked()
