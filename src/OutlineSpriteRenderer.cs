@@ -181,6 +181,11 @@ public class OutlineSpriteRenderer : MonoBehaviour
 					{
 						if (!(childRenderer.sharedMaterials[m] == null) && !(childRenderer.sharedMaterials[m].mainTexture == null))
 						{
+							if (bufferIndex == this.m_MaskMaterialsBuffer.Length)
+							{
+								Array.Resize(ref this.m_MaskMaterialsBuffer, bufferIndex + 1);
+								this.m_MaskMaterialsBuffer[bufferIndex] = new Material(this.GreenMaskShader);
+							}
 							this.m_MaskMaterialsBuffer[bufferIndex].mainTexture = childRenderer.sharedMaterials[m].mainTexture;
 							commandBuffer.DrawRenderer(childRenderer, this.m_MaskMaterialsBuffer[bufferIndex++], m);
 						}
