@@ -74,7 +74,7 @@ public class ExtendedInput : BehaviourSingleton<ExtendedInput>
         }
         else if (Input.GetMouseButtonUp(0))
         {
-            if (!HasDrag())
+            if (!HasDrag() && m_LongPressCounter.InProgress())
             {
                 if (OnMouseClick != null)
                 {

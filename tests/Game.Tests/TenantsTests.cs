@@ -298,11 +298,11 @@ public class TenantsTests : IDisposable
     }
 
     // A mouse click (press, release) on the object's place on the screen.
-    static void Click(Component target)
+    static void Click(Component target, float hold = 0.05f)
     {
         Input.SetMousePosition(Camera.main.WorldToScreenPoint(target.transform.position));
         Input.SetMouseButton(0, true);
-        Scenes.Run(0.05f);
+        Scenes.Run(hold);
         Input.SetMouseButton(0, false);
         Scenes.Run(0.05f);
     }
@@ -455,6 +455,9 @@ public class TenantsTests : IDisposable
         player.inventory.Add(repair.Item, 1);
         Scenes.Run(0.1f);
 
+        // Held past the long-press delay, the press is no click.
+        Click(wardrobe, 1f);
+        Assert.Empty(Menu());
         Click(wardrobe);
         Assert.Equal(2, Menu().Length);
         Assert.False(Button(repair).interactable);
