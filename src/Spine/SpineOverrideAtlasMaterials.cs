@@ -4,8 +4,9 @@
  * the draw order length changes. Each attachment that has a renderer object gets a fresh
  * AtlasRegion whose page holds either the material listed for the attachment's name in
  * _materialOverrides or _originalMaterial. Later calls reapply the cached regions only when
- * _updateEachFrame is set. The get and set helpers cover region, mesh and skinned mesh attachments
- * alike.
+ * _updateEachFrame is set, each to the attachment it was built for; another attachment now at that
+ * position gets a region of its own. The get and set helpers cover region, mesh and skinned mesh
+ * attachments alike.
  */
 using UnityEngine;
 using Spine;
@@ -36,6 +37,8 @@ namespace Spine
         public class AttachmentOverride
         {
             public int AttachmentIndex;
+
+            public Attachment Attachment;
 
             public AtlasRegion OverrideAtlasRegion;
         }
@@ -89,22 +92,22 @@ namespace Spine
                 // rebuild branch the slot is skipped before its name is read.
                 Attachment attachment = slot.attachment;
 
-                if( !tooFewOverrides )
+                if( !tooFewOverrides && _attachmentOverrides[i]?.Attachment == attachment )
                 {
                     //no change
                     if( _attachmentOverrides[i] == null )
                     {
                         continue;
                     }
-                    // Cached regions go by index, so the attachment now at position i receives the
-                    // region built for position i.
+                    // The attachment now at position i is the one its cached region was built for; a
+                    // draw-order change or a swapped attachment takes the rebuild branch instead.
                     SetAttachmentRendererObject( attachment, _attachmentOverrides[i].OverrideAtlasRegion );
                 }
                 else
                 {
                     object rendererObject = GetAttachmentRendererObject( attachment );
                     // Null for an empty slot, an unknown attachment type, or a mesh attachment
-                    // while renderMeshes is off; such positions keep a null cache entry.
+                    // while renderMeshes is off; such a position's cache entry stays as it is.
                     if( rendererObject == null )
                     {
                         //no change
@@ -123,6 +126,7 @@ namespace Spine
                     overrideAtlasRegion.page.rendererObject = overrideMaterial;
 
                     _attachmentOverrides[i] = new AttachmentOverride();
+                    _attachmentOverrides[i].Attachment = attachment;
                     _attachmentOverrides[i].OverrideAtlasRegion = overrideAtlasRegion;
 
                     SetAttachmentRendererObject( attachment, overrideAtlasRegion );
