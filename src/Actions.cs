@@ -10,7 +10,7 @@ public static class Actions
 	public static IEnumerator Rotate(this Transform transform, Vector3 eulerAngles, float time, Space relativeTo, CompleteDelegate complete = null)
 	{
 		Quaternion startQuaternion = transform.rotation;
-		Quaternion endQuaternion = transform.rotation * Quaternion.Euler(eulerAngles);
+		Quaternion endQuaternion = relativeTo == Space.Self ? transform.rotation * Quaternion.Euler(eulerAngles) : Quaternion.Euler(eulerAngles) * transform.rotation;
 
 		float timer = 0;
 		while(transform.rotation != endQuaternion)
