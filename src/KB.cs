@@ -46,6 +46,10 @@ public static class KB
         KeyCode.Mouse0,
         KeyCode.Mouse1,
         KeyCode.Mouse2, 
+        KeyCode.Mouse3,
+        KeyCode.Mouse4,
+        KeyCode.Mouse5,
+        KeyCode.Mouse6,
     };
 
     public static KeyCode KC(KeyTypes type)
