@@ -319,7 +319,7 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 				}
 				var delta = (deltaScroll + PinchDelta()) * ZoomPower;
 				
-				MoveByZ (delta, m_Target != null ? m_Target.position : Input.mousePosition);
+				MoveByZ (delta, m_Target != null ? CameraObj.WorldToScreenPoint (m_Target.position) : Input.mousePosition);
 				PlayerActionsUI.instance.Hide();
 			}
 		}
