@@ -100,7 +100,7 @@ public class OutlineSpriteRenderer : MonoBehaviour
 				this.m_Direction = -1;
 			}
 			this.m_CurrentTime += Time.unscaledDeltaTime * (float)this.m_Direction;
-			this.m_OutlineMaterial.SetColor("_SelectionColor", Color.Lerp(this.ColorMin, this.ColorMax, this.m_CurrentTime));
+			this.m_OutlineMaterial.SetColor("_SelectionColor", Color.Lerp(this.ColorMin, this.ColorMax, this.m_CurrentTime / this.Seconds));
 		}
 	}
 
