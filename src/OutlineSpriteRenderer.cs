@@ -100,7 +100,7 @@ public class OutlineSpriteRenderer : MonoBehaviour
 				this.m_Direction = -1;
 			}
 			this.m_CurrentTime += Time.unscaledDeltaTime * (float)this.m_Direction;
-			this.m_OutlineMaterial.SetColor("_SelectionColor", Color.Lerp(this.ColorMin, this.ColorMax, this.m_CurrentTime));
+			this.m_OutlineMaterial.SetColor("_SelectionColor", Color.Lerp(this.ColorMin, this.ColorMax, this.m_CurrentTime / this.Seconds));
 		}
 	}
 
@@ -181,6 +181,11 @@ public class OutlineSpriteRenderer : MonoBehaviour
 					{
 						if (!(childRenderer.sharedMaterials[m] == null) && !(childRenderer.sharedMaterials[m].mainTexture == null))
 						{
+							if (bufferIndex == this.m_MaskMaterialsBuffer.Length)
+							{
+								Array.Resize(ref this.m_MaskMaterialsBuffer, bufferIndex + 1);
+								this.m_MaskMaterialsBuffer[bufferIndex] = new Material(this.GreenMaskShader);
+							}
 							this.m_MaskMaterialsBuffer[bufferIndex].mainTexture = childRenderer.sharedMaterials[m].mainTexture;
 							commandBuffer.DrawRenderer(childRenderer, this.m_MaskMaterialsBuffer[bufferIndex++], m);
 						}

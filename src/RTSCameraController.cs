@@ -218,7 +218,7 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 
 		} else if(Input.GetKey(KB.KC(KB.KeyTypes.CameraDrag))) {
 			// check if the current mouse position is way off the initial mouse position
-			if(Vector3.Distance (m_MouseDownPosition, Input.mousePosition) < EventSystem.current.pixelDragThreshold) {
+			if(Vector3.Distance (m_MouseDownPosition, Input.mousePosition) < (EventSystem.current ? EventSystem.current.pixelDragThreshold : 0)) {
 				// Do nothing :O
 			} else if(m_StartDrag) { // If the user was pressed the mouse on top of the object
 				CameraDarg (m_MouseDownPosition - Input.mousePosition);
@@ -319,7 +319,7 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 				}
 				var delta = (deltaScroll + PinchDelta()) * ZoomPower;
 				
-				MoveByZ (delta, m_Target != null ? m_Target.position : Input.mousePosition);
+				MoveByZ (delta, m_Target != null ? CameraObj.WorldToScreenPoint (m_Target.position) : Input.mousePosition);
 				PlayerActionsUI.instance.Hide();
 			}
 		}
@@ -445,7 +445,7 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 		if(IsAutoZoom()) return;
 
 		Vector3 v3 = CameraObj.ScreenToViewportPoint (Input.mousePosition);
-		float temp = ScrollSpeed + Time.deltaTime;
+		float temp = ScrollSpeed * Time.deltaTime;
 		float x = 0f;
 		float y = 0f;
 
