@@ -578,8 +578,7 @@ public class Npc : BaseBehavior, IPointerDownHandler, IPointerUpHandler, IPointe
 		{
 			foreach (KeyValuePair<InventoryItemBase, int> it in this.Job.SaleItems)
 			{
-				SaleItems.Add(it.Key);
-				SaleItems.First().count = it.Value;
+				SaleItems.Add(it.Key).count = it.Value;
 			}
 		}
 
@@ -1755,7 +1754,9 @@ public class Npc : BaseBehavior, IPointerDownHandler, IPointerUpHandler, IPointe
                 Npc settler = _collider.GetComponent<Npc>();
                 if (settler.Dead)
                 {
-                    ForceApplyAction(GameSettings.instance.m_CryAction, Misc.GetNearestValid(settler.transform.GetComponentsInChildren<WayPoint>(), transform.position, this).transform);
+                    WayPoint waypoint = Misc.GetNearestValid(settler.transform.GetComponentsInChildren<WayPoint>(), transform.position, this);
+                    if (waypoint)
+                        ForceApplyAction(GameSettings.instance.m_CryAction, waypoint.transform);
                     m_ReactionWaitTime = ReactionWaitTime;
                 }
             }
@@ -1821,7 +1822,7 @@ public class Npc : BaseBehavior, IPointerDownHandler, IPointerUpHandler, IPointe
                 CustomEffect.transform.localPosition = Vector3.zero;
                 CustomEffect.transform.localRotation = Quaternion.identity;
 
-                CustomEffect.transform.localScale = new Vector3(Math.Sign(m_Animator.transform.localScale.x),1,1);
+                CustomEffect.transform.localScale = new Vector3(m_Animator ? Math.Sign(m_Animator.transform.localScale.x) : 1,1,1);
             }
 		}
 		else if (m_Animator)

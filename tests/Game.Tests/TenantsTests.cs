@@ -338,6 +338,56 @@ public class TenantsTests : IDisposable
     }
 
     [Fact]
+    public void ATenantsJobStocksEachSaleItemWithItsOwnCount()
+    {
+        World.Game();
+        var job = World.Asset<Job>("Seller");
+        InventoryItem cup = World.Item<InventoryItem>("cup"), tea = World.Item<InventoryItem>("tea");
+        job.SaleItems[cup] = 3;
+        job.SaleItems[tea] = 5;
+        Npc npc = World.Tenant(World.Flat("Flat16j"), "Gleb", 0f, job: job);
+        npc.SaleItems.Add(tea);  // as a quest's AddNpcSaleItem gives it before the tenant starts
+
+        Scenes.Run(0.1f);
+        Assert.Equal(3, npc.SaleItems.Find("cup").count);
+        Assert.Equal(5, npc.SaleItems.Find("tea").count);
+    }
+
+    [Fact]
+    public void ATenantWhoSeesADeadNeighbourWithNoWaypointGoesOnWithItsActions()
+    {
+        World.Game();
+        Apartment flat = World.Flat("Flat16d");
+        NPCAction sit = World.Action("Sit", 2f, 20f, World.Furniture(flat, "sofa", -3f).GetComponentInChildren<WayPoint>().gameObject);
+        Npc npc = World.Tenant(flat, "Ivan", -1f, new[] { sit });
+        Npc dead = World.Tenant(flat, "Oleg", 1f);
+        dead.Dead = true;
+        dead.gameObject.layer = 2;  // seen through: no sight line stops at its body
+        UnityEngine.Object.DestroyImmediate(dead.GetComponentInChildren<WayPoint>().gameObject);
+
+        Scenes.Run(5f);
+        Assert.Equal(20f, npc.Stats.Mood);
+    }
+
+    [Fact]
+    public void ATenantWithoutAnAnimatorShowsTheBubbleOfACustomActionWithAnEffect()
+    {
+        World.Game();
+        Apartment flat = World.Flat("Flat16c");
+        NPCAction dance = World.Action("Dance", 2f, 0f, World.Furniture(flat, "rug", 1f).GetComponentInChildren<WayPoint>().gameObject);
+        dance.Action = Npc.NPCActions.Custom;
+        dance.CustomEffect = Engine.CreatePrefab("Sparks");
+        var icon = Sprite.Create(null, new Rect(), new Vector2());
+        World.Set(dance, "BubbleIcon", icon);
+        Npc npc = World.Tenant(flat, "Rita", 0f, new[] { dance });
+        UnityEngine.Object.DestroyImmediate(npc.GetComponentInChildren<Animator>());
+
+        Until(() => npc.CurrentAction == dance);
+        Scenes.Run(0.5f);
+        Assert.Same(icon, IconsLayer.instance.GetComponentInChildren<BubbleController>().transform.Find("action/icon").GetComponent<Image>().sprite);
+    }
+
+    [Fact]
     public void ASocialActionPairsTwoTenantsAndBothGetItsEffects()
     {
         World.Game();
