@@ -104,6 +104,7 @@ public sealed class NpcDossier
 			else
 			{
 				Debug.LogError(string.Format("Unknown interest: {0} {1} {2}", interest_name, action_name, item_name));
+				continue;
 			}
 			dossierInterest.usedInCharacteristic = usedInCharacteristic;
 			this.m_Interests.Add(dossierInterest);
@@ -315,7 +316,7 @@ public sealed class NpcDossier
 		InventoryItemBase[] forbiddenItems = BehaviourSingleton<Directives>.instance.GetForbiddenItems();
 		Func<InventoryItemBase, bool> isForbidden = (InventoryItemBase item) => forbiddenItems.Any<InventoryItemBase>((InventoryItemBase forbiddenItem) => forbiddenItem.name.Equals(item.name));
 		return (from i in this.m_ForbiddenList
-				select i.Item).Where((InventoryItemBase item) => isForbidden(item)).ToArray<InventoryItemBase>();
+				select i.Item).Where((InventoryItemBase item) => item != null && isForbidden(item)).ToArray<InventoryItemBase>();
 	}
 
 	public static NPCInterest CheckInterests(Npc npc, NPCAction action)

@@ -302,6 +302,21 @@ public class FlatsTests
         Assert.Equal("Flat 1", book.m_Dossier.m_Address.text);
         Assert.Single(book.m_Dossier.m_ForbiddenList.GetComponentsInChildren<DossierForbiddenItemView>());
         Assert.False(ivan.CanClickBubble(Vector3.zero));
+        Dossier.instance.AddItem(ivan, radio);
+        Assert.Equal(new InventoryItemBase[] { radio }, Dossier.instance.GetDossier(ivan).GetForbiddenItems());
+    }
+
+    [Fact]
+    public void ADossierInterestSavedWithNeitherActionNorItemIsSkippedOnLoad()
+    {
+        Game();
+        Npc ivan = Tenant("Ivan", -3f);
+        global::Police.instance.Cops[0].gameObject.AddComponent<UniqueId>().UID = "Cop";
+        var data = new Queue<object>(new object[] { 1, "Ivan", 0, 1, "Music", "null", "null", false, false, 0 });
+
+        ((SaveLoadHandler)Dossier.instance).OnLoad(data);
+        Assert.Empty(data);
+        Assert.Empty(Dossier.instance.GetDossier(ivan).interests);
     }
 
     [Fact]
