@@ -1223,11 +1223,11 @@ public class Player : BehaviourSingleton<Player>, SaveLoadHandler
     public int GetFloorNumber()
     {
         float y = transform.position.y;
-        int n = 4;
+        int n = 0;
 
         for (int i = 0; i < 4; i++)
         {
-            if (m_NavigationPoints[i].transform.position.y < y)
+            if (m_NavigationPoints[i].transform.position.y <= y)
             {
                 if(y < m_NavigationPoints[i + 1].transform.position.y)
                 {
@@ -1237,7 +1237,7 @@ public class Player : BehaviourSingleton<Player>, SaveLoadHandler
 
             if (i == 3)
             {
-                if (y > m_NavigationPoints[i + 1].transform.position.y)
+                if (y >= m_NavigationPoints[i + 1].transform.position.y)
                 {
                     return 4;
                 }

@@ -538,6 +538,21 @@ public class TenantsTests : IDisposable
     }
 
     [Fact]
+    public void ThePlayersFloorIsFoundAlsoAtTheHeightOfAFloorMarker()
+    {
+        Player player = World.Game(quests =>
+        {
+            for (int i = 0; i < 5; i++) World.Child<Transform>("Floor" + i, null, new Vector3(0f, 3f * i, 0f)).tag = "Floor";
+        });
+
+        Assert.Equal(0, player.GetFloorNumber());
+        player.transform.position = new Vector3(-8f, 6f, 11.5f);
+        Assert.Equal(2, player.GetFloorNumber());
+        player.transform.position = new Vector3(-8f, 12f, 11.5f);
+        Assert.Equal(4, player.GetFloorNumber());
+    }
+
+    [Fact]
     public void TheCameraSpotsMenuOffersInstallWithADeviceAndOnlyUninstallOnceOneIsMounted()
     {
         Player player = World.Game();
