@@ -177,7 +177,7 @@ public class PlayerActionsUI : MonoBehaviour {
 			var animator = _button.GetComponentInChildren<Animator>(true);
 			m_ActionWaitForPlayer = true;
 			StartCoroutine(WaitForSomeTime(() => {
-				if (m_ActionWaitForPlayer) {
+				if (m_ActionWaitForPlayer && _button) {
 					animator.gameObject.SetActive(true);
 					animator.SetFloat("duration_multiplier", 1f);
 					animator.SetBool("WaitPlayer", true);

@@ -733,7 +733,7 @@ public class PoliceArrest : PoliceCall
 
     protected override bool ShouldBeCancelled()
     {
-        return !m_Started && (!m_Npc.gameObject.activeSelf || m_Npc.gameObject == null);
+        return !m_Started && (m_Npc == null || !m_Npc.gameObject.activeSelf);
     }
 
     protected override bool IsTargetDead()
