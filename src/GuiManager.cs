@@ -140,6 +140,7 @@ public class GuiManager : MonoBehaviour
         else
         {
             Destroy(gameObject);
+            return;
         }
         instance.Init();
     }
@@ -161,13 +162,20 @@ public class GuiManager : MonoBehaviour
         m_Focus = new int[(int)FocusState.Count];
         m_Layers = new int[(int)FocusState.Count];
 
-        InputManager.OnActiveDeviceChanged += (device) =>
+        InputManager.OnActiveDeviceChanged += OnActiveDeviceChanged;
+    }
+
+    void OnActiveDeviceChanged(InputDevice device)
+    {
+        if (InputService.IsGamepad() && CurrentSelectable != null)
         {
-            if (InputService.IsGamepad() && CurrentSelectable != null)
-            {
-                CurrentSelectable.m_Selectable.Select();
-            }
-        };
+            CurrentSelectable.m_Selectable.Select();
+        }
+    }
+
+    void OnDestroy()
+    {
+        InputManager.OnActiveDeviceChanged -= OnActiveDeviceChanged;
     }
 
     public void AddSelectable(GamepadSelectable _selectable)
@@ -647,8 +655,8 @@ public class GuiManager : MonoBehaviour
         if (list.Count > 0)
         {
             Vector3 position_from = _from.transform.position;
-            float maxDistance = Vector3.Distance(position_from, list[0].transform.position);
-            for (int idx = 1; idx < list.Count; ++idx)
+            float maxDistance = float.MaxValue;
+            for (int idx = 0; idx < list.Count; ++idx)
             {
                 if (m_CurrentLayer != m_CurrentSelectables[idx].m_Layer)
                 {

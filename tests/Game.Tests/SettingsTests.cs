@@ -154,6 +154,18 @@ public class SettingsTests : IDisposable
     }
 
     [Fact]
+    public void ASecondGuiManagerAwakingLeavesTheOpenWindowsFocus()
+    {
+        TestGame.Boot();
+        SettingsWindow window = Settings();
+        window.Show();
+        Engine.Step(0.1f);
+        new GameObject("GuiManager").AddComponent<GuiManager>();
+        Engine.Step(0.1f);
+        Assert.Same(window.GetComponent<WindowOutline>(), GuiManager.instance.m_Closeable.Peek());
+    }
+
+    [Fact]
     public void J07_ChangingTheLanguageReloadsTheStringsAndLocalizedTextFollows()
     {
         TestGame.Boot();
