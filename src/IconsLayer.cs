@@ -94,7 +94,7 @@ public class IconsLayer : MonoBehaviour
 				float x = Mathf.Clamp(scrPos.x, (float)BorderOffset.left, (float)(m_Canvas.pixelRect.width - BorderOffset.right));
 				float y = Mathf.Clamp(scrPos.y, (float)BorderOffset.bottom, (float)(m_Canvas.pixelRect.height - BorderOffset.top));
 			
-				ptr.Value.Transform.anchoredPosition = new Vector2(x, y);
+				ptr.Value.Transform.anchoredPosition = new Vector2(x / m_Scaler.transform.localScale.x, y / m_Scaler.transform.localScale.y);
 				
 				Vector3 delta = scrPos - ptr.Value.Transform.position;
 				ptr.Value.Transform.GetChild(0).rotation =  Quaternion.Euler(0, 0, Mathf.Atan2(delta.y, delta.x) * Mathf.Rad2Deg);
@@ -191,12 +191,14 @@ public class IconsLayer : MonoBehaviour
 		var temp = m_Icons.Keys.Where(k => m_Icons[k].Anchor == _anchor).ToArray();
 		foreach (var t in temp)
 		{
+			Destroy(m_Icons[t].Transform.gameObject);
 			m_Icons.Remove(t);
 		}
 
 		temp = m_Pointers.Keys.Where(k => m_Pointers[k].Anchor == _anchor).ToArray();
 		foreach (var t in temp)
 		{
+			Destroy(m_Pointers[t].Transform.gameObject);
 			m_Pointers.Remove(t);
 		}
 	}
@@ -248,7 +250,8 @@ public class IconsLayer : MonoBehaviour
 	//---------------------------------------------------------------
 	public GameObject GetPointer(Transform _anchor)
 	{
-		return m_Pointers.FirstOrDefault(p => p.Value.Anchor == _anchor).Value.Transform.gameObject;
+		Data ptr = m_Pointers.FirstOrDefault(p => p.Value.Anchor == _anchor).Value;
+		return ptr != null ? ptr.Transform.gameObject : null;
 	}
 	//---------------------------------------------------------------
 	public void ShowNpcName(Npc npc)

@@ -271,6 +271,41 @@ public class QuestsTests
     }
 
     [Fact]
+    public void J27_AGiversQuestFlagsHimWithAPointerAtTheScreenEdgeWhichGoesWithHim()
+    {
+        Quest[] quests = null;
+        var money = new MoneyCondition();
+        World.Set(money, "Count", 100);
+        Game(m => quests = Machine(m, new AnswerPhoneCondition(), money, new AnswerPhoneCondition()));
+        Apartment flat = Flat("Flat");
+        Npc near = Npc(flat, "Near", 3f), far = Npc(flat, "Far", 100f);
+        far.Data.Photo = Sprite.Create(null, new Rect(), new Vector2());
+        quests[1].GiverFlag = quests[2].GiverFlag = true;
+        quests[1].Giver = near.Data;
+        quests[2].Giver = far.Data;
+        IconsLayer icons = IconsLayer.instance;
+        icons.QuestGiverIcon = Engine.CreatePrefab("QuestGiverIcon").AddComponent<RectTransform>();
+        icons.QuestGiverIcon.gameObject.AddComponent<QuestGiverIcon>();
+        icons.Pointer = Engine.CreatePrefab("Pointer").AddComponent<Image>();
+        Engine.CreatePrefab("Arrow", icons.Pointer.transform);
+        icons.BorderOffset = new RectOffset { left = 10, right = 10, top = 10, bottom = 10 };
+        icons.transform.localScale = new Vector3(2f, 2f, 1f);
+        Scenes.Run(0.5f);
+
+        // A giver without a photo has no pointer; his quest still starts its conditions (money the player has).
+        QuestManager.instance.InvokeCondition<AnswerPhoneCondition>();
+        Scenes.Run(0.5f);
+        Assert.True(quests[1].complete && quests[2].active);
+        var pointer = (RectTransform)icons.GetPointer(far.Anchor).transform;
+        Assert.Equal((Screen.width - 10) / 2f, pointer.anchoredPosition.x, 3);
+
+        UnityEngine.Object.Destroy(far.gameObject);
+        Scenes.Run(0.1f);
+        Assert.True(pointer == null);
+        Assert.Empty(icons.GetComponentsInChildren<QuestGiverIcon>());
+    }
+
+    [Fact]
     public void AQuestEndsByTheCompletionWhoseConditionsAllHoldAndFollowsItsTransition()
     {
         Quest[] quests = null;
