@@ -138,6 +138,12 @@ public class InventoryItemView : MonoBehaviour, IGamepadSelectable, IPulseImage
 
 	void Start() {}
 
+	void OnDestroy()
+	{
+		if (BehaviourSingleton<Directives>.instance)
+			BehaviourSingleton<Directives>.instance.publishedDirectives.ChangedEvent -= OnNewDirectivePublished;
+	}
+
 	public void UpdatePrice()
 	{
 		UpdatePrice(BehaviourSingleton<Directives>.instance.IsItemForbidden(item));

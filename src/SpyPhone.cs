@@ -19,7 +19,16 @@ public class SpyPhone : MonoBehaviour {
     void Start() {
         animator = GetComponentInChildren<Animator>();
         data = GetComponentInChildren<Npc>().Data;
-        BehaviourSingleton<QuestManager>.instance.activeQuests.ChangedEvent += (operation, objects) => UpdateState();
+        BehaviourSingleton<QuestManager>.instance.activeQuests.ChangedEvent += OnQuestsChanged;
+        UpdateState();
+    }
+
+    void OnDestroy() {
+        if (BehaviourSingleton<QuestManager>.instance)
+            BehaviourSingleton<QuestManager>.instance.activeQuests.ChangedEvent -= OnQuestsChanged;
+    }
+
+    void OnQuestsChanged(ObservableCollectionEvent operation, object[] objects) {
         UpdateState();
     }
 
