@@ -134,24 +134,25 @@ public class BubbleController : MonoBehaviour {
 		{
 			m_Show -= UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
 
-			float time = (Time.time - m_StartTime) / FadeTime;
+			float time = ((UnscaledTime ? Time.unscaledTime : Time.time) - m_StartTime) / FadeTime;
 			SetAlpha(Mathf.SmoothStep(0f, 1f, time));
 		}
 		else if(m_Delay > 0)
 		{
 			SetAlpha(1f);
 			m_Delay -= UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
-			m_StartTime = Time.time;
+			m_StartTime = (UnscaledTime ? Time.unscaledTime : Time.time);
 		}
 		else if(m_Delay == -1)
 		{
 			SetAlpha(1f);
+			m_StartTime = (UnscaledTime ? Time.unscaledTime : Time.time);
 		}
 		else if(m_Hide > 0)
 		{
 			m_Hide -= UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
 
-			float time = (Time.time - m_StartTime) / FadeTime;
+			float time = ((UnscaledTime ? Time.unscaledTime : Time.time) - m_StartTime) / FadeTime;
 			SetAlpha(Mathf.SmoothStep(1f, 0f, time));
 		}
 		else
@@ -245,7 +246,7 @@ public class BubbleController : MonoBehaviour {
 
 		m_Icon[m_Type].GetComponent<UnityEngine.UI.Image>().sprite = _sprite;
 		m_Hide = FadeTime;
-		m_StartTime = Time.time;
+		m_StartTime = (UnscaledTime ? Time.unscaledTime : Time.time);
 
 		m_IsHidden = false;
 	}
