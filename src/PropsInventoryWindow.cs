@@ -39,7 +39,11 @@ public class PropsInventoryWindow : InventoryDropHandler
 
         InventoryWindow.instance.ShowWithAnotherWindow();
         InventoryWindow.instance.CurrentPropsWindow = this;
+        if (isActiveAndEnabled && m_Props)
+            m_Props.Inventory.sourceList.ChangedEvent -= UpdateTakeAllButton;
         m_Props = props;
+        if (isActiveAndEnabled)
+            m_Props.Inventory.sourceList.ChangedEvent += UpdateTakeAllButton;
         if (tutorial_Step != null)
         {
             if(tutorialStarted && props.Inventory.Any())
@@ -145,7 +149,7 @@ public class PropsInventoryWindow : InventoryDropHandler
 
     protected override void OnDragEnter()
     {
-        var items = GetComponentsInChildren<InventoryItemView>();
+        var items = GetComponentsInChildren<PropsInventoryItemView>();
         if (items.Count(i => i.item.Equals(draggingItem)) == 0)
         {
             m_SelectEffect.enabled = true;

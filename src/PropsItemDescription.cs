@@ -67,8 +67,6 @@ public sealed class PropsItemDescription : MonoBehaviour
 
     public bool IsInfoEnabled()
     {
-        m_Info.gameObject.SetActive(false);
-        m_Descr.gameObject.SetActive(true);
         return m_Info.GetComponentInChildren<HyperLink>().enabled;
     }
 
