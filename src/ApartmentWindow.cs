@@ -32,6 +32,7 @@ public class ApartmentWindow: MonoBehaviour
         {
             if (apartment.rented)
             {
+                m_Rent.text = string.Empty;
                 var index = 0;
                 foreach (var npc in apartment.roomers)
                 {

@@ -91,7 +91,7 @@ public abstract class BaseRaportView : MonoBehaviour
 		UpdateButtonsState();
 
 		if( m_Items.Count > 0 )
-			UpdateDirectiveInfo( GetDirective( item ) );
+			UpdateDirectiveInfo( GetDirective( selected ? item : m_Items.Last() ) );
 		else
 			UpdateDirectiveInfo( null );
 	}

@@ -127,6 +127,7 @@ public sealed class DossierView : MonoBehaviour
 
     gameObject.SetActive(true);
 
+    m_CheatButton.onClick.RemoveAllListeners();
     m_CheatButton.onClick.AddListener(
       () => {
         foreach (Directive.ForbiddenObject f in BehaviourSingleton<Directives>.instance.directives[0].ForbiddenObjects)

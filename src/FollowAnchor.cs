@@ -56,6 +56,9 @@ public class FollowAnchor : MonoBehaviour
     {
         // LateUpdate runs after animation has moved the anchors. Index must be a valid position in
         // Cameras.
+        if (MainCamera == null)
+            return;
+
         if (Cameras.Length > 0)
         {
             MainCamera.position = Cameras[Index].position;

@@ -107,6 +107,7 @@ public class QuestViewLog : GroupedQuestView
 		if (Quests.All(q => q.complete || q.disabled))
 		{ 
 			m_AnimationController.Show(false);
+			m_AnimationController.OnHidden -= OnHidden;
 			m_AnimationController.OnHidden += OnHidden;
 		}
 		else

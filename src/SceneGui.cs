@@ -208,7 +208,7 @@ public class SceneGui : BehaviourSingleton<SceneGui>
 				m_Debug.SetActive( !m_Debug.activeSelf );
 			}
 
-			if( Input.GetKeyDown(KeyCode.I) && Input.GetKeyDown(KeyCode.O) && Input.GetKeyDown(KeyCode.P) )
+			if( Input.GetKey(KeyCode.I) && Input.GetKey(KeyCode.O) && Input.GetKey(KeyCode.P) && ( Input.GetKeyDown(KeyCode.I) || Input.GetKeyDown(KeyCode.O) || Input.GetKeyDown(KeyCode.P) ) )
 			{
 				SaveLoadController.instance.Save();
 			}
