@@ -191,14 +191,16 @@ public class IconsLayer : MonoBehaviour
 		var temp = m_Icons.Keys.Where(k => m_Icons[k].Anchor == _anchor).ToArray();
 		foreach (var t in temp)
 		{
-			Destroy(m_Icons[t].Transform.gameObject);
+			if (m_Icons[t].Transform)
+				Destroy(m_Icons[t].Transform.gameObject);
 			m_Icons.Remove(t);
 		}
 
 		temp = m_Pointers.Keys.Where(k => m_Pointers[k].Anchor == _anchor).ToArray();
 		foreach (var t in temp)
 		{
-			Destroy(m_Pointers[t].Transform.gameObject);
+			if (m_Pointers[t].Transform)
+				Destroy(m_Pointers[t].Transform.gameObject);
 			m_Pointers.Remove(t);
 		}
 	}

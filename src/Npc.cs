@@ -596,7 +596,7 @@ public class Npc : BaseBehavior, IPointerDownHandler, IPointerUpHandler, IPointe
 
 	private void OnDestroy()
 	{
-		if (m_Bubble != null)
+		if (m_Bubble != null && IconsLayer.instance != null)
 		{
             IconsLayer.instance.ClearNpcIcons(Anchor);
 		}
