@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 public class SaveLoadData
@@ -36,10 +37,19 @@ public class SaveLoadData
         if (File.Exists(_path))
         {
             path = _path;
-            BinaryFormatter serializer = new BinaryFormatter();
-            FileStream ms = File.Open(_path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-            object obj = serializer.Deserialize(ms);
-            ms.Close();
+            BinaryFormatter serializer = new BinaryFormatter { Binder = new MetaBinder() };
+            object obj = null;
+            using (FileStream ms = File.Open(_path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                try
+                {
+                    obj = serializer.Deserialize(ms);
+                }
+                catch (Exception)
+                {
+                    // A corrupt meta file, or one holding other types: not a valid save.
+                }
+            }
 
             Parse(obj as object[], Path.GetDirectoryName(_path), date = File.GetLastWriteTime(_path));
         }
@@ -107,5 +117,19 @@ public class SaveLoadData
             return false;
 
         return ver_val >= ver_valid;
+    }
+
+    // The meta (GetMeta) holds only strings, a byte array, an int and a long in an object array: no other type is built.
+    private sealed class MetaBinder : SerializationBinder
+    {
+        static readonly Type[] Allowed = { typeof(object[]), typeof(string), typeof(byte[]), typeof(int), typeof(long) };
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Allowed.FirstOrDefault(t => t.FullName == typeName);
+            if (type == null)
+                throw new SerializationException("Save meta holds " + typeName);
+            return type;
+        }
     }
 }

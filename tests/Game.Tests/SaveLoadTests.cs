@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -187,5 +189,27 @@ public class SaveLoadTests
         Assert.Equal(1.5f, animator.GetFloat("speed"));
         Assert.Equal(2, animator.GetInteger("state"));
         Assert.True(animator.GetBool("lit"));
+    }
+
+    [Serializable]
+    class Foreign
+    {
+        public static int Built;
+
+        [OnDeserialized]
+        void Count(StreamingContext context) { Built++; }
+    }
+
+    [Fact]
+    public void TheSavesListSkipsAMetaFileThatIsCutShortOrHoldsOtherTypes()
+    {
+        NewGame(TestGame.Boot(), 0);
+        string saves = SaveLoadManager.GetSavesPath();
+        File.WriteAllBytes(saves + "cut.bin", File.ReadAllBytes(Assert.Single(SaveLoadManager.GetSaves()).path).Take(40).ToArray());
+        using (FileStream file = File.Create(saves + "foreign.bin"))
+            new BinaryFormatter().Serialize(file, new Foreign());
+
+        Assert.Equal(FirstQuest, Assert.Single(SaveLoadManager.GetSaves()).name);
+        Assert.Equal(0, Foreign.Built);
     }
 }
