@@ -185,10 +185,13 @@ public static class SaveLoadManager
 
         using (StreamReader r = new StreamReader(meta.file))
         {
-            fsData json = fsJsonParser.Parse(r.ReadToEnd());
+            fsData json;
+            fsResult parsed = fsJsonParser.Parse(r.ReadToEnd(), out json);
             fsSerializer s = new fsSerializer();
             Dictionary<string, Queue<object>> data = null;
-            s.TryDeserialize(json, ref data);
+            //A corrupt save restores nothing: each handler reports its data missing
+            if (parsed.Failed || s.TryDeserialize(json, ref data).Failed)
+                data = new Dictionary<string, Queue<object>>();
             //Handlers can try restore it states
             List<Npc> npcs = SaveLoadManager.GetHandlers().OfType<Npc>().ToList();
             foreach (SaveLoadHandler handler in SaveLoadManager.GetHandlers())

@@ -87,6 +87,14 @@ public class SaveThread
         string datafile = save != null ? save.file : task.SavePath + ".data";
         SaveLoadData data = new SaveLoadData(task.SaveName, datafile, task.Screenshot, task.Mode, DateTime.Now, BalanceSingleton<ChaptersSettings>.instance.CurrentChapter);
         
+        fsData json;
+        fsResult serialized = m_Serializer.TrySerialize(task.Objects, out json);
+        if (serialized.Failed)
+        {
+            Debug.LogError("Save " + task.SaveName + " not written: " + serialized.FormattedMessages);
+            return;
+        }
+
         BinaryFormatter f = new BinaryFormatter();
         using (FileStream s1 = File.Create(filename))
         {
@@ -94,8 +102,6 @@ public class SaveThread
         }
         using (StreamWriter s2 = new StreamWriter(datafile))
         {
-            fsData json;
-            m_Serializer.TrySerialize(task.Objects, out json);
             fsJsonPrinter.CompressedJson(json, s2);
         }
     }

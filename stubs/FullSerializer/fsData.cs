@@ -91,6 +91,21 @@ namespace FullSerializer
                 return Convert(doc.RootElement);
         }
 
+        // As FullSerializer's: a failed result, not an exception, for text that is not JSON.
+        public static fsResult Parse(string input, out fsData data)
+        {
+            try
+            {
+                data = Parse(input);
+                return fsResult.Success;
+            }
+            catch (JsonException e)
+            {
+                data = null;
+                return fsResult.Fail(e.Message);
+            }
+        }
+
         private static fsData Convert(JsonElement e)
         {
             switch (e.ValueKind)

@@ -212,4 +212,19 @@ public class SaveLoadTests
         Assert.Equal(FirstQuest, Assert.Single(SaveLoadManager.GetSaves()).name);
         Assert.Equal(0, Foreign.Built);
     }
+
+    [Fact]
+    public void ASaveWhoseDataIsCutShortStillEndsTheLoad()
+    {
+        NewGame(TestGame.Boot(), 0);
+        string file = Assert.Single(SaveLoadManager.GetSaves()).file;
+        File.WriteAllText(file, File.ReadAllText(file).Substring(0, 20));
+
+        TestGame.Boot(keepSaves: true).ContinueGame();
+        Scenes.Run(0.2f);
+
+        Assert.Equal("Game", SceneManager.GetActiveScene().name);
+        Assert.False(SaveLoadManager.IsLoadInProgress);
+        Assert.False(SaveLoadController.instance.LoadScreen.gameObject.activeSelf);
+    }
 }
