@@ -112,7 +112,7 @@ public class CloudSaveAndroid : CloudSave
 		else
 		{
 			Debug.LogWarning("CloudSave: Error saving game: " + status);
-			OnSaveComplete(game.Filename, false);
+			OnSaveComplete(game != null ? game.Filename : null, false);
 		}
 	}
 

@@ -45,16 +45,16 @@ public class CloudSaveDataProvider : ICloudSaveDataProvider
 
 	public void ApplyDataFromCloud(byte[] data)
 	{
-		SaveLoadManager.RemoveAllSaves();
-		
 		List<Data> dataList = new List<Data>();
 
-		// Deserialize
+		// Deserialize, before the local saves go: data that is not a saves list throws and leaves them
 		using (MemoryStream ms = new MemoryStream(data))
 		{
 			BinaryFormatter bf = new BinaryFormatter();
-			dataList = bf.Deserialize(ms) as List<Data>;
+			dataList = (List<Data>)bf.Deserialize(ms);
 		}
+		
+		SaveLoadManager.RemoveAllSaves();
 		
 		foreach(var d in dataList) 
 		{

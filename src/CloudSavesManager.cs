@@ -145,7 +145,16 @@ public class CloudSavesManager : CloudSave.ICloudSaveCallback
 			case DataSaveName:
 				if (data != null && data.Length != 0)
 				{
-					m_DataProvider.ApplyDataFromCloud(data);
+					try
+					{
+						m_DataProvider.ApplyDataFromCloud(data);
+					}
+					catch (Exception e)
+					{
+						UnityEngine.Debug.LogException(e);
+						m_InProgress = false;
+						break;
+					}
 
 					if (OnCloudSaveLoaded != null)
 						OnCloudSaveLoaded();
@@ -196,16 +205,28 @@ public class CloudSavesManager : CloudSave.ICloudSaveCallback
 
 	void SaveDataThread()
 	{
-		byte[] data = m_DataProvider.GetDataForCloud();
-
-		if (data != null)
-			m_CloudSave.Save(DataSaveName, data);
-		else
+		byte[] data = null;
+		try
 		{
-			m_InProgress = false;
-			if (OnCloudSaveSaved != null)
-				OnCloudSaveSaved(false);
+			data = m_DataProvider.GetDataForCloud();
 		}
+		catch (Exception e)
+		{
+			UnityEngine.Debug.LogException(e);
+		}
+
+		// Only the saves are read here: the save and its answers go on the game thread.
+		GooglePlayGames.OurUtils.PlayGamesHelperObject.RunOnGameThread(() =>
+		{
+			if (data != null)
+				m_CloudSave.Save(DataSaveName, data);
+			else
+			{
+				m_InProgress = false;
+				if (OnCloudSaveSaved != null)
+					OnCloudSaveSaved(false);
+			}
+		});
 	}
 
 	void SaveMeta()

@@ -67,3 +67,15 @@ namespace GooglePlayGames.BasicApi
         }
     }
 }
+
+namespace GooglePlayGames.OurUtils
+{
+    public class PlayGamesHelperObject
+    {
+        // The plugin's game-thread queue: the action runs on the game thread at the start of the next frame.
+        public static void RunOnGameThread(System.Action action)
+        {
+            BuiltinSystems.RunOnGameThread(action);
+        }
+    }
+}

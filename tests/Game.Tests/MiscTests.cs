@@ -353,12 +353,17 @@ public class MiscTests
         Assert.Equal(new[] { true, true }, results);
         Assert.Equal(saves, SaveLoadManager.GetAllChaptersSaves().Length);
 
-        // With no local saves the window closes on a failure.
+        // A save that can't be read, then no local saves: the window closes on a failure, on the game thread.
+        File.Delete(SaveLoadManager.GetAllChaptersSaves()[0].file);
+        window.Show();
+        window.SaveToCloud();
+        Assert.True(SpinWait.SpinUntil(() => { Engine.Step(0.01f); return !window.m_IsInProgress; }, 5000));
         SaveLoadManager.RemoveAllSaves();
         window.Show();
         window.SaveToCloud();
-        Assert.True(SpinWait.SpinUntil(() => !window.m_IsInProgress, 5000));
-        Assert.Equal(new[] { true, true, false }, results);
+        Assert.True(SpinWait.SpinUntil(() => { Engine.Step(0.01f); return !window.m_IsInProgress; }, 5000));
+        Assert.Equal(new[] { true, true, false, false }, results);
+        Assert.Equal(gameThread, savedOn);
         Assert.True(window.m_FailWindow.gameObject.activeSelf);
         TestGame.ClearStatic(typeof(CloudSavesManager), "OnCloudSaveSaved");
         TestGame.ClearStatic(typeof(CloudSavesManager), "OnCloudSaveLoaded");

@@ -227,4 +227,14 @@ public class SaveLoadTests
         Assert.False(SaveLoadManager.IsLoadInProgress);
         Assert.False(SaveLoadController.instance.LoadScreen.gameObject.activeSelf);
     }
+
+    [Fact]
+    public void CloudDataThatIsNotASavesListLeavesTheLocalSaves()
+    {
+        NewGame(TestGame.Boot(), 0);
+
+        CloudSavesManager.instance.OnLoadComplete("DataCloudSave", true, new byte[] { 1, 2, 3 });
+
+        Assert.Equal(FirstQuest, Assert.Single(SaveLoadManager.GetSaves()).name);
+    }
 }
