@@ -58,7 +58,7 @@ class LoadBundleAsset : IOperation
 
     public void Start()
     {
-        m_CreateRequest = AssetBundle.LoadFromFileAsync("res://" + m_BundlePath);
+        m_CreateRequest = AssetBundle.LoadFromFileAsync(m_BundlePath);
     }
 
     public void Update()

@@ -39,7 +39,8 @@ public class CloudKitController : MonoBehaviour
 	public void OnDestroy()
 	{
 	    Application.logMessageReceived -= CloudKitWrapper.LogToiOS;
-		instance = null;	
+		if (instance == this)
+			instance = null;
 	}
 	
 

@@ -93,7 +93,7 @@ public class QuestManager : BehaviourSingleton<QuestManager>, SaveLoadHandler
             q.ActivateEvent += OnQuestUnlocked;
             q.CompleteEvent += OnQuestComplete;
         }
-        m_AutoInvokes = GetComponentsInChildren<AutoInvoke>();
+        m_AutoInvokes = GetComponentsInChildren<AutoInvoke>(true);
 
         Debug.Log("Game has " + m_Quests.Length + " quests!");
     }

@@ -11,7 +11,8 @@ public class SaveLoadComponents : MonoBehaviour
     {
         Dictionary<string, bool> dict = GetComponents<Component>()
                                         .Where((c) => c.GetType().GetProperty("enabled") != null && ComponentsNames.Contains(c.GetType().Name))
-                                        .ToDictionary((c) => c.GetType().Name, (c) => (bool)c.GetType().GetProperty("enabled").GetValue(c, null));
+                                        .GroupBy((c) => c.GetType().Name)
+                                        .ToDictionary((g) => g.Key, (g) => (bool)g.First().GetType().GetProperty("enabled").GetValue(g.First(), null));
         data.Enqueue(dict);
     }
     public void OnLoad(Queue<object> data)

@@ -18,10 +18,10 @@ using Internal = FullInspector.Internal;
 public abstract class fiStateBehaviour : StateBehaviour, ISerializationCallbackReceiver, ISerializedObject
 {
     static fiStateBehaviour() {
-        // BaseBehavior<FullSerializerSerializer> uses FullSerializerSerializer, so FullSerializerSerializer should
-        // be used as the default serializer for BaseBehavior<FullSerializerSerializer>.
+        // fiStateBehaviour uses FullSerializerSerializer, so FullSerializerSerializer should
+        // be used as the default serializer for fiStateBehaviour and the states derived from it.
         Internal.BehaviorTypeToSerializerTypeMap.Register
-            (typeof(BaseBehavior<FullSerializerSerializer>), typeof(FullSerializerSerializer))
+            (typeof(fiStateBehaviour), typeof(FullSerializerSerializer))
         ;
     }
 

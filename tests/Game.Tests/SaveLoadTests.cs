@@ -237,4 +237,54 @@ public class SaveLoadTests
 
         Assert.Equal(FirstQuest, Assert.Single(SaveLoadManager.GetSaves()).name);
     }
+
+    [Fact]
+    public void TwoCollidersOfOneTypeAreSavedAndLoaded()
+    {
+        Engine.Reset();
+        var go = new GameObject("Door");
+        go.AddComponent<BoxCollider>().enabled = false;
+        go.AddComponent<BoxCollider>().enabled = false;
+        var components = go.AddComponent<SaveLoadComponents>();
+        components.ComponentsNames = new[] { "BoxCollider" };
+        var data = new Queue<object>();
+        components.OnSave(data);
+        foreach (var collider in go.GetComponents<BoxCollider>()) collider.enabled = true;
+
+        components.OnLoad(data);
+
+        Assert.All(go.GetComponents<BoxCollider>(), c => Assert.False(c.enabled));
+    }
+
+    [Fact]
+    public void AnAutoInvokeUnderAnInactiveQuestIsSavedAndLoaded()
+    {
+        AutoInvoke invoke = null;
+        TestGame.Game(scene: () =>
+        {
+            var chain = new GameObject("Chain");
+            chain.SetActive(false);
+            chain.transform.SetParent(UnityEngine.Object.FindObjectOfType<QuestManager>().transform, false);
+            invoke = chain.AddComponent<AutoInvoke>();
+        });
+        SaveLoadHandler quests = QuestManager.instance;
+        var data = new Queue<object>();
+        quests.OnSave(data);
+        invoke.enabled = false;
+
+        quests.OnLoad(data);
+
+        Assert.True(invoke.enabled);
+    }
+
+    [Fact]
+    public void ASecondCloudKitControllerLeavesTheFirstAsTheInstance()
+    {
+        Engine.Reset();
+        var first = new GameObject("CloudKitController").AddComponent<CloudKitController>();
+        new GameObject("CloudKitController").AddComponent<CloudKitController>();
+        Engine.Step(0.01f);
+
+        Assert.Same(first, CloudKitController.instance);
+    }
 }
