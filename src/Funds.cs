@@ -235,7 +235,7 @@ public class Funds : BehaviourSingleton<Funds>, SaveLoadHandler
                 ChangeMoneyEvent(res);
             }
 
-            if (m_Money < 0)
+            if (m_Money < 0 && !SaveLoadManager.IsLoadInProgress)
             {
                 FiredWindow.Show(233);
             }

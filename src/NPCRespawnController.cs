@@ -113,6 +113,7 @@ public class NPCRespawnController : BehaviourSingleton<NPCRespawnController>, Sa
                     var assetRequest = bundleRequest.assetBundle.LoadAssetAsync<GameObject>(bundles[absentNpcs[i].name]);
                     yield return assetRequest;
                     var npc = (GameObject)Instantiate(assetRequest.asset);
+                    bundleRequest.assetBundle.Unload(false);
                     var transform = npc.GetComponent<Transform>();
                     var recentNpcs = GameObject.Find("RecentNpcs");
                     var pos = GameObject.Find("go_out");

@@ -90,7 +90,7 @@ public class SearchableProps : BaseBehaviour, IPointerEnterHandler, IPointerExit
             Transform point = transform.FindChild("gui_point");
             m_BrokeIcon = Instantiate(BalanceSingleton<GameSettings>.instance.m_BrokeIcon).gameObject;
             IconsLayer.instance.AddIcon(m_BrokeIcon.transform as RectTransform, point == null ? transform : point);
-            m_BrokeIcon.SetActive(false);
+            m_BrokeIcon.SetActive(Broke);
         }
     }
 
