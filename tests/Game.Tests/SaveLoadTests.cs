@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -187,5 +189,102 @@ public class SaveLoadTests
         Assert.Equal(1.5f, animator.GetFloat("speed"));
         Assert.Equal(2, animator.GetInteger("state"));
         Assert.True(animator.GetBool("lit"));
+    }
+
+    [Serializable]
+    class Foreign
+    {
+        public static int Built;
+
+        [OnDeserialized]
+        void Count(StreamingContext context) { Built++; }
+    }
+
+    [Fact]
+    public void TheSavesListSkipsAMetaFileThatIsCutShortOrHoldsOtherTypes()
+    {
+        NewGame(TestGame.Boot(), 0);
+        string saves = SaveLoadManager.GetSavesPath();
+        File.WriteAllBytes(saves + "cut.bin", File.ReadAllBytes(Assert.Single(SaveLoadManager.GetSaves()).path).Take(40).ToArray());
+        using (FileStream file = File.Create(saves + "foreign.bin"))
+            new BinaryFormatter().Serialize(file, new Foreign());
+
+        Assert.Equal(FirstQuest, Assert.Single(SaveLoadManager.GetSaves()).name);
+        Assert.Equal(0, Foreign.Built);
+    }
+
+    [Fact]
+    public void ASaveWhoseDataIsCutShortStillEndsTheLoad()
+    {
+        NewGame(TestGame.Boot(), 0);
+        string file = Assert.Single(SaveLoadManager.GetSaves()).file;
+        File.WriteAllText(file, File.ReadAllText(file).Substring(0, 20));
+
+        TestGame.Boot(keepSaves: true).ContinueGame();
+        Scenes.Run(0.2f);
+
+        Assert.Equal("Game", SceneManager.GetActiveScene().name);
+        Assert.False(SaveLoadManager.IsLoadInProgress);
+        Assert.False(SaveLoadController.instance.LoadScreen.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void CloudDataThatIsNotASavesListLeavesTheLocalSaves()
+    {
+        NewGame(TestGame.Boot(), 0);
+
+        CloudSavesManager.instance.OnLoadComplete("DataCloudSave", true, new byte[] { 1, 2, 3 });
+
+        Assert.Equal(FirstQuest, Assert.Single(SaveLoadManager.GetSaves()).name);
+    }
+
+    [Fact]
+    public void TwoCollidersOfOneTypeAreSavedAndLoaded()
+    {
+        Engine.Reset();
+        var go = new GameObject("Door");
+        go.AddComponent<BoxCollider>().enabled = false;
+        go.AddComponent<BoxCollider>().enabled = false;
+        var components = go.AddComponent<SaveLoadComponents>();
+        components.ComponentsNames = new[] { "BoxCollider" };
+        var data = new Queue<object>();
+        components.OnSave(data);
+        foreach (var collider in go.GetComponents<BoxCollider>()) collider.enabled = true;
+
+        components.OnLoad(data);
+
+        Assert.All(go.GetComponents<BoxCollider>(), c => Assert.False(c.enabled));
+    }
+
+    [Fact]
+    public void AnAutoInvokeUnderAnInactiveQuestIsSavedAndLoaded()
+    {
+        AutoInvoke invoke = null;
+        TestGame.Game(scene: () =>
+        {
+            var chain = new GameObject("Chain");
+            chain.SetActive(false);
+            chain.transform.SetParent(UnityEngine.Object.FindObjectOfType<QuestManager>().transform, false);
+            invoke = chain.AddComponent<AutoInvoke>();
+        });
+        SaveLoadHandler quests = QuestManager.instance;
+        var data = new Queue<object>();
+        quests.OnSave(data);
+        invoke.enabled = false;
+
+        quests.OnLoad(data);
+
+        Assert.True(invoke.enabled);
+    }
+
+    [Fact]
+    public void ASecondCloudKitControllerLeavesTheFirstAsTheInstance()
+    {
+        Engine.Reset();
+        var first = new GameObject("CloudKitController").AddComponent<CloudKitController>();
+        new GameObject("CloudKitController").AddComponent<CloudKitController>();
+        Engine.Step(0.01f);
+
+        Assert.Same(first, CloudKitController.instance);
     }
 }
