@@ -96,7 +96,7 @@ public class SaveThread
         }
 
         BinaryFormatter f = new BinaryFormatter();
-        using (FileStream s1 = File.Create(filename))
+        using (FileStream s1 = new FileStream(filename, FileMode.Create, FileAccess.Write, FileShare.Read))
         {
             f.Serialize(s1, data.GetMeta());
         }
