@@ -183,7 +183,8 @@ public static class SaveLoadManager
             yield return null;
         }
 
-        using (StreamReader r = new StreamReader(meta.file))
+        //A save whose data file is gone reads as empty
+        using (TextReader r = File.Exists(meta.file) ? (TextReader)new StreamReader(meta.file) : new StringReader(string.Empty))
         {
             fsData json;
             fsResult parsed = fsJsonParser.Parse(r.ReadToEnd(), out json);

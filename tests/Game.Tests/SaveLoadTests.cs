@@ -213,12 +213,15 @@ public class SaveLoadTests
         Assert.Equal(0, Foreign.Built);
     }
 
-    [Fact]
-    public void ASaveWhoseDataIsCutShortStillEndsTheLoad()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void ASaveWhoseDataIsCutShortOrGoneStillEndsTheLoad(bool gone)
     {
         NewGame(TestGame.Boot(), 0);
         string file = Assert.Single(SaveLoadManager.GetSaves()).file;
-        File.WriteAllText(file, File.ReadAllText(file).Substring(0, 20));
+        if (gone) File.Delete(file);
+        else File.WriteAllText(file, File.ReadAllText(file).Substring(0, 20));
 
         TestGame.Boot(keepSaves: true).ContinueGame();
         Scenes.Run(0.2f);
