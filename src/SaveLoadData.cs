@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.IO;
 using System.Runtime.Serialization;
@@ -113,7 +114,7 @@ public class SaveLoadData
     public static bool CheckSavesVersion(string valid)
     {
         float ver_val = 0.0f, ver_valid = 0.0f;
-        if (!float.TryParse(VERSION, out ver_val) || !float.TryParse(valid, out ver_valid))
+        if (!float.TryParse(VERSION, NumberStyles.Float, CultureInfo.InvariantCulture, out ver_val) || !float.TryParse(valid, NumberStyles.Float, CultureInfo.InvariantCulture, out ver_valid))
             return false;
 
         return ver_val >= ver_valid;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -163,6 +164,12 @@ public class SaveLoadTests
 
         Assert.Equal("2.2", SaveLoadData.VERSION);
         Assert.False(SaveLoadData.CheckSavesVersion(SaveLoadData.LAST_VERSION));
+        // On a machine whose locale writes a decimal comma, the versions compare all the same.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
+        bool current = SaveLoadData.CheckSavesVersion("2.2");
+        CultureInfo.CurrentCulture = culture;
+        Assert.True(current);
         Assert.False(Resources.FindObjectsOfTypeAll<QuestManager>().Single(q => q.gameObject.scene.isLoaded).gameObject.activeSelf);
     }
 
