@@ -130,10 +130,10 @@ public sealed class DossierView : MonoBehaviour
     m_CheatButton.onClick.RemoveAllListeners();
     m_CheatButton.onClick.AddListener(
       () => {
-        foreach (Directive.ForbiddenObject f in BehaviourSingleton<Directives>.instance.directives[0].ForbiddenObjects)
+        foreach (Directive.ForbiddenObject f in BehaviourSingleton<Directives>.instance.directives[0].ForbiddenObjects ?? new Directive.ForbiddenObject[0])
           BehaviourSingleton<Dossier>.instance.AddItem(Npc, f.Object);
 
-        foreach (Directive.ForbiddenAction a in BehaviourSingleton<Directives>.instance.directives[0].ForbiddenActions)
+        foreach (Directive.ForbiddenAction a in BehaviourSingleton<Directives>.instance.directives[0].ForbiddenActions ?? new Directive.ForbiddenAction[0])
           BehaviourSingleton<Dossier>.instance.AddAction(Npc, a.Action);
 
         foreach (NPCInterest interest in Npc.Data.Interests)
