@@ -532,7 +532,7 @@ public class PoliceSearch : PoliceCall
                     {
                         m_Find.SetBubbleIcon(found.icon);
                         Cop.ApplyAction(m_Find, null, null, delegate { next_action(); });
-                        FindItem(m_Apartment.roomers[0], found);
+                        FindItem(m_Apartment.roomers.FirstOrDefault(), found);
                     } else {
                         next_action();
                     }
