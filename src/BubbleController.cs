@@ -58,6 +58,9 @@ public class BubbleController : MonoBehaviour {
 
 	public bool UnscaledTime { get; set; }
 
+	// The clock the fades follow: unscaled when the bubble runs unscaled.
+	float Now { get { return UnscaledTime ? Time.unscaledTime : Time.time; } }
+
 	int m_Type;
 	bool m_Interactive;
 	bool m_Forbidden;
@@ -134,25 +137,25 @@ public class BubbleController : MonoBehaviour {
 		{
 			m_Show -= UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
 
-			float time = ((UnscaledTime ? Time.unscaledTime : Time.time) - m_StartTime) / FadeTime;
+			float time = (Now - m_StartTime) / FadeTime;
 			SetAlpha(Mathf.SmoothStep(0f, 1f, time));
 		}
 		else if(m_Delay > 0)
 		{
 			SetAlpha(1f);
 			m_Delay -= UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
-			m_StartTime = (UnscaledTime ? Time.unscaledTime : Time.time);
+			m_StartTime = Now;
 		}
 		else if(m_Delay == -1)
 		{
 			SetAlpha(1f);
-			m_StartTime = (UnscaledTime ? Time.unscaledTime : Time.time);
+			m_StartTime = Now;
 		}
 		else if(m_Hide > 0)
 		{
 			m_Hide -= UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
 
-			float time = ((UnscaledTime ? Time.unscaledTime : Time.time) - m_StartTime) / FadeTime;
+			float time = (Now - m_StartTime) / FadeTime;
 			SetAlpha(Mathf.SmoothStep(1f, 0f, time));
 		}
 		else
@@ -246,7 +249,7 @@ public class BubbleController : MonoBehaviour {
 
 		m_Icon[m_Type].GetComponent<UnityEngine.UI.Image>().sprite = _sprite;
 		m_Hide = FadeTime;
-		m_StartTime = (UnscaledTime ? Time.unscaledTime : Time.time);
+		m_StartTime = Now;
 
 		m_IsHidden = false;
 	}
