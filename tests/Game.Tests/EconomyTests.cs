@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Game clock and HUD, money, endings and the economy page (J14, J15, J32, J38): the host's Game scene after a new game.
+// Game clock and HUD, money, endings and the economy page: the host's Game scene after a new game.
 public class EconomyTests
 {
     static readonly MethodInfo s_Add = typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes);
@@ -43,7 +43,7 @@ public class EconomyTests
     }
 
     // The HUD's money counter and the book under the HUD, with the services the book reads. The quest lists get no
-    // item template: the host's first quest, activating, then finds no view to fill (logged, not in this job).
+    // item template: the host's first quest, activating, then finds no view to fill (logged, not in this test).
     static Money Hud()
     {
         foreach (Type t in new[] { typeof(Dossier), typeof(ReportChecker), typeof(Directives), typeof(BillChecker) })
@@ -92,7 +92,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void J14_TheClockRunsByTimeKoefficientANewDayAdvancesItsQuestAndPauseStopsTime()
+    public void TheClockRunsByTimeKoefficientANewDayAdvancesItsQuestAndPauseStopsTime()
     {
         StateBehaviour next = null;
         TestGame.Game(scene: () => next = Quest(Set(new BeginDayCondition(), "Day", 2)));
@@ -129,7 +129,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void J15_FundsKeepTheDaysMoneyAndStatePointsAndMoneyBelowZeroFiresThePlayer()
+    public void FundsKeepTheDaysMoneyAndStatePointsAndMoneyBelowZeroFiresThePlayer()
     {
         StateBehaviour rich = null;
         TestGame.Game(scene: () => rich = Quest(Set(new MoneyCondition(), "Count", 1100)));
@@ -168,7 +168,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void J32_ClosingTheFiredWindowEndsInArrestWithTheStorylinesOnTheFinalComics()
+    public void ClosingTheFiredWindowEndsInArrestWithTheStorylinesOnTheFinalComics()
     {
         TestGame.Game();
         EndGameController endings = EndGameController.instance;
@@ -188,7 +188,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void J38_TheMoneyCounterOpensTheEconomicsPageWithTheDaysIncomeAndCosts()
+    public void TheMoneyCounterOpensTheEconomicsPageWithTheDaysIncomeAndCosts()
     {
         Money counter = null;
         TestGame.Game(scene: () => counter = Hud());

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Apartments, dossier, reports and directives (J23-J26): the tenants' World with a flat of these jobs (repair stripe,
+// Apartments, dossier, reports and directives: the tenants' World with a flat for these tests (repair stripe,
 // timer, out-box, blackmail note and drop, rent window), the ads, the bus, a decree, the police, the report checker, the Book and the
 // worktable, as the Game scene holds them.
 public class FlatsTests
@@ -81,7 +81,7 @@ public class FlatsTests
         return go;
     }
 
-    // World's Game scene (the host's flat becomes the player's, number 0) with flat 1 and the parts these jobs use.
+    // World's Game scene (the host's flat becomes the player's, number 0) with flat 1 and the parts these tests use.
     void Game(Action<Transform> quests = null)
     {
         World.Game(quests);
@@ -231,7 +231,7 @@ public class FlatsTests
     static void Choose(DropdownEx list, string text) => list.value = list.options.FindIndex(o => o.text == text);
 
     [Fact]
-    public void J23_AFlatIsRepairedRentedToAnAdsTenantAndLeftEmpty()
+    public void AFlatIsRepairedRentedToAnAdsTenantAndLeftEmpty()
     {
         var repaired = new RepairApartmentCondition();
         var rented = new RentApartmentCondition();
@@ -275,7 +275,7 @@ public class FlatsTests
     }
 
     [Fact]
-    public void J24_ClickingTheBubbleOfAForbiddenActionFilesItInTheDossierPaysAndOpensTheBook()
+    public void ClickingTheBubbleOfAForbiddenActionFilesItInTheDossierPaysAndOpensTheBook()
     {
         var found = new FindInfoCondition();
         Game(q => World.Quest(q, "Find", found));
@@ -320,7 +320,7 @@ public class FlatsTests
     }
 
     [Fact]
-    public void J25_AWrongReportIsFinedAndARightOneCallsThePoliceAndIsPaidOnTheArrest()
+    public void AWrongReportIsFinedAndARightOneCallsThePoliceAndIsPaidOnTheArrest()
     {
         var sent = new SendReportCondition { State = SendReportCondition.ReportState.Send };
         var confirmed = new SendReportCondition();
@@ -427,7 +427,7 @@ public class FlatsTests
     }
 
     [Fact]
-    public void J26_APublishedDecreeGetsItsNumberAndDateForbidsItsItemsAndActionsAndChangesTheMood()
+    public void APublishedDecreeGetsItsNumberAndDateForbidsItsItemsAndActionsAndChangesTheMood()
     {
         Game();
         Npc ivan = Tenant("Ivan", -3f), olga = Tenant("Olga", 3f);

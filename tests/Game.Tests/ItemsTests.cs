@@ -6,8 +6,8 @@ using UnityEngine.Audio;
 using UnityEngine.UI;
 using Xunit;
 
-// Furniture search, inventory, shop and dealer (J19-J22): the tenants' World (with its inventory windows), plus what
-// the Game scene holds for these jobs: the message box, the shop, the dealer's shop, the descriptions' parts, the
+// Furniture search, inventory, shop and dealer: the tenants' World (with its inventory windows), plus what
+// the Game scene holds for these tests: the message box, the shop, the dealer's shop, the descriptions' parts, the
 // police car and the music.
 public class ItemsTests
 {
@@ -158,7 +158,7 @@ public class ItemsTests
     }
 
     [Fact]
-    public void J19_SearchingAnEmptyFlatOpensTheFurnitureTakingMovesItemsStealingTooMuchCallsThePolice()
+    public void SearchingAnEmptyFlatOpensTheFurnitureTakingMovesItemsStealingTooMuchCallsThePolice()
     {
         var search = new SearchApartmentCondition();
         var find = new FindObjectCondition();
@@ -221,7 +221,7 @@ public class ItemsTests
     }
 
     [Fact]
-    public void J20_TheInventoryWindowShowsOneViewPerItemAndFollowsAddsAndRemoves()
+    public void TheInventoryWindowShowsOneViewPerItemAndFollowsAddsAndRemoves()
     {
         Player player = World.Game();
         Windows();
@@ -249,7 +249,7 @@ public class ItemsTests
     }
 
     [Fact]
-    public void J21_TheShopSellsForMoneyOrStatePointsAndSaysWhenThereIsTooLittle()
+    public void TheShopSellsForMoneyOrStatePointsAndSaysWhenThereIsTooLittle()
     {
         Player player = World.Game();
         Windows();
@@ -291,7 +291,7 @@ public class ItemsTests
     }
 
     [Fact]
-    public void J22_TheDealerSellsAndBuysAtItsCoefficientsAndForbiddenItemsAtTheirs()
+    public void TheDealerSellsAndBuysAtItsCoefficientsAndForbiddenItemsAtTheirs()
     {
         var bought = new GetItemFromDealerCondition();
         var sold = new SellItemToDealer();

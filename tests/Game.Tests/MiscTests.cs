@@ -9,7 +9,7 @@ using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using Xunit;
 
-// Camera, bus, spy devices, telegrams, music, achievements, cloud save, social and debug tools (J34-J37, J40-J44).
+// Camera, bus, spy devices, telegrams, music, achievements, cloud save, social and debug tools.
 public class MiscTests
 {
     static T Child<T>(string name, Component parent, bool active = true) where T : Component
@@ -47,7 +47,7 @@ public class MiscTests
     }
 
     [Fact]
-    public void J34_TheCameraFollowsATargetWithinItsBoundsAndSavesItsState()
+    public void TheCameraFollowsATargetWithinItsBoundsAndSavesItsState()
     {
         TestGame.Game();
         RTSCameraController camera = RTSCameraController.instance;
@@ -117,7 +117,7 @@ public class MiscTests
     }
 
     [Fact]
-    public void J35_TheBusBringsAnNpcAndTakesAWaitingOneAway()
+    public void TheBusBringsAnNpcAndTakesAWaitingOneAway()
     {
         World.Game();
         Apartment flat = World.Flat("Flat35");
@@ -162,7 +162,7 @@ public class MiscTests
     }
 
     [Fact]
-    public void J36_AnInstalledSpyCameraIsMountedCountsForItsQuestAndIsSavedUninstallingReturnsIt()
+    public void AnInstalledSpyCameraIsMountedCountsForItsQuestAndIsSavedUninstallingReturnsIt()
     {
         var spying = new InstallSpyDeviceCondition();
         Player player = World.Game(quests => World.Quest(quests, "Spy", spying));
@@ -196,7 +196,7 @@ public class MiscTests
     }
 
     [Fact]
-    public void J37_ANewDayShowsTheNextTelegramAndTheAnswerPaysMoneyOrSendsItems()
+    public void ANewDayShowsTheNextTelegramAndTheAnswerPaysMoneyOrSendsItems()
     {
         TelegramsController telegrams = null;
         InventoryItem cure = null;
@@ -269,7 +269,7 @@ public class MiscTests
     }
 
     [Fact]
-    public void J40_ThePoliceTrackPlaysWhenThePoliceCarComesAndTheNormalTrackAfter()
+    public void ThePoliceTrackPlaysWhenThePoliceCarComesAndTheNormalTrackAfter()
     {
         World.Game();
         var music = new GameObject("Music").AddComponent<MusicPlayer>();
@@ -310,7 +310,7 @@ public class MiscTests
     }
 
     [Fact]
-    public void J41_ACompletedQuestReportsItsAchievementForTheMode()
+    public void ACompletedQuestReportsItsAchievementForTheMode()
     {
         StandInSocialPlatform.ReportedProgress.Clear();
         TestGame.Game(1, () =>
@@ -327,7 +327,7 @@ public class MiscTests
     }
 
     [Fact]
-    public void J42_LocalSavesGoUpToTheCloudAndComeBackIntoAnEmptySavesFolder()
+    public void LocalSavesGoUpToTheCloudAndComeBackIntoAnEmptySavesFolder()
     {
         TestGame.Game();
         Assert.True(SpinWait.SpinUntil(() => !SaveLoadManager.IsSaveInProgress(), 5000));
@@ -399,7 +399,7 @@ public class MiscTests
     }
 
     [Fact]
-    public void J43_SignInIsShownAndTheRateWindowRemembersNever()
+    public void SignInIsShownAndTheRateWindowRemembersNever()
     {
         TestGame.Game();
         var login = new GameObject("SocialLogin");
@@ -446,7 +446,7 @@ public class MiscTests
     }
 
     [Fact]
-    public void J44_DebugConsoleAndCheatKeysActOnlyInDebugBuilds()
+    public void DebugConsoleAndCheatKeysActOnlyInDebugBuilds()
     {
         int quality = QualitySettings.GetQualityLevel();
         foreach (bool debug in new[] { true, false })

@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Purchases, nag screens and chapters (J10, J11): the host's main menu with the services the boot scene starts.
+// Purchases, nag screens and chapters: the host's main menu with the services the boot scene starts.
 // ServicesController's controller and the user settings outlive Engine.Reset (one store and one settings file per
 // process), so Dispose takes back what a test bought, in memory and in the settings file, and sets the store unpaid.
 public class PurchaseTests : IDisposable
@@ -67,7 +67,7 @@ public class PurchaseTests : IDisposable
     }
 
     [Fact]
-    public void J11_ContinueOutsideTheDemoShowsTheNagScreenAndOnlyAPaidPurchaseUnlocksTheQuest()
+    public void ContinueOutsideTheDemoShowsTheNagScreenAndOnlyAPaidPurchaseUnlocksTheQuest()
     {
         MainMenuWindow menu = Boot("$990502");
         var nag = menu.GetComponentInChildren<NagscreensControler>(true);
@@ -96,7 +96,7 @@ public class PurchaseTests : IDisposable
     }
 
     [Fact]
-    public void J10_StartDlcIsRefusedUnpaidAndWithBothChaptersBoughtLoadsTheDlcMenu()
+    public void StartDlcIsRefusedUnpaidAndWithBothChaptersBoughtLoadsTheDlcMenu()
     {
         MainMenuWindow menu = Boot();
         menu.StartDlc();

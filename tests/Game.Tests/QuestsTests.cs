@@ -8,8 +8,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Quests, notifications, police, paramedics, bills, mailbox and worktable (J27-J31, J33, J39): World's Game scene
-// (TenantsTests.cs) with the windows, machines and crews these jobs use, built as the scene and its assets hold them.
+// Quests, notifications, police, paramedics, bills, mailbox and worktable: World's Game scene
+// (TenantsTests.cs) with the windows, machines and crews these tests use, built as the scene and its assets hold them.
 public class QuestsTests
 {
     // The item templates of the list views, by field name.
@@ -228,7 +228,7 @@ public class QuestsTests
     }
 
     [Fact]
-    public void J27_AQuestActivatesAdvancesPaysAndLeadsToTheNextInTheBookAndTheLog()
+    public void AQuestActivatesAdvancesPaysAndLeadsToTheNextInTheBookAndTheLog()
     {
         Quest[] quests = null;
         Animator sign = null;
@@ -281,7 +281,7 @@ public class QuestsTests
     }
 
     [Fact]
-    public void J27_AGiversQuestFlagsHimWithAPointerAtTheScreenEdgeWhichGoesWithHim()
+    public void AGiversQuestFlagsHimWithAPointerAtTheScreenEdgeWhichGoesWithHim()
     {
         Quest[] quests = null;
         var money = new MoneyCondition();
@@ -356,7 +356,7 @@ public class QuestsTests
     }
 
     [Fact]
-    public void J39_ADirectiveAQuestAndNewMailShowTheBannerInTurnEachFor15Seconds()
+    public void ADirectiveAQuestAndNewMailShowTheBannerInTurnEachFor15Seconds()
     {
         Game(m => Machine(m, new AnswerPhoneCondition(), new AnswerPhoneCondition()));
         Directive directive = Directive();
@@ -393,7 +393,7 @@ public class QuestsTests
     }
 
     [Fact]
-    public void J31_TheMailboxOpensAndReadingBothSidesOfAPageMeetsTheCondition()
+    public void TheMailboxOpensAndReadingBothSidesOfAPageMeetsTheCondition()
     {
         var read = new ReadMailCondition();
         World.Set(read, "Back", true);
@@ -433,7 +433,7 @@ public class QuestsTests
     }
 
     [Fact]
-    public void J30_BillsAreListedOnePaidFromTheBillsPageTheOthersChargedTogetherWhenTheyExpire()
+    public void BillsAreListedOnePaidFromTheBillsPageTheOthersChargedTogetherWhenTheyExpire()
     {
         Game(m => Machine(m, new AnswerPhoneCondition())[0].CompleteActions = new QuestAction[]
         {
@@ -473,7 +473,7 @@ public class QuestsTests
     }
 
     [Fact]
-    public void J33_TheWorktableOpensTheDossierWithItsTutorialStepAndOneReportWindowAtATime()
+    public void TheWorktableOpensTheDossierWithItsTutorialStepAndOneReportWindowAtATime()
     {
         Player player = Game();
         Book book = Book();
@@ -514,7 +514,7 @@ public class QuestsTests
     }
 
     [Fact]
-    public void J29_DoctorsComeTestEveryTenantsBloodMeetTheConditionAndLeave()
+    public void DoctorsComeTestEveryTenantsBloodMeetTheConditionAndLeave()
     {
         Quest[] quests = null;
         var tested = new BloodTestCondition();
@@ -549,7 +549,7 @@ public class QuestsTests
     }
 
     [Fact]
-    public void J28_AReportSearchBringsTheCarRemovesForbiddenItemsArrestsTheTenantAndTheCarLeaves()
+    public void AReportSearchBringsTheCarRemovesForbiddenItemsArrestsTheTenantAndTheCarLeaves()
     {
         Game();
         var vodka = World.Item<InventoryItem>("vodka");

@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Save, continue, load and the saves window (J03, J04, J05): the host's scenes, run from the boot scene.
+// Save, continue, load and the saves window: the host's scenes, run from the boot scene.
 public class SaveLoadTests
 {
     const string FirstQuest = "$990501";
@@ -56,7 +56,7 @@ public class SaveLoadTests
     }
 
     [Fact]
-    public void J03_SaveWritesTheBinAndDataPairListedByQuestModeAndChapterAndReplacesTheSameQuestAndMode()
+    public void SaveWritesTheBinAndDataPairListedByQuestModeAndChapterAndReplacesTheSameQuestAndMode()
     {
         NewGame(TestGame.Boot(), 2);
         SaveLoadData first = Assert.Single(SaveLoadManager.GetSaves());
@@ -81,7 +81,7 @@ public class SaveLoadTests
     }
 
     [Fact]
-    public void J04_ContinueLoadsTheSavedGameAndAQuestOutsideTheDemoShowsTheNagScreenInstead()
+    public void ContinueLoadsTheSavedGameAndAQuestOutsideTheDemoShowsTheNagScreenInstead()
     {
         MainMenuWindow menu = TestGame.Boot();
         WithNewTenant();
@@ -123,7 +123,7 @@ public class SaveLoadTests
     }
 
     [Fact]
-    public void J05_TheSavesWindowListsSavesByModeAndLoadsTheSelectedOne()
+    public void TheSavesWindowListsSavesByModeAndLoadsTheSelectedOne()
     {
         NewGame(TestGame.Boot(), 0);
         NewGame(ExitToMenu(), 2);

@@ -6,7 +6,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 
-// Settings, language, key binds, pause menu (J06, J07, J08, J09): the settings window and key binders are built in
+// Settings, language, key binds, pause menu: the settings window and key binders are built in
 // the main menu as its scene would hold them; the pause menu is the host's game scene.
 public class SettingsTests : IDisposable
 {
@@ -97,7 +97,7 @@ public class SettingsTests : IDisposable
     }
 
     [Fact]
-    public void J06_AppliedSettingsAreWrittenAndComeBackAtTheNextStartWhileCloseRevertsTheRest()
+    public void AppliedSettingsAreWrittenAndComeBackAtTheNextStartWhileCloseRevertsTheRest()
     {
         TestGame.Boot();
         SaveLoadController c = SaveLoadController.instance;
@@ -166,7 +166,7 @@ public class SettingsTests : IDisposable
     }
 
     [Fact]
-    public void J07_ChangingTheLanguageReloadsTheStringsAndLocalizedTextFollows()
+    public void ChangingTheLanguageReloadsTheStringsAndLocalizedTextFollows()
     {
         TestGame.Boot();
         var text = Child(null, "Month").AddComponent<LocalizedText>();
@@ -201,7 +201,7 @@ public class SettingsTests : IDisposable
     }
 
     [Fact]
-    public void J08_AClickedBinderTakesTheNextKeyAndAKeyInUseIsRefused()
+    public void AClickedBinderTakesTheNextKeyAndAKeyInUseIsRefused()
     {
         TestGame.Boot();
         KeyBinder up = Binder(KB.KeyTypes.CameraUp), down = Binder(KB.KeyTypes.CameraDown);
@@ -246,7 +246,7 @@ public class SettingsTests : IDisposable
     }
 
     [Fact]
-    public void J09_EscapeClosesTheTopWindowBeforeItOpensThePauseMenuExitLeadsToTheMainMenuAndQuitEndsIt()
+    public void EscapeClosesTheTopWindowBeforeItOpensThePauseMenuExitLeadsToTheMainMenuAndQuitEndsIt()
     {
         TestGame.NewGame(TestGame.Boot(), 0);
         TimeManager clock = BehaviourSingleton<TimeManager>.instance;

@@ -3,11 +3,11 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The start (J01, J02, J12, J13): the host's scenes, run from the boot scene on the stand-in loop.
+// The start: the host's scenes, run from the boot scene on the stand-in loop.
 public class StartTests
 {
     [Fact]
-    public void J01_BootShowsTheMainMenuWithoutContinueWhenThereIsNoSave()
+    public void BootShowsTheMainMenuWithoutContinueWhenThereIsNoSave()
     {
         MainMenuWindow menu = TestGame.Boot();
 
@@ -18,7 +18,7 @@ public class StartTests
     }
 
     [Fact]
-    public void J02_NewGameReachesTheGameWithTheChaptersMoneyAndTheClockRunning()
+    public void NewGameReachesTheGameWithTheChaptersMoneyAndTheClockRunning()
     {
         TestGame.NewGame(TestGame.Boot(), 1);
 
@@ -31,7 +31,7 @@ public class StartTests
     }
 
     [Fact]
-    public void J12_CreditsLoadTheCreditsScene()
+    public void CreditsLoadTheCreditsScene()
     {
         TestGame.Boot().Credits();
         Scenes.Run(1f);
@@ -40,7 +40,7 @@ public class StartTests
     }
 
     [Fact]
-    public void J13_TheLoadingScreenShowsProgressAndRotatesHints()
+    public void TheLoadingScreenShowsProgressAndRotatesHints()
     {
         TestGame.Boot().Credits();
         LoadingScreen screen = SaveLoadController.instance.LoadScreen;

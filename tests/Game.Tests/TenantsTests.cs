@@ -281,7 +281,7 @@ internal static class World
     }
 }
 
-// Tenants' life (J16), dialogue (J17) and the player's actions (J18).
+// Tenants' life, dialogue and the player's actions.
 public class TenantsTests : IDisposable
 {
     // Unloads the game: its objects' OnDestroy drops their static event handlers before the next test.
@@ -312,7 +312,7 @@ public class TenantsTests : IDisposable
     static Button Button(PlayerAction action) => Menu().Single(b => b.image.overrideSprite == action.Icon);
 
     [Fact]
-    public void J16_ATenantDoesAnActionOfItsListAtItsWaypointAndGetsItsEffects()
+    public void ATenantDoesAnActionOfItsListAtItsWaypointAndGetsItsEffects()
     {
         World.Game();
         Apartment flat = World.Flat("Flat16");
@@ -444,7 +444,7 @@ public class TenantsTests : IDisposable
     }
 
     [Fact]
-    public void J17_TalkingToATenantRunsItsDialogueWhoseCommandsPayAndGiveAnItem()
+    public void TalkingToATenantRunsItsDialogueWhoseCommandsPayAndGiveAnItem()
     {
         TalkNpcCondition begin = new TalkNpcCondition(), end = new TalkNpcCondition();
         var take = new TakeObjectCondition();
@@ -493,7 +493,7 @@ public class TenantsTests : IDisposable
     }
 
     [Fact]
-    public void J18_ClickingFurnitureShowsItsActionsAndSearchOpensItsInventory()
+    public void ClickingFurnitureShowsItsActionsAndSearchOpensItsInventory()
     {
         Player player = World.Game();
         Apartment flat = World.Flat("Flat18");

@@ -49,7 +49,7 @@ internal static class TestGame
         WaitForSaveThread();
     }
 
-    // Boot and a new game in `mode`; `scene` adds what the Game scene would hold for the job, before its objects start.
+    // Boot and a new game in `mode`; `scene` adds what the Game scene would hold for the test, before its objects start.
     public static void Game(int mode = 0, Action scene = null)
     {
         NewGame(Boot(setup: () => SceneManager.sceneLoaded += (s, m) => { if (s.name == "Game") scene?.Invoke(); }), mode);
