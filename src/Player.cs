@@ -941,11 +941,11 @@ public class Player : BehaviourSingleton<Player>, SaveLoadHandler
             if ((--m_Rooms) == 0)
             {
                 CloseDoor(_collider.GetComponentInChildren<Door>());
-                Apartment a = m_Apartment;
+                Apartment apartment = m_Apartment;
                 m_Apartment = null;
-                a.FullAccess = false;
-                a.Access = false;
-                a.UpdateState();
+                apartment.FullAccess = false;
+                apartment.Access = false;
+                apartment.UpdateState();
                 m_StealedItems.Clear();
             }
         }
@@ -1002,13 +1002,13 @@ public class Player : BehaviourSingleton<Player>, SaveLoadHandler
     private Transform NearestWaypoint(Transform _obj, string _waypoint_name = null)
     {
         WayPoint[] waypoints = _obj.GetComponentsInChildren<WayPoint>();
-        Func<WayPoint, bool> f = wp => wp.name == _waypoint_name;
+        Func<WayPoint, bool> hasName = wp => wp.name == _waypoint_name;
         if (!String.IsNullOrEmpty(_waypoint_name))
         {
             waypoints = _obj.GetComponentsInChildren<WayPoint>(true);
-            if (waypoints.Any(f))
+            if (waypoints.Any(hasName))
             {
-                waypoints = waypoints.Where(f).ToArray();
+                waypoints = waypoints.Where(hasName).ToArray();
             }
         }
 
@@ -1047,10 +1047,10 @@ public class Player : BehaviourSingleton<Player>, SaveLoadHandler
     }
     void TimePause(Npc _npc)
     {
-        var n = _npc.GetComponentInChildren<SkeletonAnimation>();
-        if (n != null)
+        var skeleton = _npc.GetComponentInChildren<SkeletonAnimation>();
+        if (skeleton != null)
         {
-            n.UnscaledTime = true;
+            skeleton.UnscaledTime = true;
         }
         var nmAnimator = _npc.GetComponentInChildren<Animator>();
         if (nmAnimator != null)
@@ -1837,10 +1837,10 @@ public class Player : BehaviourSingleton<Player>, SaveLoadHandler
         enabled = !paused;
         int delta = paused ? 1 : -1;
         m_Skeleton.pauseUpdate += delta;
-        var r = GetComponentInChildren<SkeletonRenderer>();
-        if (r)
+        var skeletonRenderer = GetComponentInChildren<SkeletonRenderer>();
+        if (skeletonRenderer)
         {
-            r.pauseUpdate += delta;
+            skeletonRenderer.pauseUpdate += delta;
         }
         GetComponentInChildren<AnimationProxy>().enabled = !paused;
     }

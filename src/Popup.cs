@@ -76,8 +76,8 @@ public class Popup : BehaviourSingleton<Popup>, UnityEngine.EventSystems.IPointe
 			view.OnNewEvent(o);
 		}
 		var rt = GetComponent<RectTransform>();
-		var view1 = GetComponentInChildren<PopupView>();
-		rt.sizeDelta = view1.size;
+		var activeView = GetComponentInChildren<PopupView>();
+		rt.sizeDelta = activeView.size;
 
 		Vector3 offpos = transform.localPosition;
 		offpos.y -= rt.sizeDelta.y;
@@ -86,7 +86,7 @@ public class Popup : BehaviourSingleton<Popup>, UnityEngine.EventSystems.IPointe
 		StartCoroutine(Actions.SmoothDamp(transform, offpos, m_Speed, delegate {
 			m_State = State.Visible;
 			m_Timer = m_VisibleTime;
-			view1.OnShown();
+			activeView.OnShown();
 		}));
 	}
 

@@ -62,18 +62,18 @@ public class PosterController : MonoBehaviour, SaveLoadHandler {
   }
 
   public void AddPoster(InventoryItemFurniture _poster) {
-    GameObject _obj = UnityEngine.Object.Instantiate(_poster.Prefab);
-    _obj.transform.SetParent(Content.transform);
-    _obj.transform.localPosition = Vector3.zero;
+    GameObject posterObject = UnityEngine.Object.Instantiate(_poster.Prefab);
+    posterObject.transform.SetParent(Content.transform);
+    posterObject.transform.localPosition = Vector3.zero;
     m_Poster = _poster;
   }
 
   public InventoryItemFurniture TakePoster() {
     Destroy(Content.transform.GetChild(0).gameObject);
 
-    InventoryItemFurniture tmp = m_Poster;
+    InventoryItemFurniture poster = m_Poster;
     m_Poster = null;
 
-    return tmp;
+    return poster;
   }
 }

@@ -79,8 +79,8 @@ public class PropsInventoryWindow : InventoryDropHandler
             return;
         }
 
-        var l = m_Props.Inventory.sourceList.ToList();
-        l.Modify(item =>
+        var items = m_Props.Inventory.sourceList.ToList();
+        items.Modify(item =>
         {
             while (item.count > 0)
             {

@@ -143,22 +143,22 @@ public class QuestManager : BehaviourSingleton<QuestManager>, SaveLoadHandler
         m_InactiveQuests.Insert(0, quest);
     }
 
-    private void SaveChildObjects(Transform obj, Queue<object> data)
+    private void SaveChildObjects(Transform parent, Queue<object> data)
     {
-        for (int i = 0; i < obj.childCount; i++)
+        for (int i = 0; i < parent.childCount; i++)
         {
-            var child = obj.GetChild(i);
+            var child = parent.GetChild(i);
             data.Enqueue(child.gameObject.activeSelf);
 
             SaveChildObjects(child, data);
         }
     }
 
-    private void LoadChildObjects(Transform obj, Queue<object> data)
+    private void LoadChildObjects(Transform parent, Queue<object> data)
     {
-        for (int i = 0; i < obj.childCount; i++)
+        for (int i = 0; i < parent.childCount; i++)
         {
-            var child = obj.GetChild(i);
+            var child = parent.GetChild(i);
             child.gameObject.SetActive((bool)data.Dequeue());
 
             LoadChildObjects(child, data);

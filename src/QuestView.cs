@@ -121,10 +121,10 @@ public class QuestView : GroupedQuestView
 
 	void OnConditionCompleted(Condition _c)
 	{	
-		var t = m_Conditions.GetItem(_c);
-		if (t)
+		var conditionView = m_Conditions.GetItem(_c);
+		if (conditionView)
 		{ 
-			t.gameObject.SetActive(false);
+			conditionView.gameObject.SetActive(false);
 		}
 	}
 	

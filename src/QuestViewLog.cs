@@ -47,13 +47,13 @@ public class QuestViewLog : GroupedQuestView
 
 				condition.Tick += (_remaining, _time) =>
 					{
-						int t = Mathf.RoundToInt(_remaining / 3600);
-						if (t != m_LastTimeValue)
+						int hours = Mathf.RoundToInt(_remaining / 3600);
+						if (hours != m_LastTimeValue)
 						{
-							m_TimeText.text = string.Format(LC.T(MyTexts.Key.hour), t);
+							m_TimeText.text = string.Format(LC.T(MyTexts.Key.hour), hours);
 							m_TimeText.color = m_Gradient.Evaluate(_remaining / _time);
 
-							m_LastTimeValue = t;
+							m_LastTimeValue = hours;
 						}
 	                };	
 			});

@@ -294,13 +294,13 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 		float fov = CameraObj.fieldOfView;
 
 
-		Vector3 a = CameraObj.transform.localPosition;
+		Vector3 cameraPosition = CameraObj.transform.localPosition;
 
 		var controllerZoom = !TimeManager.instance.paused && InputService.action.RightTrigger && InputService.action.RightStickY;
 		var keyboardZoom = Input.GetKey(KeyCode.Minus) || Input.GetKey(KeyCode.Equals) || Input.GetKey(KeyCode.KeypadPlus) || Input.GetKey(KeyCode.KeypadMinus);
 
 		if (IsAutoZoom()) {
-			if(Mathf.Abs((a - m_SmoothDamp).magnitude) < 0.1) {
+			if(Mathf.Abs((cameraPosition - m_SmoothDamp).magnitude) < 0.1) {
 				if(m_AutoZoomCallback != null) {
 					m_AutoZoomCallback ();
 					m_AutoZoomCallback = null;
@@ -340,7 +340,7 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 		m_SmoothDamp.z = Mathf.Clamp (m_SmoothDamp.z, m_CameraZ.x, CalcMaxZ ());
 
 		Vector3 velocity = Vector3.zero;
-		CameraObj.transform.localPosition = Vector3.SmoothDamp (a, m_SmoothDamp, ref velocity, SmoothTime, Mathf.Infinity, Time.unscaledDeltaTime);
+		CameraObj.transform.localPosition = Vector3.SmoothDamp (cameraPosition, m_SmoothDamp, ref velocity, SmoothTime, Mathf.Infinity, Time.unscaledDeltaTime);
 
 		m_IconsLayer.UpdateIcons ();
 	}
@@ -350,9 +350,9 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 		
 		m_SmoothDamp.z += delta_z;
 		
-		Vector3 a = CameraObj.ScreenPointToRay (target_position).GetPoint (-CameraObj.transform.localPosition.z + delta_z) - CameraObj.ScreenPointToRay (target_position).GetPoint (-CameraObj.transform.localPosition.z);
-		m_SmoothDamp.x += a.x;
-		m_SmoothDamp.y += a.y;
+		Vector3 shift = CameraObj.ScreenPointToRay (target_position).GetPoint (-CameraObj.transform.localPosition.z + delta_z) - CameraObj.ScreenPointToRay (target_position).GetPoint (-CameraObj.transform.localPosition.z);
+		m_SmoothDamp.x += shift.x;
+		m_SmoothDamp.y += shift.y;
 	}
 
 	public void AutoZoom(Action _callback = null) {
@@ -444,25 +444,25 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 		
 		if(IsAutoZoom()) return;
 
-		Vector3 v3 = CameraObj.ScreenToViewportPoint (Input.mousePosition);
-		float temp = ScrollSpeed * Time.deltaTime;
+		Vector3 viewportPoint = CameraObj.ScreenToViewportPoint (Input.mousePosition);
+		float step = ScrollSpeed * Time.deltaTime;
 		float x = 0f;
 		float y = 0f;
 
-		if (v3.x <= ScrollShift) {
-			x -= temp;
+		if (viewportPoint.x <= ScrollShift) {
+			x -= step;
 		}
 
-		if (v3.y <= ScrollShift) {
-			y -= temp;
+		if (viewportPoint.y <= ScrollShift) {
+			y -= step;
 		} 
 
-		if (v3.x >= (1 - ScrollShift)) {
-			x += temp;
+		if (viewportPoint.x >= (1 - ScrollShift)) {
+			x += step;
 		}
 
-		if (v3.y >= (1 - ScrollShift)) {
-			y += temp;
+		if (viewportPoint.y >= (1 - ScrollShift)) {
+			y += step;
 		}
 				
 		m_SmoothDamp.x += x;

@@ -110,11 +110,11 @@ public class RaportWindow : DropHandler<DossierItem>
 		
 		npc = Apartment.GetAllRoomers().First(n => n.GetName() == m_NpcList.options[m_NpcList.value].text);
 
-		Raport r = new Raport(npc, m_Department.text, m_ApartmentsList.value - 1,
+		Raport raport = new Raport(npc, m_Department.text, m_ApartmentsList.value - 1,
 		                      int.Parse(m_DirectivesList.captionText.text),
 		                      m_DatesList.captionText.text, m_Items.ToArray());
 		
-		BehaviourSingleton<ReportChecker>.instance.AddRaport(r);
+		BehaviourSingleton<ReportChecker>.instance.AddRaport(raport);
 
 		WorktableTutorial.instance.DisableStep(WorktableTutorial.Steps.ReportSend);
 

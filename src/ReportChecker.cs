@@ -149,12 +149,12 @@ public sealed class ReportChecker : BehaviourSingleton<ReportChecker>, SaveLoadH
 						};
 					}
 					else {
-						InventoryItemBase[] r_todo = new InventoryItemBase[r.evidences.Count()];
+						InventoryItemBase[] items = new InventoryItemBase[r.evidences.Count()];
 						for (int j = 0; j < r.evidences.Count(); ++j) {
-							r_todo[j] = InventoryItemBase.FindItem(r.evidences[j]);
+							items[j] = InventoryItemBase.FindItem(r.evidences[j]);
 						}
 						BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(r.npc, r.evidences, SendReportCondition.ReportState.Send);
-						BehaviourSingleton<Police>.instance.StartReportSearch(r.apartment, r.npc, r_todo, GeneratePunishment(r));
+						BehaviourSingleton<Police>.instance.StartReportSearch(r.apartment, r.npc, items, GeneratePunishment(r));
 					}
 				}
 				else {
