@@ -92,17 +92,17 @@ public class Police : BehaviourSingleton<Police>, SaveLoadHandler
 
     #region action_start
 
-    public PoliceSearch StartSearch(Apartment apartments, InventoryItemBase[] items)
+    public PoliceSearch StartSearch(Apartment apartment, InventoryItemBase[] items)
     {
-        var call = new PoliceSearch(apartments, items);
+        var call = new PoliceSearch(apartment, items);
         AddCall(call);
         CarIn();
         return call;
     }
 
-    public PoliceRemoveProps StartRemoveProps(Apartment apartments, SearchableProps props, NPCData npcData, NPCAction[] npcActions)
+    public PoliceRemoveProps StartRemoveProps(Apartment apartment, SearchableProps props, NPCData npcData, NPCAction[] npcActions)
     {
-        var call = new PoliceRemoveProps(apartments, props, npcData, npcActions);
+        var call = new PoliceRemoveProps(apartment, props, npcData, npcActions);
         AddCall(call);
         CarIn();
         return call;
@@ -173,9 +173,9 @@ public class Police : BehaviourSingleton<Police>, SaveLoadHandler
         return m_CallQueue.Concat(m_Calls.Select(c => c.Value)).Count(c => c is T);
     }
 
-    public void EventCompleted(PoliceCall search)
+    public void EventCompleted(PoliceCall call)
     {
-        FindNextCall(search.Cop);
+        FindNextCall(call.Cop);
     }
 
     public PoliceRemoveBody StartRemoveBody(Npc npc)

@@ -53,9 +53,9 @@ public class RentWindow : MonoBehaviour
 			BehaviourSingleton<NPCRespawnController>.instance.RemFromList(ad);
 			ad.rented = true;
 
-			IEnumerable<Npc> go = Misc.GetAllObjectsInScene<Npc>().Where(npc => ad.Data.Contains(npc.Data));
+			IEnumerable<Npc> npcs = Misc.GetAllObjectsInScene<Npc>().Where(npc => ad.Data.Contains(npc.Data));
 
-			m_Apartment.Rent(go.ToArray());
+			m_Apartment.Rent(npcs.ToArray());
 			Close();
 		}
 
