@@ -270,7 +270,7 @@ public class PlayerActionsUI : MonoBehaviour {
 
 	void Select(Button _button){
 		if (!_button) {
-			Misc.Modify(m_Button, b => ((Outline)b.GetComponent<Outline>()).enabled = false);
+			Misc.Modify(m_Button, b => b.GetComponent<Outline>().enabled = false);
 			return;
 		}
 		

@@ -61,7 +61,7 @@ public class Quest : fiStateBehaviour
 		Npc npcGiver = Npc.GetAllNpcs().FirstOrDefault(n => n.Data.Equals(Giver));
 		if(npcGiver)
 		{
-			RectTransform icon = (RectTransform)Instantiate(IconsLayer.instance.QuestGiverIcon);
+			RectTransform icon = Instantiate(IconsLayer.instance.QuestGiverIcon);
 			icon.gameObject.SetActive(true);
 			Vector3 offset = new Vector3(0, 0.5f, 0);
 
