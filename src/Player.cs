@@ -727,8 +727,7 @@ public class Player : BehaviourSingleton<Player>, SaveLoadHandler
     {
         float ay = _a.transform.position.y;
         float by = _b.transform.position.y;
-        CaseInsensitiveComparer caseInsensitiveComparer = new CaseInsensitiveComparer();
-        return caseInsensitiveComparer.Compare(ay, by);
+        return new CaseInsensitiveComparer().Compare(ay, by);
     }
 
     void Start()

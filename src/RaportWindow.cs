@@ -25,8 +25,7 @@ public class RaportWindow : DropHandler<DossierItem>
 		go.transform.position = prefab.transform.position;
 		go.transform.localScale = Vector3.one;
 		go.SetActive(true);
-		var rw = go.GetComponent<RaportWindow>();
-		rw.Init();
+		go.GetComponent<RaportWindow>().Init();
 		go.transform.SetSiblingIndex(prefab.transform.GetSiblingIndex());
 
 		// Устанавливаем это окно в стэк закрывающихся окон

@@ -74,8 +74,7 @@ public class RentWindow : MonoBehaviour
 		Ads.ClearValues();
 		foreach (NpcAd ad in BehaviourSingleton<NPCRespawnController>.instance.ads)
 		{ 
-			RentWindowItem ds = Ads.AddPrefabElement().GetComponent<RentWindowItem>();
-			ds.Init(ad);
+			Ads.AddPrefabElement().GetComponent<RentWindowItem>().Init(ad);
 		}
 
 		EmptyMessage.SetActive(Ads.valuesCount == 0);

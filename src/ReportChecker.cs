@@ -187,12 +187,11 @@ public sealed class ReportChecker : BehaviourSingleton<ReportChecker>, SaveLoadH
 	}
 
 	Action<bool, ReportResult.NpcPunishment> GeneratePunishment(ReportResult reportResult) {
-		var rr = reportResult;
 		return (bool res, ReportResult.NpcPunishment np) => {
-			rr.OnPoliceChecking(res, np);
-			OnCheckComplete(rr);
+			reportResult.OnPoliceChecking(res, np);
+			OnCheckComplete(reportResult);
 
-            BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(rr.npc, rr.evidences,
+            BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(reportResult.npc, reportResult.evidences,
                 res ? SendReportCondition.ReportState.Success : SendReportCondition.ReportState.Fail);
 		};
 	}
