@@ -703,7 +703,7 @@ public class PoliceArrest : PoliceCall
                 m_CopAgent.speed = m_CopSpeed;
                 m_NpcAgent.speed = 0f;
                 m_Escort = false;
-                m_Npc.SetAnimatorState(19);
+                m_Npc.SetAnimatorState((int)Npc.NPCActions.Cry);
                 Cop.ApplyAction(m_Kick, Misc.GetNearestValid(m_NpcAgent.GetComponentsInChildren<WayPoint>(), Cop.transform.position).transform,
                     null, delegate
                     {

@@ -328,7 +328,7 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 			SmoothToTarget (m_Target);
 		}
 
-		float tanFov = Mathf.Tan(0.017453292f * (fov / 2.0f));
+		float tanFov = Mathf.Tan(Mathf.Deg2Rad * (fov / 2.0f));
 		float halfScreenHeight = Mathf.Abs(m_SmoothDamp.z * tanFov);
 		float tanFovM = tanFov * aspect;
 		float halfScreenHeightM = Mathf.Abs(m_SmoothDamp.z * tanFovM);
