@@ -19,11 +19,11 @@ public class RTSCameraController : MonoBehaviour, SaveLoadHandler
 			dpi = 150.0f;
 		}
 
-		float wInches = Screen.width * Screen.width;
-		float hInches = Screen.height * Screen.height;
-		float diagInches = wInches + hInches;
-		diagInches = Mathf.Sqrt (diagInches);
-		return diagInches / dpi;
+		float widthSquared = Screen.width * Screen.width;
+		float heightSquared = Screen.height * Screen.height;
+		float diagonalPixels = widthSquared + heightSquared;
+		diagonalPixels = Mathf.Sqrt (diagonalPixels);
+		return diagonalPixels / dpi;
 	}
 
 	public void SetTabletZ() {
