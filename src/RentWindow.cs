@@ -53,9 +53,9 @@ public class RentWindow : MonoBehaviour
 			BehaviourSingleton<NPCRespawnController>.instance.RemFromList(ad);
 			ad.rented = true;
 
-			IEnumerable<Npc> go = Misc.GetAllObjectsInScene<Npc>().Where(npc => ad.Data.Contains(npc.Data));
+			IEnumerable<Npc> npcs = Misc.GetAllObjectsInScene<Npc>().Where(npc => ad.Data.Contains(npc.Data));
 
-			m_Apartment.Rent(go.ToArray());
+			m_Apartment.Rent(npcs.ToArray());
 			Close();
 		}
 
@@ -74,8 +74,7 @@ public class RentWindow : MonoBehaviour
 		Ads.ClearValues();
 		foreach (NpcAd ad in BehaviourSingleton<NPCRespawnController>.instance.ads)
 		{ 
-			RentWindowItem ds = Ads.AddPrefabElement().GetComponent<RentWindowItem>();
-			ds.Init(ad);
+			Ads.AddPrefabElement().GetComponent<RentWindowItem>().Init(ad);
 		}
 
 		EmptyMessage.SetActive(Ads.valuesCount == 0);

@@ -149,12 +149,12 @@ public sealed class ReportChecker : BehaviourSingleton<ReportChecker>, SaveLoadH
 						};
 					}
 					else {
-						InventoryItemBase[] r_todo = new InventoryItemBase[r.evidences.Count()];
+						InventoryItemBase[] items = new InventoryItemBase[r.evidences.Count()];
 						for (int j = 0; j < r.evidences.Count(); ++j) {
-							r_todo[j] = InventoryItemBase.FindItem(r.evidences[j]);
+							items[j] = InventoryItemBase.FindItem(r.evidences[j]);
 						}
 						BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(r.npc, r.evidences, SendReportCondition.ReportState.Send);
-						BehaviourSingleton<Police>.instance.StartReportSearch(r.apartment, r.npc, r_todo, GeneratePunishment(r));
+						BehaviourSingleton<Police>.instance.StartReportSearch(r.apartment, r.npc, items, GeneratePunishment(r));
 					}
 				}
 				else {
@@ -187,12 +187,11 @@ public sealed class ReportChecker : BehaviourSingleton<ReportChecker>, SaveLoadH
 	}
 
 	Action<bool, ReportResult.NpcPunishment> GeneratePunishment(ReportResult reportResult) {
-		var rr = reportResult;
 		return (bool res, ReportResult.NpcPunishment np) => {
-			rr.OnPoliceChecking(res, np);
-			OnCheckComplete(rr);
+			reportResult.OnPoliceChecking(res, np);
+			OnCheckComplete(reportResult);
 
-            BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(rr.npc, rr.evidences,
+            BehaviourSingleton<QuestManager>.instance.InvokeCondition<SendReportCondition>(reportResult.npc, reportResult.evidences,
                 res ? SendReportCondition.ReportState.Success : SendReportCondition.ReportState.Fail);
 		};
 	}
