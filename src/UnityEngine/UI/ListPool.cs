@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using UnityEngine.Events;
 
 
-namespace UnityEngine.UI1
+namespace UnityEngine.UI
 {
 	internal static class ListPool<T>
 	{

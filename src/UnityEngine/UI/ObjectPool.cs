@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine.Events;
 
-namespace UnityEngine.UI1
+namespace UnityEngine.UI
 {
 	// Keeps released objects for reuse; onGet and onRelease run on each object handed out or back.
 	internal class ObjectPool<T> where T : new()
