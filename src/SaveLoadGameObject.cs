@@ -10,7 +10,7 @@ public class SaveLoadGameObject : MonoBehaviour, SaveLoadHandler
     }
     void SaveLoadHandler.OnSave(Queue<object> data)
     {
-        data.Enqueue((bool)gameObject.activeSelf);
+        data.Enqueue(gameObject.activeSelf);
     }
     string SaveLoadHandler.HandlerID()
     {

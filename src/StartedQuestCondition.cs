@@ -22,8 +22,8 @@ public class StartedQuestCondition : QuestCondition
 
 		QuestManager questManager = BehaviourSingleton<QuestManager>.instance;
 
-		IObservableCollection<Quest> activeQuests = questManager.activeQuests as IObservableCollection<Quest>;
-		IObservableCollection<Quest> inactiveQuests = questManager.inactiveQuests as IObservableCollection<Quest>;
+		IObservableCollection<Quest> activeQuests = questManager.activeQuests;
+		IObservableCollection<Quest> inactiveQuests = questManager.inactiveQuests;
 
 		return (activeQuests.Concat(inactiveQuests)).Any(q => q.stateName == StateName);
 	}
