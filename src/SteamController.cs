@@ -143,7 +143,7 @@ public class SteamController : BaseBehavior
 
                 if( SteamManager.Initialized )
                 {
-                    bool result = SteamUserStats.SetAchievement( id );
+                    SteamUserStats.SetAchievement( id );
                     m_StoreStats = false;
                 }
             }
