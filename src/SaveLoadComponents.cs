@@ -20,7 +20,7 @@ public class SaveLoadComponents : MonoBehaviour
         Dictionary<string, bool> dict = (Dictionary<string, bool>)data.Dequeue();
         IEnumerable<Component> query = GetComponents<Component>().Where((c) => c.GetType().GetProperty("enabled") != null);
 
-        IEnumerable<Component> query1 = dict.Keys.Join<string, Component, string, Component>(query, (c) => c, (c) => c.GetType().Name, (key, inner) => inner);
-        query1.Modify((c) => c.GetType().GetProperty("enabled").SetValue(c, dict[c.GetType().Name], null));
+        IEnumerable<Component> savedComponents = dict.Keys.Join<string, Component, string, Component>(query, (c) => c, (c) => c.GetType().Name, (key, inner) => inner);
+        savedComponents.Modify((c) => c.GetType().GetProperty("enabled").SetValue(c, dict[c.GetType().Name], null));
     }
 }

@@ -39,12 +39,12 @@ public class SaveLoadData
         {
             path = _path;
             BinaryFormatter serializer = new BinaryFormatter { Binder = new MetaBinder() };
-            object obj = null;
+            object meta = null;
             using (FileStream ms = File.Open(_path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 try
                 {
-                    obj = serializer.Deserialize(ms);
+                    meta = serializer.Deserialize(ms);
                 }
                 catch (Exception)
                 {
@@ -52,7 +52,7 @@ public class SaveLoadData
                 }
             }
 
-            Parse(obj as object[], Path.GetDirectoryName(_path), date = File.GetLastWriteTime(_path));
+            Parse(meta as object[], Path.GetDirectoryName(_path), date = File.GetLastWriteTime(_path));
         }
         else
         {

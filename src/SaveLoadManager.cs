@@ -252,10 +252,10 @@ public static class SaveLoadManager
 
         public static T GetValue<T>(string name, T defaultValue = default(T))
         {
-            object obj;
-            if (gameSettings.TryGetValue(name, out obj))
+            object value;
+            if (gameSettings.TryGetValue(name, out value))
             {
-                return (T)obj;
+                return (T)value;
             }
             return defaultValue;
         }

@@ -96,13 +96,13 @@ public class SaveThread
         }
 
         BinaryFormatter f = new BinaryFormatter();
-        using (FileStream s1 = new FileStream(filename, FileMode.Create, FileAccess.Write, FileShare.Read))
+        using (FileStream metaStream = new FileStream(filename, FileMode.Create, FileAccess.Write, FileShare.Read))
         {
-            f.Serialize(s1, data.GetMeta());
+            f.Serialize(metaStream, data.GetMeta());
         }
-        using (StreamWriter s2 = new StreamWriter(datafile))
+        using (StreamWriter dataWriter = new StreamWriter(datafile))
         {
-            fsJsonPrinter.CompressedJson(json, s2);
+            fsJsonPrinter.CompressedJson(json, dataWriter);
         }
     }
 }

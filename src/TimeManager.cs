@@ -165,9 +165,9 @@ public class TimeManager : BehaviourSingleton<TimeManager>, SaveLoadHandler
     /// </summary>
     void TimePaused( bool paused )
     {
-        foreach( var i in Npc.GetAllNpcs() )
+        foreach( var npc in Npc.GetAllNpcs() )
         {
-            i.OnTimePaused(paused);
+            npc.OnTimePaused(paused);
         }
 
         Player.instance.OnTimePaused(paused);
@@ -175,9 +175,9 @@ public class TimeManager : BehaviourSingleton<TimeManager>, SaveLoadHandler
         RTSCameraController.instance.OnTimePaused(paused);
         IconsLayer.instance.OnTimePaused(paused);
 
-		foreach( var a in Apartment.GetAllApartments() ) 
+		foreach( var apartment in Apartment.GetAllApartments() ) 
 		{
-			foreach( Door d in a.Doors )
+			foreach( Door d in apartment.Doors )
 			{
                 d.OnTimePaused(paused);
 			}
