@@ -83,7 +83,7 @@ namespace UnityEngine
     {
         public Vector2 offset { get; set; }
 
-        public virtual Bounds bounds => new Bounds((Vector3)transform.position + (Vector3)offset, Vector3.zero);
+        public virtual Bounds bounds => new Bounds(transform.position + (Vector3)offset, Vector3.zero);
 
         public bool OverlapPoint(Vector2 point)
         {
