@@ -25,10 +25,10 @@ namespace UnityEngine
         }
 
         // A bare object for cloning and prefabs: a Transform, not yet in any scene.
-        internal GameObject(string name, bool raw)
+        internal GameObject(string name, bool withTransform)
         {
             this.name = name;
-            if (raw) Engine.AttachComponent(this, new Transform());
+            if (withTransform) Engine.AttachComponent(this, new Transform());
         }
 
         public Transform transform { get { return m_Transform; } }
