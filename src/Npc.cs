@@ -179,7 +179,7 @@ public class Npc : BaseBehavior, IPointerDownHandler, IPointerUpHandler, IPointe
 			}
 		}
 
-		List<QueueElement> actual_queue = ((IEnumerable<QueueElement>) this.m_ActionsQueue)
+		List<QueueElement> actual_queue = this.m_ActionsQueue
 			.Concat(this.m_TailQueue)
 			.Concat(this.m_DeferredQueue).ToList();
 		
@@ -1940,11 +1940,11 @@ public class Npc : BaseBehavior, IPointerDownHandler, IPointerUpHandler, IPointe
 		{
             Npc target_npc = this;
 
-            string id = (string)args[0];
+            string id = args[0];
             if (args.Length == 2)
             {
-                target_npc = Npc.GetAllNpcs().FirstOrDefault((Npc n) => n.Data.name == (string)args[0]);
-                id = (string)args[1];
+                target_npc = Npc.GetAllNpcs().FirstOrDefault((Npc n) => n.Data.name == args[0]);
+                id = args[1];
             }
 
             if (target_npc)

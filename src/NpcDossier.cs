@@ -23,7 +23,7 @@ public sealed class NpcDossier
 	{
 		get
 		{
-			return (IObservableCollection<DossierItem>)m_ForbiddenList;
+			return m_ForbiddenList;
 		}
 	}
 
