@@ -14,7 +14,6 @@ public class InventoryItemSpyDevice : InventoryItemBase
 
     public override InventoryItemBase Clone()
     {
-        var product = this.Clone<InventoryItemSpyDevice>();
-        return product;
+        return this.Clone<InventoryItemSpyDevice>();
     }
 }

@@ -66,8 +66,7 @@ public class LanguageSettings : BalanceObject {
 
         XmlNodeList Nodes = doc.GetElementsByTagName("string");
 
-        var li = SupportedLanguages;
-        foreach (Language l in li)
+        foreach (Language l in SupportedLanguages)
         {
             XmlDocument locFile = new XmlDocument();
             XmlElement data = locFile.CreateElement("data");

@@ -48,8 +48,7 @@ public class NPCFindRoomer : NPCTarget
             return null;
         }
 
-        Npc roomer = npc.apartment.roomers.FirstOrDefault(n => n != npc);
-        return roomer;
+        return npc.apartment.roomers.FirstOrDefault(n => n != npc);
     }
 }
 

@@ -232,8 +232,7 @@ public class Npc : BaseBehavior, IPointerDownHandler, IPointerUpHandler, IPointe
 			return;
 
 		string dataName = (string)data.Dequeue();
-        var d = NPCData.AllNpcData.FirstOrDefault(t => t.name == dataName);
-		ChangeNPCData(d);
+		ChangeNPCData(NPCData.AllNpcData.FirstOrDefault(t => t.name == dataName));
 
 		bool active = (bool)data.Dequeue();
 		gameObject.SetActive(active);

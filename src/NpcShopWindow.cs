@@ -64,9 +64,8 @@ public class NpcShopWindow : MonoBehaviour
         }
         else
         {
-            InventoryItemBase inv_item = item;
-            m_NameText.text = inv_item.Name;
-            m_Descr.text = inv_item.Description;
+            m_NameText.text = item.Name;
+            m_Descr.text = item.Description;
         }
         HasSelectedItem = !brief && item != null;
     }
