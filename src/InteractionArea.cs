@@ -106,7 +106,7 @@ public class InteractionArea : MonoBehaviour
                 return false;
 
             RaycastHit hit;
-            var hasHit = Physics.Linecast(Player.instance.transform.position, o.transform.position + new Vector3(0f, 0.5f, 0f), out hit, ~(1 << 2), QueryTriggerInteraction.Collide);
+            var hasHit = Physics.Linecast(Player.instance.transform.position, o.transform.position + new Vector3(0f, 0.5f, 0f), out hit, ~Physics.IgnoreRaycastLayer, QueryTriggerInteraction.Collide);
             return !hasHit || hit.collider == o;
         });
     }
