@@ -188,20 +188,20 @@ public class IconsLayer : MonoBehaviour
 
 	public void ClearNpcIcons(Transform _anchor)
 	{
-		var temp = m_Icons.Keys.Where(k => m_Icons[k].Anchor == _anchor).ToArray();
-		foreach (var t in temp)
+		var uids = m_Icons.Keys.Where(k => m_Icons[k].Anchor == _anchor).ToArray();
+		foreach (var uid in uids)
 		{
-			if (m_Icons[t].Transform)
-				Destroy(m_Icons[t].Transform.gameObject);
-			m_Icons.Remove(t);
+			if (m_Icons[uid].Transform)
+				Destroy(m_Icons[uid].Transform.gameObject);
+			m_Icons.Remove(uid);
 		}
 
-		temp = m_Pointers.Keys.Where(k => m_Pointers[k].Anchor == _anchor).ToArray();
-		foreach (var t in temp)
+		uids = m_Pointers.Keys.Where(k => m_Pointers[k].Anchor == _anchor).ToArray();
+		foreach (var uid in uids)
 		{
-			if (m_Pointers[t].Transform)
-				Destroy(m_Pointers[t].Transform.gameObject);
-			m_Pointers.Remove(t);
+			if (m_Pointers[uid].Transform)
+				Destroy(m_Pointers[uid].Transform.gameObject);
+			m_Pointers.Remove(uid);
 		}
 	}
 
@@ -285,11 +285,11 @@ public class IconsLayer : MonoBehaviour
 		public Transform Anchor;
 		public Vector3 Delta;
 
-		public Data(RectTransform transform, Transform _a, Vector3 _d)
+		public Data(RectTransform transform, Transform _anchor, Vector3 _delta)
 		{
 			Transform = transform; 
-			Anchor = _a;
-			Delta = _d;
+			Anchor = _anchor;
+			Delta = _delta;
 		}
 	}
 
