@@ -1907,10 +1907,10 @@ public class Npc : BaseBehavior, IPointerDownHandler, IPointerUpHandler, IPointe
         m_Bubble.SetVisible(_koeff > 0);
 
         m_NavAgent.enabled = _koeff > 0;
-        MeshRenderer[] array2 = GetComponentsInChildren<MeshRenderer>();
-        for (int j = 0; j < array2.Length; j++)
+        MeshRenderer[] meshRenderers = GetComponentsInChildren<MeshRenderer>();
+        for (int j = 0; j < meshRenderers.Length; j++)
         {
-            array2[j].enabled = _koeff > 0;
+            meshRenderers[j].enabled = _koeff > 0;
         }
         MeshSelection component = GetComponent<MeshSelection>();
         if (component)
@@ -1983,10 +1983,10 @@ public class Npc : BaseBehavior, IPointerDownHandler, IPointerUpHandler, IPointe
         else if (command == "show" || command == "hide")
 		{
             var id = args[0];
-			SearchableProps sprosp = apartment.GetComponentsInChildren<SearchableProps>(true).FirstOrDefault((SearchableProps s) => s.name == id || s.m_Settings.name == id);
-			if (sprosp)
+			SearchableProps searchable_props = apartment.GetComponentsInChildren<SearchableProps>(true).FirstOrDefault((SearchableProps s) => s.name == id || s.m_Settings.name == id);
+			if (searchable_props)
 			{
-				sprosp.gameObject.SetActive(command == "show");
+				searchable_props.gameObject.SetActive(command == "show");
 			}
 			else
 			{
@@ -2231,7 +2231,7 @@ public class Npc : BaseBehavior, IPointerDownHandler, IPointerUpHandler, IPointe
 		return missedItems.ToArray();
 	}
 
-	public virtual void OnSaleItem(InventoryItemBase m_Item)
+	public virtual void OnSaleItem(InventoryItemBase item)
 	{
 	}
 
@@ -2282,12 +2282,12 @@ public class Npc : BaseBehavior, IPointerDownHandler, IPointerUpHandler, IPointe
 
         private Npc partner;
 
-        public QueueElement(NPCAction a, Transform t, Npc p, UnityAction c)
+        public QueueElement(NPCAction _action, Transform _target, Npc _partner, UnityAction _callback)
         {
-            action = a;
-            target = t;
-            partner = p;
-            callback = c;
+            action = _action;
+            target = _target;
+            partner = _partner;
+            callback = _callback;
         }
         public bool TryPartner(Npc _this, out Npc _partner)
         {
