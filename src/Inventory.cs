@@ -110,10 +110,10 @@ public class Inventory<T> : IEnumerable<T> where T : InventoryItemBase
         return m_Items.Find(i => i.name.Equals(id));
     }
 
-    public T[] Remove(T[] item, bool invokeCallback = false)
+    public T[] Remove(T[] _items, bool invokeCallback = false)
     {
         var items = new List<T>();
-        foreach (var i in item)
+        foreach (var i in _items)
         {
             items.Add(Remove(i, invokeCallback));
         }

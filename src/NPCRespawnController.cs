@@ -26,8 +26,8 @@ public class NPCRespawnController : BehaviourSingleton<NPCRespawnController>, Sa
     {
         m_NpcAds.Clear();
         var staticData = NPCData.AllNpcData;
-        var ads = (int)data.Dequeue();
-        for(var i = 0; i < ads; i++)
+        var adsCount = (int)data.Dequeue();
+        for(var i = 0; i < adsCount; i++)
         {
             var npcDataNames = (List<string>)data.Dequeue();
             var dynamicData = npcDataNames.Join(staticData, name => name, npcData => npcData.name, (name, npcData) => npcData).ToArray();
