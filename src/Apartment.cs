@@ -54,13 +54,13 @@ public class Apartment: MonoBehaviour, IPointerClickHandler, IPointerDownHandler
             Debug.Log("Apartment 3: PoliceHere");
         }
 
-        var a = (List<string>)data.Dequeue();
-        m_Blackmails = a.Select(uid => getByUid(uid)).ToList();
+        var blackmailUids = (List<string>)data.Dequeue();
+        m_Blackmails = blackmailUids.Select(uid => getByUid(uid)).ToList();
         if (m_Blackmails.Any())
             m_Blackmail.SetActive(true);
 
-        var b = (List<string>)data.Dequeue();
-        m_Roomers = b.Select(uid => getByUid(uid)).ToList();
+        var roomerUids = (List<string>)data.Dequeue();
+        m_Roomers = roomerUids.Select(uid => getByUid(uid)).ToList();
 
         UpdateState();
     }

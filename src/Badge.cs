@@ -61,7 +61,7 @@ public sealed class Badge : MonoBehaviour
         }
 
 
-		public bool flag
+		public bool shown
 		{
 			get { return children != 0; }
 		}

@@ -113,8 +113,8 @@ public abstract class BaseRaportView : MonoBehaviour
             }
             if(item.Item != null)
             {
-                var t = directive.ForbiddenObjects == null ? null : directive.ForbiddenObjects.FirstOrDefault(i => item.Item.name.Equals(i.Object.name));
-                if(t != null)
+                var forbiddenObject = directive.ForbiddenObjects == null ? null : directive.ForbiddenObjects.FirstOrDefault(i => item.Item.name.Equals(i.Object.name));
+                if(forbiddenObject != null)
                 {
                     result = directive;
                     break;

@@ -31,7 +31,7 @@ public class BillChecker : BehaviourSingleton<BillChecker>, SaveLoadHandler {
 	void SaveLoadHandler.OnSave(Queue<object> data){
 		data.Enqueue (m_Bills.Count);
 		foreach(var b in m_Bills){
-			b.Shown = !b.Unread.flag;
+			b.Shown = !b.Unread.shown;
 			data.Enqueue (b);
 		}
 	}

@@ -22,9 +22,9 @@ public class BlackmailView : BaseRaportView {
             BehaviourSingleton<ReportChecker>.instance.AddBlackmail(Npc, actions, Check(m_Items, Npc));
         }
 
-        DossierItem i1 = m_Items.First();
+        DossierItem firstItem = m_Items.First();
 
-        BehaviourSingleton<Dossier>.instance.GetDossier(i1.Npc).Remove(i1);
+        BehaviourSingleton<Dossier>.instance.GetDossier(firstItem.Npc).Remove(firstItem);
         Close();
         gameObject.SetActive(false);
         BehaviourSingleton<Book>.instance.OpenReportResultsPage();

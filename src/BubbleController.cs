@@ -230,14 +230,14 @@ public class BubbleController : MonoBehaviour {
 		if(type >= 3)
 			return;
 
-		var f = m_Effect[type].transform.FindChild("forbidden");
-		var i = m_Effect[type].transform.FindChild("interest");
+		var forbiddenEffect = m_Effect[type].transform.FindChild("forbidden");
+		var interestEffect = m_Effect[type].transform.FindChild("interest");
 
-		if(f)
-			f.gameObject.SetActive(value && m_Forbidden && m_IsVisible);
+		if(forbiddenEffect)
+			forbiddenEffect.gameObject.SetActive(value && m_Forbidden && m_IsVisible);
 		
-		if(i)
-			i.gameObject.SetActive(value && m_Interest && !m_Forbidden && m_IsVisible);
+		if(interestEffect)
+			interestEffect.gameObject.SetActive(value && m_Interest && !m_Forbidden && m_IsVisible);
 
 		m_FrameEffect[type].SetActive(value && m_Forbidden && m_IsVisible);
 	}

@@ -124,12 +124,12 @@ public class CameraDeviceController : SelectableBehaviour, IEventSystemHandler, 
 
     public InventoryItemSpyDevice RemCamera()
     {
-        // Needs a mounted device, because temp.Level is read without a null check.
-        var temp = m_Camera;
+        // Needs a mounted device, because removedCamera.Level is read without a null check.
+        var removedCamera = m_Camera;
         m_Camera = null;
-        CameraLevels[temp.Level].SetActive(false);
+        CameraLevels[removedCamera.Level].SetActive(false);
         DarkZoneRenderer.instance.NeedRefresh = true;
-        return temp;
+        return removedCamera;
     }
 
     // Update is called once per frame

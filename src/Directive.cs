@@ -169,7 +169,7 @@ public sealed class Directive : fiStateBehaviour
 
 		if ( unread != null )
 		{
-			senseUnread = active && unread.flag;
+			senseUnread = active && unread.shown;
 		}
 		
 		data.Enqueue( senseUnread );

@@ -375,7 +375,7 @@ public sealed class NpcDossier
 		{
 			data.Enqueue((dossierItem.Action == null) ? "null" : dossierItem.Action.name);
 			data.Enqueue((dossierItem.Item == null) ? "null" : dossierItem.Item.name);
-			data.Enqueue(dossierItem.badge.flag);
+			data.Enqueue(dossierItem.badge.shown);
 		}
 		data.Enqueue(this.m_Interests.Count);
 		foreach (DossierInterest dossierInterest in this.m_Interests)
@@ -384,7 +384,7 @@ public sealed class NpcDossier
 			data.Enqueue((dossierInterest.action == null) ? "null" : dossierInterest.action.name);
 			data.Enqueue((dossierInterest.item == null) ? "null" : dossierInterest.item.name);
 			data.Enqueue(dossierInterest.usedInCharacteristic);
-			data.Enqueue(dossierInterest.badge.flag);
+			data.Enqueue(dossierInterest.badge.shown);
 		}
 
 		if (SaveLoadData.CheckSavesVersion(COLLECTED_SAVE_VERSION))

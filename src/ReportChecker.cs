@@ -340,6 +340,6 @@ public sealed class ReportResult {
 		data.Enqueue(Complete);
 		data.Enqueue(Punishment);
 		data.Enqueue(Evidences);
-		data.Enqueue(Complete && unread.flag);
+		data.Enqueue(Complete && unread.shown);
 	}
 }
