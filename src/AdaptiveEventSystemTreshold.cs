@@ -9,6 +9,6 @@ public class AdaptiveEventSystemTreshold : MonoBehaviour
     void Start()
     {
         EventSystem eventSystem = GetComponent<EventSystem>();
-        eventSystem.pixelDragThreshold = Mathf.RoundToInt(((float)Screen.dpi / (float)referenceDPI) * eventSystem.pixelDragThreshold);
+        eventSystem.pixelDragThreshold = Mathf.RoundToInt((Screen.dpi / (float)referenceDPI) * eventSystem.pixelDragThreshold);
     }
 }

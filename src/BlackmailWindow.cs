@@ -22,7 +22,7 @@ public class BlackmailWindow : DropHandler<DossierItem>
 
 	public static GameObject Show( Transform parent, GameObject prefab)
 	{
-		var go = Instantiate( prefab ) as GameObject;
+		var go = Instantiate( prefab );
 		go.transform.SetParent( parent, false );
 		go.transform.position = prefab.transform.position;
 		go.transform.localScale = Vector3.one;
