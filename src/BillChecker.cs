@@ -44,9 +44,7 @@ public class BillChecker : BehaviourSingleton<BillChecker>, SaveLoadHandler {
 	}
 
 	public void AddBill (int money, string desc, float time) {
-		var u = new Badge.Controller (unread, true);
-
-		m_Bills.Add(new Bill() { Money = money, Description = desc, Time = time, Ramaining = time, Unread = u});
+		m_Bills.Add(new Bill() { Money = money, Description = desc, Time = time, Ramaining = time, Unread = new Badge.Controller (unread, true)});
 		Popup.instance.AddCommon ("$19693", () => {
 			Book.instance.OpenBillsPage ();
 		});

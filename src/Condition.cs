@@ -85,8 +85,7 @@ public abstract class Condition
                 return;
             }
 
-            object resultObj =conditionMethod.Invoke(this,parameters);
-            if ((bool)resultObj)
+            if ((bool)conditionMethod.Invoke(this,parameters))
                 OnComplete();
         }
     }
