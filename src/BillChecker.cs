@@ -31,7 +31,7 @@ public class BillChecker : BehaviourSingleton<BillChecker>, SaveLoadHandler {
 	void SaveLoadHandler.OnSave(Queue<object> data){
 		data.Enqueue (m_Bills.Count);
 		foreach(var b in m_Bills){
-			b.Shown = !b.Unread.flag;
+			b.Shown = !b.Unread.shown;
 			data.Enqueue (b);
 		}
 	}
@@ -44,9 +44,7 @@ public class BillChecker : BehaviourSingleton<BillChecker>, SaveLoadHandler {
 	}
 
 	public void AddBill (int money, string desc, float time) {
-		var u = new Badge.Controller (unread, true);
-
-		m_Bills.Add(new Bill() { Money = money, Description = desc, Time = time, Ramaining = time, Unread = u});
+		m_Bills.Add(new Bill() { Money = money, Description = desc, Time = time, Ramaining = time, Unread = new Badge.Controller (unread, true)});
 		Popup.instance.AddCommon ("$19693", () => {
 			Book.instance.OpenBillsPage ();
 		});
