@@ -32,7 +32,7 @@ public sealed class DossierInterestView : MonoBehaviour, IDeselectHandler, IPuls
   public void Init(DossierInterest interest, bool disableInteract = false)
   {
     m_Interest = interest;
-    m_Image.sprite = (BalanceObject)interest.item ? interest.item.icon : interest.action.GetBubbleIcon();
+    m_Image.sprite = interest.item ? interest.item.icon : interest.action.GetBubbleIcon();
     m_Tooltip.text = interest.interest.Desription;
 
     m_Toggle = GetComponent<Toggle>();

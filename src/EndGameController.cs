@@ -369,7 +369,7 @@ public class EndGameController : BaseBehavior, SaveLoadHandler {
 		// Requires an active GameObject named "EndGameSequence" with an Animator in the newly
 		// loaded scene.
 		EndGame(GameObject.Find("EndGameSequence").GetComponent<Animator>());
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 	}
 
 	/// <summary>
