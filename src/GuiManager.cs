@@ -800,8 +800,7 @@ public class GuiManager : MonoBehaviour
             m_Focus[(int)state]++;
         }
         bool getSaved = false;
-        bool selectNearbyOnly = selectNearest;
-        SelectFirst(state, getSaved, selectNearbyOnly);
+        SelectFirst(state, getSaved, selectNearest);
         if (m_Closeable.Count == 0 || m_Closeable.Count > 0 && m_Closeable.Peek() != closable)
         {
             m_Closeable.Push(closable);
