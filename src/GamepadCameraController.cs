@@ -73,10 +73,10 @@ public class GamepadCameraController : MonoBehaviour
 
         var objectPos = (Vector2) Camera.main.WorldToScreenPoint(m_SelectedObject.transform.position);
         var targetPos = (Vector2) Camera.main.WorldToScreenPoint(_transform.position);
-        var user = objectPos + _dir;
-        var arg = user - objectPos;
-        var arg2 = targetPos - objectPos;
-        return Vector2.Angle(arg, arg2) <= 68f;
+        var aimPoint = objectPos + _dir;
+        var aim = aimPoint - objectPos;
+        var toTarget = targetPos - objectPos;
+        return Vector2.Angle(aim, toTarget) <= 68f;
     }
 
     public bool InAngle(Npc _npc, Vector2 _dir)
@@ -92,14 +92,14 @@ public class GamepadCameraController : MonoBehaviour
         }
 
         var horizontal = _dir.x != 0f;
-        var isHorizontal = horizontal ? _dir.x > 0f : _dir.y > 0f;
+        var isPositive = horizontal ? _dir.x > 0f : _dir.y > 0f;
 
-        var selectedPos = new Vector2(horizontal ? _transform.position.x : _transform.position.y,
+        var axisPositions = new Vector2(horizontal ? _transform.position.x : _transform.position.y,
             horizontal ? m_SelectedObject.position.x : m_SelectedObject.position.y);
 
-        return isHorizontal
-            ? selectedPos.x >= selectedPos.y
-            : selectedPos.x < selectedPos.y;
+        return isPositive
+            ? axisPositions.x >= axisPositions.y
+            : axisPositions.x < axisPositions.y;
     }
 
     public Transform FindNearestObject(Vector2 _dir)
@@ -123,10 +123,10 @@ public class GamepadCameraController : MonoBehaviour
 
     public void SelectD(Vector2 _dir)
     {
-        var npc = this.FindNearestObject(_dir);
-        if (npc)
+        var nearest = this.FindNearestObject(_dir);
+        if (nearest)
         {
-            m_SelectedObject = npc;
+            m_SelectedObject = nearest;
             RTSCameraController.instance.SmoothToTarget(BehaviourSingleton<Player>.instance.Anchor);
             InteractionArea.instance.SelectManually(m_SelectedObject.GetComponent<Collider>());
         }
