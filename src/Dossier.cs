@@ -108,17 +108,17 @@ public sealed class DossierInterest
 
 public sealed class DossierItem
 {
-	public DossierItem( InventoryItemBase item, Npc n, Badge.Controller parent, bool unread = true ) 
+	public DossierItem( InventoryItemBase item, Npc npc, Badge.Controller parent, bool unread = true ) 
 	{
 		Item = item;
-		this.Npc = n;
+		this.Npc = npc;
 		
 		badge = new Badge.Controller( parent, unread );
 	}
-	public DossierItem( NPCAction action, Npc n, Badge.Controller parent, bool unread = true ) 
+	public DossierItem( NPCAction action, Npc npc, Badge.Controller parent, bool unread = true ) 
 	{
 		Action = action;
-		this.Npc = n;
+		this.Npc = npc;
 		
 		badge = new Badge.Controller( parent, unread );
 	}

@@ -121,8 +121,8 @@ public sealed class DossierInterestView : MonoBehaviour, IDeselectHandler, IPuls
     if (!InputService.IsGamepad())
       return;
 
-    var quest = new[] { "Characteristics" };
-    var window = BehaviourSingleton<CloseableWindowsStack>.instance.GetAllWindows().FirstOrDefault(w => quest.Any(t => w.CompareTag(t)));
+    var tags = new[] { "Characteristics" };
+    var window = BehaviourSingleton<CloseableWindowsStack>.instance.GetAllWindows().FirstOrDefault(w => tags.Any(t => w.CompareTag(t)));
 
     if (window != null) {
       var handle = window.GetComponent<DropHandler<DossierInterest>>();

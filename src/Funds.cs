@@ -226,13 +226,13 @@ public class Funds : BehaviourSingleton<Funds>, SaveLoadHandler
         get { return m_Money; }
         private set
         {
-            int res = value - m_Money;
+            int change = value - m_Money;
 
             m_Money = value;
 
-            if (res != 0 && ChangeMoneyEvent != null)
+            if (change != 0 && ChangeMoneyEvent != null)
             {
-                ChangeMoneyEvent(res);
+                ChangeMoneyEvent(change);
             }
 
             if (m_Money < 0 && !SaveLoadManager.IsLoadInProgress)
@@ -240,7 +240,7 @@ public class Funds : BehaviourSingleton<Funds>, SaveLoadHandler
                 FiredWindow.Show(233);
             }
 
-            BehaviourSingleton<QuestManager>.instance.InvokeCondition<MoneyCondition>(res);
+            BehaviourSingleton<QuestManager>.instance.InvokeCondition<MoneyCondition>(change);
         }
     }
 
@@ -249,13 +249,13 @@ public class Funds : BehaviourSingleton<Funds>, SaveLoadHandler
         get { return m_StatePoints; }
         private set
         {
-            int res = value - m_StatePoints;
+            int change = value - m_StatePoints;
 
             m_StatePoints = value < 0 ? 0 : value;
 
-            if (res != 0 && ChangeStatePointsEvent != null)
+            if (change != 0 && ChangeStatePointsEvent != null)
             {
-                ChangeStatePointsEvent(res);
+                ChangeStatePointsEvent(change);
             }
         }
     }

@@ -121,7 +121,7 @@ public class GamepadGuide : MonoBehaviour
         }
     }
 
-    private void UpdateScheme(bool p = false)
+    private void UpdateScheme(bool selected = false)
     {
         if (AutoLegend)
         {

@@ -55,7 +55,7 @@ public class GotonpcWindow : MonoBehaviour
 		m_IsClosed = false;
 	}
 	//------------------------------------------------------------------
-	public void Goto(GotonpcListItem l)
+	public void Goto(GotonpcListItem listItem)
 	{
 		if(m_GoInProgress)
 			return;
@@ -64,18 +64,18 @@ public class GotonpcWindow : MonoBehaviour
 		
 		Close();
 
-		if(l.item != null)
+		if(listItem.item != null)
 		{
 			BehaviourSingleton<Player>.instance.OnGoToNpc();
 
-			if(l.item != m_Phone)
+			if(listItem.item != m_Phone)
 			{
-				BehaviourSingleton<Player>.instance.TalkToNpc(l.item.transform);
+				BehaviourSingleton<Player>.instance.TalkToNpc(listItem.item.transform);
 			}
 			else
 			{
-				if(m_CallphoneAction.Callback.Available(BehaviourSingleton<Player>.instance, l.item.transform, m_CallphoneAction))
-					m_CallphoneAction.Callback.TryRun(BehaviourSingleton<Player>.instance, l.item.transform, m_CallphoneAction, null);
+				if(m_CallphoneAction.Callback.Available(BehaviourSingleton<Player>.instance, listItem.item.transform, m_CallphoneAction))
+					m_CallphoneAction.Callback.TryRun(BehaviourSingleton<Player>.instance, listItem.item.transform, m_CallphoneAction, null);
 			}
 		}
 	}

@@ -232,10 +232,10 @@ public class GuiManager : MonoBehaviour
         {
             if (CurrentSelectable.m_ClickOnSelect)
             {
-                var t = CurrentSelectable.m_Selectable as Toggle;
-                if (t)
+                var toggle = CurrentSelectable.m_Selectable as Toggle;
+                if (toggle)
                 {
-                    t.isOn = false;
+                    toggle.isOn = false;
                 }
             }
 
@@ -346,10 +346,10 @@ public class GuiManager : MonoBehaviour
                 }
                 else if (CurrentSelectable.GetComponent<IGamepadSelectable>() != null)
                 {
-                    var t = CurrentSelectable.m_Selectable as Toggle;
-                    if (t)
+                    var toggle = CurrentSelectable.m_Selectable as Toggle;
+                    if (toggle)
                     {
-                        t.isOn = false;
+                        toggle.isOn = false;
                     }
                     CurrentSelectable.GetComponent<IGamepadSelectable>().OnAction1();
                 }
@@ -611,18 +611,18 @@ public class GuiManager : MonoBehaviour
             _selectable.m_Selectable.Select();
             if (_selectable.m_ClickOnSelect)
             {
-                var t = _selectable.m_Selectable as Toggle;
-                if (t != null)
+                var toggle = _selectable.m_Selectable as Toggle;
+                if (toggle != null)
                 {
-                    t.isOn = true;
+                    toggle.isOn = true;
                 }
                 else
                 {
 
-                    var b = _selectable.m_Selectable as Button;
-                    if (b != null)
+                    var button = _selectable.m_Selectable as Button;
+                    if (button != null)
                     {
-                        b.onClick.Invoke();
+                        button.onClick.Invoke();
                     }
                 }
             }
@@ -819,10 +819,10 @@ public class GuiManager : MonoBehaviour
 
         m_CurrentFocus = FocusState.Left;
         m_Closeable.Peek().Hide();
-        WindowOutline tmp = m_Closeable.Pop();
+        WindowOutline closed = m_Closeable.Pop();
         if (m_Focus[0] == 0)
         {
-            ChangeFocus(true, tmp, true);
+            ChangeFocus(true, closed, true);
         }
     }
 
@@ -837,10 +837,10 @@ public class GuiManager : MonoBehaviour
 
         m_CurrentFocus = FocusState.Middle;
         m_Closeable.Peek().Hide();
-        WindowOutline tmp = m_Closeable.Pop();
+        WindowOutline closed = m_Closeable.Pop();
         if (m_Focus[1] == 0)
         {
-            ChangeFocus(true, tmp, true);
+            ChangeFocus(true, closed, true);
         }
     }
 
@@ -859,14 +859,14 @@ public class GuiManager : MonoBehaviour
             int length = m_Closeable.Count;
             for (int idx = 0; idx < length; ++idx)
             {
-                var tmp = m_Closeable.Pop();
-                if (tmp.GetInstanceID() != _middle.GetInstanceID())
+                var outline = m_Closeable.Pop();
+                if (outline.GetInstanceID() != _middle.GetInstanceID())
                 {
-                    tmp_stack.Push(tmp);
+                    tmp_stack.Push(outline);
                 }
                 else
                 {
-                    tmp.Hide();
+                    outline.Hide();
                 }
             }
             length = tmp_stack.Count;
@@ -892,11 +892,11 @@ public class GuiManager : MonoBehaviour
         if (m_Closeable.Count > 0)
         {
             m_Closeable.Peek().Hide();
-            var tmp = m_Closeable.Pop();
+            var closed = m_Closeable.Pop();
             if (m_Focus[2] == 0)
             {
                 m_CurrentLayer = 0;
-                ChangeFocus(true, tmp, true);
+                ChangeFocus(true, closed, true);
             }
         }
     }
