@@ -32,7 +32,7 @@ public sealed class DossierInterestView : MonoBehaviour, IDeselectHandler, IPuls
   public void Init(DossierInterest interest, bool disableInteract = false)
   {
     m_Interest = interest;
-    m_Image.sprite = (BalanceObject)interest.item ? interest.item.icon : interest.action.GetBubbleIcon();
+    m_Image.sprite = interest.item ? interest.item.icon : interest.action.GetBubbleIcon();
     m_Tooltip.text = interest.interest.Desription;
 
     m_Toggle = GetComponent<Toggle>();
@@ -121,8 +121,8 @@ public sealed class DossierInterestView : MonoBehaviour, IDeselectHandler, IPuls
     if (!InputService.IsGamepad())
       return;
 
-    var quest = new[] { "Characteristics" };
-    var window = BehaviourSingleton<CloseableWindowsStack>.instance.GetAllWindows().FirstOrDefault(w => quest.Any(t => w.CompareTag(t)));
+    var tags = new[] { "Characteristics" };
+    var window = BehaviourSingleton<CloseableWindowsStack>.instance.GetAllWindows().FirstOrDefault(w => tags.Any(t => w.CompareTag(t)));
 
     if (window != null) {
       var handle = window.GetComponent<DropHandler<DossierInterest>>();
