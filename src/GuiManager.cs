@@ -458,15 +458,15 @@ public class GuiManager : MonoBehaviour
             }
         }
 
-        if (m_Focus[0] > 0)
+        if (m_Focus[(int)FocusState.Left] > 0)
         {
             SelectFirst(FocusState.Left, _get_saved);
         }
-        else if (m_Focus[1] > 0)
+        else if (m_Focus[(int)FocusState.Middle] > 0)
         {
             SelectFirst(FocusState.Middle, _get_saved);
         }
-        else if (m_Focus[2] > 0)
+        else if (m_Focus[(int)FocusState.Right] > 0)
         {
             SelectFirst(FocusState.Right, _get_saved);
         }
@@ -481,18 +481,18 @@ public class GuiManager : MonoBehaviour
         }
         if (m_CurrentFocus == FocusState.Left) return;
 
-        if (m_CurrentFocus == FocusState.Middle && m_Focus[0] > 0)
+        if (m_CurrentFocus == FocusState.Middle && m_Focus[(int)FocusState.Left] > 0)
         {
             SelectFirst(FocusState.Left);
         }
 
         if (m_CurrentFocus == FocusState.Right)
         {
-            if (m_Focus[1] > 0)
+            if (m_Focus[(int)FocusState.Middle] > 0)
             {
                 SelectFirst(FocusState.Middle);
             }
-            else if (m_Focus[0] > 0)
+            else if (m_Focus[(int)FocusState.Left] > 0)
             {
                 SelectFirst(FocusState.Left);
             }
@@ -507,7 +507,7 @@ public class GuiManager : MonoBehaviour
         }
         if (m_CurrentFocus == FocusState.Right) return;
 
-        if (m_CurrentFocus == FocusState.Middle && m_Focus[2] > 0)
+        if (m_CurrentFocus == FocusState.Middle && m_Focus[(int)FocusState.Right] > 0)
         {
             SelectFirst(FocusState.Right);
         }
@@ -515,11 +515,11 @@ public class GuiManager : MonoBehaviour
 
         if (m_CurrentFocus == FocusState.Left)
         {
-            if (m_Focus[1] > 0)
+            if (m_Focus[(int)FocusState.Middle] > 0)
             {
                 SelectFirst(FocusState.Middle);
             }
-            else if (m_Focus[2] > 0)
+            else if (m_Focus[(int)FocusState.Right] > 0)
             {
                 SelectFirst(FocusState.Right);
             }
@@ -815,12 +815,12 @@ public class GuiManager : MonoBehaviour
             Debug.LogWarning("Closable count is 0!");
             return;
         }
-        m_Focus[0]--;
+        m_Focus[(int)FocusState.Left]--;
 
         m_CurrentFocus = FocusState.Left;
         m_Closeable.Peek().Hide();
         WindowOutline closed = m_Closeable.Pop();
-        if (m_Focus[0] == 0)
+        if (m_Focus[(int)FocusState.Left] == 0)
         {
             ChangeFocus(true, closed, true);
         }
@@ -833,12 +833,12 @@ public class GuiManager : MonoBehaviour
             Debug.LogWarning("Closable count is 0!");
             return;
         }
-        m_Focus[1]--;
+        m_Focus[(int)FocusState.Middle]--;
 
         m_CurrentFocus = FocusState.Middle;
         m_Closeable.Peek().Hide();
         WindowOutline closed = m_Closeable.Pop();
-        if (m_Focus[1] == 0)
+        if (m_Focus[(int)FocusState.Middle] == 0)
         {
             ChangeFocus(true, closed, true);
         }
@@ -851,7 +851,7 @@ public class GuiManager : MonoBehaviour
             Debug.LogWarning("Outline is null!");
             return;
         }
-        m_Focus[1]--;
+        m_Focus[(int)FocusState.Middle]--;
         m_CurrentFocus = FocusState.Middle;
         var tmp_stack = new Stack<WindowOutline>();
         if (m_Closeable.Count > 0)
@@ -876,7 +876,7 @@ public class GuiManager : MonoBehaviour
             }
         }
 
-        if (m_Focus[1] == 0)
+        if (m_Focus[(int)FocusState.Middle] == 0)
         {
             ChangeFocus(true, _middle, true);
         }
@@ -886,14 +886,14 @@ public class GuiManager : MonoBehaviour
     {
         if (_dec)
         {
-            m_Focus[2]--;
+            m_Focus[(int)FocusState.Right]--;
         }
         m_CurrentFocus = FocusState.Right;
         if (m_Closeable.Count > 0)
         {
             m_Closeable.Peek().Hide();
             var closed = m_Closeable.Pop();
-            if (m_Focus[2] == 0)
+            if (m_Focus[(int)FocusState.Right] == 0)
             {
                 m_CurrentLayer = 0;
                 ChangeFocus(true, closed, true);
@@ -902,7 +902,7 @@ public class GuiManager : MonoBehaviour
     }
     public bool IsActivated()
     {
-        return m_Focus[0] > 0 || m_Focus[1] > 0 || m_Focus[2] > 0;
+        return m_Focus[(int)FocusState.Left] > 0 || m_Focus[(int)FocusState.Middle] > 0 || m_Focus[(int)FocusState.Right] > 0;
     }
 
     public bool IsClear(FocusState _state)

@@ -1418,7 +1418,7 @@ public class Npc : BaseBehavior, IPointerDownHandler, IPointerUpHandler, IPointe
 		for (int i = 0; i < _modifiers.Length; i++)
 		{
 			NPCActionModifier modifier = _modifiers[i];
-			if (modifier.Id == NpcType.Id || ((int)modifier.Id) == 0)
+			if (modifier.Id == NpcType.Id || modifier.Id == NPCType.NPCTypes.None)
 			{
 				this.ChangeMood(modifier.Stats.Mood);
 				this.ChangePatriotism(modifier.Stats.Patriotism);
@@ -1808,7 +1808,7 @@ public class Npc : BaseBehavior, IPointerDownHandler, IPointerUpHandler, IPointe
 	{
 		this.m_AnimatorState = _state;
 
-		if (_state == 0 && CustomEffect)
+		if (_state == (int)NPCActions.None && CustomEffect)
 		{
 			DestroyImmediate(CustomEffect);
 		}
@@ -1839,7 +1839,7 @@ public class Npc : BaseBehavior, IPointerDownHandler, IPointerUpHandler, IPointe
 					}
 					if (target && target.GetComponent<SearchableProps>() != null)
 					{
-						if (_state == 0 && target.GetComponentsInChildren<WayPoint>().FirstOrDefault((WayPoint w) => w.Holder != null && w.Holder != this && !w.Holder.IsKeepGoing()) != null)
+						if (_state == (int)NPCActions.None && target.GetComponentsInChildren<WayPoint>().FirstOrDefault((WayPoint w) => w.Holder != null && w.Holder != this && !w.Holder.IsKeepGoing()) != null)
 						{
 							return;
 						}
