@@ -91,32 +91,32 @@ public static class ActionAudioPlayer
 		}
 	}
 
-	public static void PlayAllAudio(this GameObject behaviour)
+	public static void PlayAllAudio(this GameObject gameObject)
 	{
-		var src = behaviour.GetComponentsInChildren<AudioSource>();
-		if(src.Length == 0)
+		var sources = gameObject.GetComponentsInChildren<AudioSource>();
+		if(sources.Length == 0)
 		{
-			Debug.Log("Object " + behaviour + " has no Audio Soure");
+			Debug.Log("Object " + gameObject + " has no Audio Soure");
 		}
 		else
 		{
-			foreach(var item in src)
+			foreach(var item in sources)
 			{
 				item.Play();
 			}
 		}
 	}
 	
-	public static void StopAllAudio(this GameObject behaviour)
+	public static void StopAllAudio(this GameObject gameObject)
 	{
-		var src = behaviour.GetComponentsInChildren<AudioSource>();
-		if(src.Length == 0)
+		var sources = gameObject.GetComponentsInChildren<AudioSource>();
+		if(sources.Length == 0)
 		{
-			Debug.Log("Object " + behaviour + " has no Audio Soure");
+			Debug.Log("Object " + gameObject + " has no Audio Soure");
 		}
 		else
 		{
-			foreach(var item in src)
+			foreach(var item in sources)
 			{
 				item.Stop();
 			}
